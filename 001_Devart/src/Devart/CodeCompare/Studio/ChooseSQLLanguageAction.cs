@@ -1,0 +1,24 @@
+namespace Devart.CodeCompare.Studio
+{
+	/// <summary>
+	/// Represents the action of setting a language to SQL if it is not currently selected.</summary>
+	public class ChooseSQLLanguageAction : ChooseSpecificLanguageBaseAction
+	{
+		/// <summary>
+		/// Initializes a new instance of the <see cref="ChooseSQLLanguageAction"/> class.</summary>
+		/// <param name="compareControl">A text compare control which documents to change (can't be null).</param>
+		public ChooseSQLLanguageAction(Devart.FileCompare.FileCompareControl compareControl) : base(compareControl)
+		{
+		}
+
+		/// <summary>
+		/// Gets a language that will be set if the action is executed.</summary>
+		public override string Language
+		{
+			get
+			{
+				return Resources.Languages_SQL;
+			}
+		}
+	}
+}

@@ -1,0 +1,38 @@
+using Devart.FileCompare;
+using Devart.Shell;
+using Devart.Shell.TextCompare;
+
+/// <summary>
+/// Chooses a code parser from the language of the unit's editor. The cast to CompareUnit throws if
+/// the unit is another kind.
+/// </summary>
+internal sealed class LanguageObtainService : ILanguageObtainService
+{
+    public CodeParserEnum GetLanguageParserType(FileCompareUnit unit)
+    {
+        if (((CompareUnit)unit).Editor is ISyntaxEditor)
+        {
+            switch (((ISyntaxEditor)((CompareUnit)unit).Editor).LanguageType)
+            {
+                // SQL editors are given the Pascal parser.
+                case Devart.Shell.LanguageTypes.Sql:
+                    return CodeParserEnum.Pascal;                        
+                case Devart.Shell.LanguageTypes.CPlusPlus:
+                    return CodeParserEnum.CPlusPlus;                                                
+                case Devart.Shell.LanguageTypes.CSharp:
+                    return CodeParserEnum.CSharp;                                            
+                case Devart.Shell.LanguageTypes.Python:
+                    return CodeParserEnum.Python;                                                
+                case Devart.Shell.LanguageTypes.Java:
+                    return CodeParserEnum.Java;                                                                       
+                case Devart.Shell.LanguageTypes.JavaScript:
+                    return CodeParserEnum.JavaScript;
+                // Other languages, and editors without syntax support, fall back to the plain
+                // parser.
+                default:
+                    break;
+            }
+        }
+        return CodeParserEnum.Plain;
+    }
+}

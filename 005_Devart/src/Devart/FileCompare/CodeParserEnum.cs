@@ -1,0 +1,16 @@
+namespace Devart.FileCompare
+{
+    /// <summary>
+    /// Language a structure parser is picked for; None selects the plain code parser.
+    /// </summary>
+    public enum CodeParserEnum
+    {
+        None,
+        CSharp,
+        VisualBasic,
+        Cpp,
+        Java,
+        JavaScript,
+        Xml
+    }
+}

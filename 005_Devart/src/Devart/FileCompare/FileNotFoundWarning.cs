@@ -1,0 +1,18 @@
+namespace Devart.FileCompare
+{
+  using Devart.Shell.Compare;
+  using Resources;
+
+  public class FileNotFoundWarning : Warning
+  {
+    public FileNotFoundWarning()
+      : base(Strings.FileNotFoundWarningText)
+    {
+    }
+
+    /// <summary>
+    /// Always reported as critical.
+    /// </summary>
+    public override bool IsCritical { get { return true; } }
+  }
+}

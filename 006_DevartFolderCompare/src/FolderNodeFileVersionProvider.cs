@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using Devart.FolderCompare;
+
+internal interface IFileSystemAccess
+{
+	bool IsNodeAvailable(CompareNode node);
+	bool TrySetReadOnly(NodePath path, bool readOnly);
+	bool TryDeleteNode(NodePath path, bool recursive);
+	Stream OpenRead(NodePath path);
+	/// <summary>
+	/// Reports through changed whether opening altered anything; the prompter receives a message
+	/// and returns how to proceed.
+	/// </summary>
+	Stream OpenStream(NodePath path, FileAccess fileAccess, Func<string, OperationStatus> asTextPrompter, out bool changed);
+	bool TryCreateDirectory(NodePath path, bool asUtcTime, bool force);
+	bool TryCopyAttributes(NodePath sourcePath, NodePath targetPath, bool changeSpecificFileAttributes);
+	string GetValueOrDefault(NodePath path, string defaultValue);
+	/// <summary>
+	/// Fills state by reference and reports success; the state is left to the caller on failure.
+	/// </summary>
+	bool TryGetFileState(NodePath path, ref FileStateSnapshot state);
+	bool TrySetFileState(NodePath path, FileStateSnapshot state);
+	string ResolveLinkTarget(NodePath path, out bool modified);
+	string GetDisplayName(NodePath path);
+	string GetRootPath();
+}
+
+/// <summary>
+/// Captures a node's write time and attribute flags so they can be compared or restored later.
+/// </summary>
+internal struct FileStateSnapshot {
+    
+    public DateTime LastWriteTime;
+    
+    public bool IsDirectory;
+    
+    public bool IsReadOnly;
+    
+    public bool IsHidden;
+    
+    public bool IsSymbolicLink;
+    
+    public bool IsAccessible;
+}

@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.VisualStudio.TextManager.Interop;
+using Devart.Shell;
+using Microsoft.VisualStudio;
+
+abstract class TextLinesTracker
+{
+	private readonly IVsTextLines Buffer;
+	private bool m_isDirty;
+	private EventHandler RegionsChanged;
+
+	public TextLinesTracker(IVsTextLines buffer)
+	{
+		this.Buffer = buffer;
+	}
+
+	#region Events
+
+	/// <summary>
+	/// Lock-free add: it retries until CompareExchange finds the same delegate it combined from, so
+	/// concurrent add and remove calls never lose a handler.
+	/// </summary>
+	public void AddChanged(EventHandler handler) {
+		EventHandler theEvent = this.RegionsChanged;
+		EventHandler oldHandler;
+		do {
+			oldHandler = theEvent;
+			EventHandler newHandler = (EventHandler)Delegate.Combine(oldHandler, handler);
+			theEvent = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.RegionsChanged, newHandler, oldHandler);
+		} while((theEvent != oldHandler));
+	}
+
+	/// <summary>
+	/// Same retry loop as AddChanged. Removing a handler that was never added leaves the list
+	/// unchanged.
+	/// </summary>
+	public void RemoveChanged(EventHandler handler) {
+		EventHandler theEvent = this.RegionsChanged;
+		EventHandler oldHandler;
+		do {
+			oldHandler = theEvent;
+			EventHandler newHandler = (EventHandler)Delegate.Remove(oldHandler, handler);
+			theEvent = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.RegionsChanged, newHandler, oldHandler);
+		} while((theEvent != oldHandler));
+	}
+
+	#endregion
+
+	public abstract IList<ICollapsableRegion> GetCollapsableRegions();
+
+	public void ClearDirty()
+	{
+		this.m_isDirty = false;
+	}
+
+	internal IVsTextLines GetTextLines()
+	{
+		return this.Buffer;
+	}
+
+	protected bool GetDirty()
+	{
+		return this.m_isDirty;
+	}
+
+	protected void MarkDirty()
+	{
+		this.m_isDirty = true;
+	}
+
+	/// <summary>
+	/// Does not reset the dirty flag; callers clear it with ClearDirty.
+	/// </summary>
+	protected void RaiseChanged()
+	{
+		if(this.RegionsChanged != null)
+		{
+			RegionsChanged(this, EventArgs.Empty);
+		}
+	}
+
+	public abstract bool HasOutlining();
+}

@@ -1,0 +1,8 @@
+namespace Devart.Common.IoC {
+  /// <summary>
+  /// Adds a Text property to an action.
+  /// </summary>
+  public interface IDynamicTextAction: IAction {
+    string Text { get; }
+  }
+}

@@ -1,0 +1,8 @@
+namespace Devart.Common.IoC {
+  /// <summary>
+  /// Receives both the container and the registration being resolved.
+  /// </summary>
+  public interface IIocResolver {
+    object Resolve(IocContainer container, IocRegistration registration);
+  }
+}

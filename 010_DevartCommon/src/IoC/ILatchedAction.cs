@@ -1,0 +1,8 @@
+namespace Devart.Common.IoC {
+  /// <summary>
+  /// Adds a Latched state to an action.
+  /// </summary>
+  public interface ILatchedAction : IAction {
+    bool Latched { get; }
+  }
+}

@@ -1,0 +1,8 @@
+namespace Devart.Common.IoC {
+  /// <summary>
+  /// Adds a Visible flag to an action.
+  /// </summary>
+  public interface IVisibleAction: IAction {
+    bool Visible { get; }
+  }
+}
