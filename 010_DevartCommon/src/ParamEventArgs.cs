@@ -37,3 +37,16 @@ namespace Devart.Common
         }
     }
 }
+
+namespace Devart.Common
+{
+    public class CancelParamEventArgs<T> : System.ComponentModel.CancelEventArgs
+    {
+        public readonly T Param;
+
+        public CancelParamEventArgs(T param)
+        {
+            Param = param;
+        }
+    }
+}

@@ -1,4 +1,4 @@
-namespace Devart.Common.IoC {
+namespace Devart.IoC {
   /// <summary>
   /// Execute accepts any number of arguments, and their meaning is up to each action.
   /// </summary>

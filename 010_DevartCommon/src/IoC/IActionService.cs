@@ -1,6 +1,6 @@
 using System;
 
-namespace Devart.Common.IoC
+namespace Devart.IoC
 {
     /// <summary>
     /// Actions are keyed by Type. The generic overloads accept only type arguments that implement

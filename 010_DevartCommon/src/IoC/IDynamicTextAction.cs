@@ -1,4 +1,4 @@
-namespace Devart.Common.IoC {
+namespace Devart.IoC {
   /// <summary>
   /// Adds a Text property to an action.
   /// </summary>

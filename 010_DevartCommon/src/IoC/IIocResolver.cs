@@ -1,4 +1,4 @@
-namespace Devart.Common.IoC {
+namespace Devart.IoC {
   /// <summary>
   /// Receives both the container and the registration being resolved.
   /// </summary>

@@ -1,4 +1,4 @@
-namespace Devart.Common.IoC {
+namespace Devart.IoC {
   /// <summary>
   /// Adds a Visible flag to an action.
   /// </summary>

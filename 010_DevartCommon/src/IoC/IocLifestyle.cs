@@ -1,4 +1,4 @@
-namespace Devart.Common.IoC {
+namespace Devart.IoC {
   /// <summary>
   /// Singletone is the first member, so it is the default value, 0.
   /// </summary>

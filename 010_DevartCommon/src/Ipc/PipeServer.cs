@@ -56,7 +56,10 @@ namespace Devart.Common.Ipc {
         AddPipeSecurityRule(pipeSecurity, WellKnownSidType.LocalSystemSid, PipeAccessRights.FullControl);
         while (!shutdown) {
           try {
-            using (NamedPipeServerStream pipeServer = new NamedPipeServerStream(pipeIdentifier.PipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances,
+            // Pipe access rules exist on Windows only; elsewhere the pipe is made without them.
+            using (NamedPipeServerStream pipeServer = Environment.OSVersion.Platform != PlatformID.Win32NT
+              ? new NamedPipeServerStream(pipeIdentifier.PipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0)
+              : new NamedPipeServerStream(pipeIdentifier.PipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances,
               PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, pipeSecurity, System.IO.HandleInheritability.None, PipeAccessRights.ChangePermissions)) {
               TraceHelper.WriteLine("Server - wait request pipe: " + pipeIdentifier);
               pipeServer.WaitForConnection();

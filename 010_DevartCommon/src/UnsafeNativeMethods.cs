@@ -1,0 +1,64 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Devart.Common
+{
+    /// <summary>
+    /// Win32 functions the program calls; under Mono they reach the stand-ins in stubs/win32.
+    /// </summary>
+    public static class UnsafeNativeMethods
+    {
+        public delegate IntPtr WndProc(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool WaitNamedPipe(string name, int timeout);
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool AllowSetForegroundWindow(uint dwProcessId);
+
+        [DllImport("user32.dll")]
+        public static extern short GetAsyncKeyState(int vKey);
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool IsWindowUnicode(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        public static extern int SetWindowLongA(IntPtr hWnd, int nIndex, int dwNewLong);
+
+        [DllImport("user32.dll")]
+        public static extern int SetWindowLongW(IntPtr hWnd, int nIndex, int dwNewLong);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr SetWindowLongA(IntPtr hWnd, int nIndex, WndProc wndProc);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr SetWindowLongW(IntPtr hWnd, int nIndex, WndProc wndProc);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr SetWindowLongPtrA(IntPtr hWnd, int nIndex, IntPtr dwNewLong);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr SetWindowLongPtrW(IntPtr hWnd, int nIndex, IntPtr dwNewLong);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr SetWindowLongPtrA(IntPtr hWnd, int nIndex, WndProc wndProc);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr SetWindowLongPtrW(IntPtr hWnd, int nIndex, WndProc wndProc);
+
+        [DllImport("user32.dll")]
+        public static extern int CallWindowProcA(IntPtr lpPrevWndFunc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        public static extern int CallWindowProcW(IntPtr lpPrevWndFunc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        public static extern int DefWindowProcA(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        public static extern int DefWindowProcW(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+    }
+}
