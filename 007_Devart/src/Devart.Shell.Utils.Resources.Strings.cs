@@ -225,6 +225,11 @@ internal static partial class Strings
 				}
 				if (reader == null)
 				{
+					// The hidden resource is not in this build: the id alone makes the placeholder.
+					if (Assembly.GetExecutingAssembly().GetManifestResourceInfo(BuildResourceName(salt, pepper)) == null)
+					{
+						return new Guid(token, 0, 0, new byte[8]).ToString();
+					}
 					key = OpenResource(salt, pepper);
 				}
 				else

@@ -51,8 +51,8 @@ namespace Devart.Common
         }
 
         /// <summary>
-        /// The process's main window; for this process, where the runtime gives none, the first
-        /// open form that has a window.
+        /// The process's main window. Where the runtime gives none (Mono), this process's first open
+        /// form that has a window, or another process's first visible top-level window.
         /// </summary>
         protected virtual IntPtr GetMainWindowHandle(Process process)
         {
@@ -62,6 +62,18 @@ namespace Devart.Common
                 foreach (Form form in Application.OpenForms)
                     if (form.IsHandleCreated && !form.IsDisposed)
                         return form.Handle;
+            }
+            else if (handle == IntPtr.Zero)
+            {
+                UnsafeNativeMethods.EnumWindows(delegate(IntPtr window, IntPtr parameter)
+                {
+                    uint processId;
+                    UnsafeNativeMethods.GetWindowThreadProcessId(window, out processId);
+                    if (processId != process.Id || !UnsafeNativeMethods.IsWindowVisible(window))
+                        return true;
+                    handle = window;
+                    return false;
+                }, IntPtr.Zero);
             }
             return handle;
         }

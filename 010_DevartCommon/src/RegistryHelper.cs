@@ -7,7 +7,7 @@ namespace Devart.Common
 {
     public static class RegistryHelper
     {
- 	    private static readonly UIntPtr HKEY_CURRENT_USER = new UIntPtr(0x80000001u);
+ 	    public static readonly UIntPtr HKEY_CURRENT_USER = new UIntPtr(0x80000001u);
 	    private static readonly UIntPtr HKEY_LOCAL_MACHINE = new UIntPtr(0x80000002u);
 
         private const int KEY_READ = 0x20019;
@@ -59,6 +59,15 @@ namespace Devart.Common
         }
         
         
+
+        /// <summary>
+        /// Reads a string from the 32-bit view; false when the key or the value is missing or empty.
+        /// </summary>
+        public static bool TryGetHK32StringValue(UIntPtr hKey, string subKeyName, string valueName, out string value)
+        {
+            value = GetStringRegKey(hKey, subKeyName, valueName, KEY_WOW64_32KEY);
+            return !string.IsNullOrEmpty(value);
+        }
 
         public static string GetHKCUStringValue(string subKeyName, string valueName)
         {

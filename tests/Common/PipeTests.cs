@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 using Devart.Common;
 using Devart.Common.Ipc;
+using Devart.CodeCompare.Ipc;
 using Xunit;
 
 namespace Devart.Tests.Common
@@ -60,9 +61,9 @@ namespace Devart.Tests.Common
                 // The server's worker thread opens the pipe a moment after Start returns.
                 for (int i = 0; i < 50 && client.NamedPipeDoesNotExist(pipe.PipeName, 100); i++)
                     Thread.Sleep(100);
-                Assert.True(client.IsAlive(pipe));
                 Assert.Equal(5, client.Send(pipe, new TextCommand { Code = 7, Text = "hello" }, 5000, false));
                 Assert.Equal("hello", received);
+                Assert.True(client.IsAlive(pipe));
             }
             finally
             {

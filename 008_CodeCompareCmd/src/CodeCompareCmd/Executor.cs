@@ -80,7 +80,9 @@ namespace CodeCompareCmd
                     MutexRights.FullControl,
                     AccessControlType.Allow);
             mutexSecurity.AddAccessRule(mutexRule);
-            mutex.SetAccessControl(mutexSecurity);
+            // Access rules exist on Windows only; elsewhere the mutex keeps the defaults.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                mutex.SetAccessControl(mutexSecurity);
         }
 
         protected Executor()
@@ -634,7 +636,9 @@ namespace CodeCompareCmd
 
                     if (!string.IsNullOrEmpty(arg))
                     {
-                        if (arg[0] == '/' || arg[0] == '-')
+                        // An absolute path outside Windows also starts with '/'; a switch name holds no other '/'.
+                        int nameEnd = arg.IndexOf('=') < 0 ? arg.Length : arg.IndexOf('=');
+                        if ((arg[0] == '/' && arg.IndexOf('/', 1, nameEnd - 1) < 0) || arg[0] == '-')
                         {
                             int index = arg.IndexOf('=');
                             string[] pair;

@@ -1,4 +1,5 @@
 namespace Devart.Common.Ipc {
+  using Devart.CodeCompare.Ipc;
   using System;
   using System.Collections.Generic;
   using System.Threading;

@@ -1,4 +1,5 @@
 namespace Devart.Common.Ipc {
+  using Devart.CodeCompare.Ipc;
   using System;
   using System.Collections.Generic;
   using System.IO;
@@ -22,10 +23,13 @@ namespace Devart.Common.Ipc {
     public List<PipeIdentifier> GetPipeIdentifiers(params ListenerType[] listenerTypes) {
       PipeIdentifier pi;
       List<PipeIdentifier> result = new List<PipeIdentifier>();
-      // Pipes show up as files under \\.\pipe\, so a wildcard search on the prefix finds every
-      // copy; names that do not parse are skipped.
-      foreach (FileData data in FastDirectoryEnumerator.GetFiles(@"\\.\pipe\", ipcAdapter.GetPipePrefix() + ".*", SearchOption.TopDirectoryOnly)) {
-        pi = PipeIdentifier.Parse(ipcAdapter.GetPipePrefix(), data.Name);
+      // Pipes show up as files under \\.\pipe\ (under Mono as sockets named CoreFxPipe_<pipe> in
+      // the temp folder), so a wildcard search on the prefix finds every copy; names that do not
+      // parse are skipped.
+      string fileNamePrefix = Environment.OSVersion.Platform == PlatformID.Win32NT ? string.Empty : "CoreFxPipe_";
+      string pipeFolder = fileNamePrefix.Length == 0 ? @"\\.\pipe\" : Path.GetTempPath();
+      foreach (FileData data in FastDirectoryEnumerator.GetFiles(pipeFolder, fileNamePrefix + ipcAdapter.GetPipePrefix() + ".*", SearchOption.TopDirectoryOnly)) {
+        pi = PipeIdentifier.Parse(ipcAdapter.GetPipePrefix(), data.Name.Substring(fileNamePrefix.Length));
         if (pi != null) {
           // A null filter array accepts every listener type.
           if (listenerTypes == null || Array.IndexOf<ListenerType>(listenerTypes, pi.ListenerType) >= 0) {

@@ -1,4 +1,4 @@
-namespace Devart.Common.Ipc {
+namespace Devart.CodeCompare.Ipc {
   using System;
   using System.Diagnostics;
 

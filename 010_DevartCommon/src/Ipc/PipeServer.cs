@@ -1,4 +1,5 @@
 namespace Devart.Common.Ipc {
+  using Devart.CodeCompare.Ipc;
   using System;
   using System.Collections.Generic;
   using System.IO.Pipes;
@@ -110,7 +111,7 @@ namespace Devart.Common.Ipc {
     /// </summary>
     public PipeIdentifier Start(ListenerType listenerType) {
       if (pipeIdentifier == null) {
-        pipeIdentifier = Devart.Common.Ipc.PipeIdentifier.Create(ipcAdapter.GetPipePrefix(), listenerType);
+        pipeIdentifier = PipeIdentifier.Create(ipcAdapter.GetPipePrefix(), listenerType);
       }
       if (!IsActive) {
         TraceHelper.WriteLine("Server - starting listener " + pipeIdentifier);

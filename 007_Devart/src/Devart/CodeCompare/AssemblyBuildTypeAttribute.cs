@@ -9,13 +9,13 @@ namespace Devart.CodeCompare
   [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1018:MarkAttributesWithAttributeUsage")]
   public sealed class AssemblyBuildTypeAttribute : Attribute
   {
-    private readonly Devart.Shell.BuildType _BuildType;
+    private readonly Devart.Common.BuildType _BuildType;
 
     /// <summary>
     /// Создание экземпляра класса
     /// </summary>
     /// <param name="buildType">Тип сборки</param>
-    public AssemblyBuildTypeAttribute(Devart.Shell.BuildType buildType)
+    public AssemblyBuildTypeAttribute(Devart.Common.BuildType buildType)
     {
       _BuildType = buildType;
     }
@@ -23,7 +23,7 @@ namespace Devart.CodeCompare
     /// <summary>
     /// Тип сборки
     /// </summary>
-    public Devart.Shell.BuildType BuildType
+    public Devart.Common.BuildType BuildType
     {
       get { return _BuildType; }
     }

@@ -11,6 +11,7 @@ using Devart.Common;
 using Devart.IoC;
 using Devart.Shell.Compare;
 using Devart.Shell.Utils;
+using CompareOptions = Devart.Shell.Compare.CompareOptions;
 
 
 namespace Devart.CodeCompare

@@ -5,7 +5,13 @@ namespace Devart.CodeCompare.Ipc
     {
         PromptVSOrSeveral,
         PromptSeveral,
-        AlwaysUseStandalone
+        AlwaysUseStandalone,
+        AlwaysUseVS,
+
+        // The names the GUI (001) uses for the same choices.
+        AskAlways = PromptVSOrSeveral,
+        ShowList = PromptSeveral,
+        CurrentComparison = AlwaysUseVS
     }
 
     public enum IpcCommandType
@@ -19,6 +25,16 @@ namespace Devart.CodeCompare.Ipc
         RecommendedEnvSet,
         UseBinaryQuickComparisonBeforeOpen,
         Activate,
+        CheckLab,
+
+        // The names the GUI (001) and the Visual Studio package (002) use for the same commands.
+        CompareFiles = FileCompare,
+        CompareFolders = FolderCompare,
+        CheckOpenableDocuments = FileSupported,
+        ModifyEnvironmentChoice = RecommendedEnvSet,
+        ModifyEnvironmentChoiceBehavior = UseBinaryQuickComparisonBeforeOpen,
+        RaiseCodeCompareWindow = Activate,
+        ShowCompareDialog = CheckLab,
     }
 
     public enum IpcResult
@@ -29,10 +45,24 @@ namespace Devart.CodeCompare.Ipc
         Failed,
         FailedWithException,
         Timeout,
+        LoadStarted,
+        ShellIsNotInitialized,
+
+        // The names the GUI (001) and the Visual Studio package (002) use for the same results.
+        OK = Ok,
+        Success = Ok,
+        CommandProcessStartedOnShell = Processed,
+        Executed = Processed,
+        Other = Processed,
+        Error = Failed,
+        OutOfMemory = FailedWithException,
+        FileCompareService = NotSupported,
+        FileCompareServiceNotRegistered = ShellIsNotInitialized,
+        Configuration = ShellIsNotInitialized,
 
         /// <summary>
         /// Flags start at 0x100, above the low byte holding the base results (Ok = 0 through
-        /// Timeout = 5), so a base result and per-file flags can be OR-ed into one value.
+        /// ShellIsNotInitialized = 7), so a base result and per-file flags can be OR-ed into one value.
         /// </summary>
         File1ShouldBeCopied = 0x00000100,
         File2ShouldBeCopied = 0x00000200,
@@ -42,6 +72,14 @@ namespace Devart.CodeCompare.Ipc
         File2InProject = 0x00002000,
         File3InProject = 0x00004000,
         File4InProject = 0x00008000,
+        BadFile1 = File1ShouldBeCopied,
+        BadFile2 = File2ShouldBeCopied,
+        BadFile3 = File3ShouldBeCopied,
+        BadFile4 = File4ShouldBeCopied,
+        NotInProject1 = File1InProject,
+        NotInProject2 = File2InProject,
+        NotInProject3 = File3InProject,
+        NotInProject4 = File4InProject,
         
         /// <summary>
         /// Four bits, one per file position, 0x0F00 in total.
@@ -59,10 +97,4 @@ namespace Devart.CodeCompare.Ipc
         FileSupportMask = FilesShouldBeCopied | FilesInProject
     }
 
-    public enum ListenerType
-    {
-        Standalone,
-        VisualStudio,
-        CommandLine
-    }
 }
