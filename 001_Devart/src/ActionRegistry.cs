@@ -23,6 +23,16 @@ internal sealed class ActionRegistry
         Register(t, command, group, null);
     }
 
+    public void Add(Type t, string command, string group)
+    {
+        Register(t, command, group);
+    }
+
+    public void AddMenusCommands(Type t, string command, string group)
+    {
+        Register(t, command, group);
+    }
+
     public void Register(Type t, string command, string group, CommandHandler statusHandler)
     {
         Register(t, command, group, null, statusHandler);
@@ -52,6 +62,11 @@ internal sealed class ActionRegistry
     /// <summary>
     /// Linear scan that returns the first key mapped to the type, or null when the type has none.
     /// </summary>
+    public CommandBinding FindAction(Type type)
+    {
+        return GetNameAndGroup(type);
+    }
+
     public CommandBinding GetNameAndGroup(Type type)
     {
         foreach (var key in this.registeredActions.Keys)

@@ -28,6 +28,16 @@ internal sealed class CommandBinding
         return _rightPath;
     }
 
+    public string CommandId
+    {
+        get { return _leftPath; }
+    }
+
+    public string CommandGroup
+    {
+        get { return _rightPath; }
+    }
+
     /// <summary>
     /// XOR of the two hashes is symmetric, so swapped pairs collide. Equals still tells them apart
     /// because it compares each field in order.

@@ -8,5 +8,8 @@ namespace Devart.Shell
 		Prompt = 0,
 		Close = 1,
 		None = 2,
+		// The names the Esc actions and the Environment page use for the same choices.
+		Auto = Prompt,
+		AllWindows = Close,
 	}
 }
