@@ -20,7 +20,7 @@ internal static class Resources
   public const string GlobalHelpCommandsGroupGUID = "6c8e1d4a-3b1f-4f6e-9d0a-1a2b3c4d5e06";
 }
 
-namespace Devart.CodeCompare
+namespace Devart.Compare
 {
   internal static class Resources
   {

@@ -47,6 +47,15 @@ namespace Devart.Common
         [DllImport("user32.dll")]
         public static extern short GetAsyncKeyState(int vKey);
 
+        public const int WM_CLOSE = 0x0010;
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetForegroundWindow();
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool PostMessage(IntPtr hWnd, int msg, int wParam, int lParam);
+
         [DllImport("user32.dll")]
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool IsWindowUnicode(IntPtr hWnd);

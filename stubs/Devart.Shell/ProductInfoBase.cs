@@ -99,6 +99,14 @@ namespace Devart.Shell
 
     #endregion
 
+    /// <summary>
+    /// The folder name of the product's settings (user data folder and registry key).
+    /// </summary>
+    public string ConfigFolder
+    {
+      get { return configFolder; }
+    }
+
     #region Descriptor
 
     protected void RegisterProduct(Guid productId, Guid editionId, string versionCode)

@@ -77,6 +77,21 @@ int GetClassNameW(void *window, uint16_t *className, int maxCount)
     return 0;
 }
 
+/* No window of this desktop is in the foreground, and a message has no window to go to. */
+void *GetForegroundWindow(void)
+{
+    return 0;
+}
+
+int PostMessage(void *window, int message, int wParam, int lParam)
+{
+    (void)window;
+    (void)message;
+    (void)wParam;
+    (void)lParam;
+    return 0;
+}
+
 /* The windows of other programs: X11 top-level windows, found through the display that
    DISPLAY names, their process through the X-Resource extension. Both libraries are loaded
    when first needed; without them or a display there are no windows. */

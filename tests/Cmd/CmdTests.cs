@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Devart.Tests.Cmd
 {
+    [Collection("Ipc")]
     public class CmdTests
     {
         /// <summary>
@@ -54,11 +55,21 @@ namespace Devart.Tests.Cmd
             Assert.Equal(1, Run(messages, file, folder));
             Assert.Equal(new[] { StringPool.Strings[586712152] }, messages);
 
-            // Two files and no running or installed program to compare them.
+            // Two files and no running or installed program to compare them (the program is looked
+            // for in the current folder when no install location is registered).
             string other = Path.Combine(folder, "b.txt");
             File.WriteAllText(other, "b");
             messages.Clear();
-            Assert.Equal(2, Run(messages, "-b", file, other));
+            string current = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = folder;
+            try
+            {
+                Assert.Equal(2, Run(messages, "-b", file, other));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = current;
+            }
             Assert.Equal(new[] { "Needed processing environment is not installed" }, messages);
         }
 
