@@ -73,6 +73,27 @@ namespace Devart.Tests.Cmd
             Assert.Equal(new[] { "Needed processing environment is not installed" }, messages);
         }
 
+        private sealed class LanguageProbe : CompareExecutor
+        {
+            public string Extension(string fileName, string title, string sourceControl)
+            {
+                ComparedItemInfo item = new ComparedItemInfo { FileName = fileName, Title = title };
+                ObtainLanguageExtension(ref item, sourceControl);
+                return item.LangExt;
+            }
+        }
+
+        [Fact]
+        public void SourceControlNamesGiveBackTheLanguageExtension()
+        {
+            var probe = new LanguageProbe();
+            Assert.Equal(".cs", probe.Extension("/tmp/p4tmp", "Main.CS,#3", "PERFORCE"));
+            Assert.Equal(".cs", probe.Extension("/tmp/Main.cs.scc.r12", null, "SVN"));
+            Assert.Equal(".r1x", probe.Extension("/tmp/Main.cs.r1x", null, "SVN"));
+            Assert.Equal(".cs", probe.Extension("/tmp/Main.cs.c2", null, "MDASTFS"));
+            Assert.Equal(string.Empty, probe.Extension("/tmp/Main.cs", "Main.cs", null));
+        }
+
         [Fact]
         public void CommandReachesListenerWithItemsAndReplyComesBack()
         {

@@ -71,5 +71,29 @@ namespace Devart.Tests.Common
             }
             Assert.Equal(-2, new PipeClient<TextCommand, int>(adapter).Send(pipe, new TextCommand { Code = 7 }, 500, false));
         }
+    
+        [Fact]
+        public void ListingFindsTheListenersOfTheAskedTypes()
+        {
+            var adapter = new Adapter();
+            var standalone = new PipeServer<TextCommand, int>(adapter);
+            var commandLine = new PipeServer<TextCommand, int>(adapter);
+            PipeIdentifier standaloneId = standalone.Start(ListenerType.Standalone);
+            PipeIdentifier commandLineId = commandLine.Start(ListenerType.CommandLine);
+            try
+            {
+                var client = new PipeClient<TextCommand, int>(adapter);
+                for (int i = 0; i < 50 && (client.NamedPipeDoesNotExist(standaloneId.PipeName, 100) || client.NamedPipeDoesNotExist(commandLineId.PipeName, 100)); i++)
+                    Thread.Sleep(100);
+                Assert.Equal(new[] { standaloneId }, client.GetPipeIdentifiers(ListenerType.Standalone, ListenerType.VisualStudio));
+                Assert.Equal(2, client.GetPipeIdentifiers(null).Count);
+                Assert.Null(PipeIdentifier.Parse("Other", standaloneId.PipeName));
+            }
+            finally
+            {
+                standalone.Stop();
+                commandLine.Stop();
+            }
+        }
     }
 }
