@@ -109,6 +109,9 @@ namespace Devart.Tests.Cmd
                 command.Items[1].FileName = "/tmp/right.cs";
                 command.Items[1].Type = ComparedItemType.File;
                 command.Layout = ComparisonLayout.SinglePanel;
+                // The listener's worker opens its pipe a moment after the start.
+                for (int i = 0; i < 50 && !PipeClient.IsAlive(listener); i++)
+                    System.Threading.Thread.Sleep(100);
                 // The listener answers on this (main) thread, so the send runs on another one.
                 Task<IpcResult> send = Task.Run(() => IPCService.Send(listener, command, 20000));
                 while (!send.IsCompleted)

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Devart.Tests.Common
 {
+    [Collection("Ipc")]
     public class PipeTests
     {
         public struct TextCommand { public int Code; public string Text; }
