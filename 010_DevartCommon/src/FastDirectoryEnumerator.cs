@@ -6,12 +6,10 @@ namespace Devart.Common
     public class FileData
     {
         public readonly string Name;
-        public readonly string Path;
 
         public FileData(string path)
         {
-            Path = path;
-            Name = System.IO.Path.GetFileName(path);
+            Name = Path.GetFileName(path);
         }
     }
 

@@ -36,8 +36,8 @@ namespace Devart.Tests.Common
             Assert.Null(parent.TryResolve<Host>());
             Assert.Throws<InvalidOperationException>(() => parent.Resolve<Host>());
 
-            child.Add(typeof(Host), typeof(Host), IocLifestyle.Transient);
-            Assert.NotSame(child.Resolve<Host>(), child.Resolve<Host>());
+            child.Add(typeof(Host), typeof(Host));
+            Assert.Same(child.Resolve<Host>(), child.Resolve<Host>());
             Assert.Same(parent.Resolve<IGreeter>(), child.Resolve<Host>().Greeter);
         }
 

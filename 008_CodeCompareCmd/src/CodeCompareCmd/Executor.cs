@@ -637,7 +637,9 @@ namespace CodeCompareCmd
                     if (!string.IsNullOrEmpty(arg))
                     {
                         // An absolute path outside Windows also starts with '/'; a switch name holds no other '/'.
-                        int nameEnd = arg.IndexOf('=') < 0 ? arg.Length : arg.IndexOf('=');
+                        int nameEnd = arg.IndexOf('=');
+                        if (nameEnd < 0)
+                            nameEnd = arg.Length;
                         if ((arg[0] == '/' && arg.IndexOf('/', 1, nameEnd - 1) < 0) || arg[0] == '-')
                         {
                             int index = arg.IndexOf('=');

@@ -20,17 +20,13 @@ namespace Devart.IoC {
     }
 
     public void Add(Type serviceType, Type implementationType) {
-      Add(serviceType, implementationType, IocLifestyle.Singletone);
-    }
-
-    public void Add(Type serviceType, Type implementationType, IocLifestyle lifestyle) {
       lock (registrations)
-        registrations[serviceType] = new IocRegistration(serviceType, implementationType, lifestyle, constructorResolver, null);
+        registrations[serviceType] = new IocRegistration(implementationType, constructorResolver, null);
     }
 
     public void Add(Type serviceType, object instance) {
       lock (registrations)
-        registrations[serviceType] = new IocRegistration(serviceType, instance.GetType(), IocLifestyle.Singletone, null, instance);
+        registrations[serviceType] = new IocRegistration(instance.GetType(), null, instance);
     }
 
     protected void Remove(Type serviceType) {
@@ -52,8 +48,6 @@ namespace Devart.IoC {
       IocRegistration registration = FindRegistration(serviceType, out owner);
       if (registration == null)
         throw new InvalidOperationException("The service " + serviceType.FullName + " is not registered.");
-      if (registration.Lifestyle == IocLifestyle.Transient)
-        return registration.Resolver.Resolve(this, registration);
       // A singleton is built by the container that holds its registration, so it never sees a
       // child's services.
       lock (registration) {

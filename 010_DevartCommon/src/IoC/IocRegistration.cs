@@ -2,20 +2,15 @@ using System;
 
 namespace Devart.IoC {
   /// <summary>
-  /// One entry of an IocContainer: the service type and either a ready instance or the type to build
-  /// with its lifestyle.
+  /// One entry of an IocContainer: a ready instance, or the type its resolver builds once.
   /// </summary>
   public class IocRegistration {
-    public readonly Type ServiceType;
     public readonly Type ImplementationType;
-    public readonly IocLifestyle Lifestyle;
     public readonly IIocResolver Resolver;
     public object Instance;
 
-    public IocRegistration(Type serviceType, Type implementationType, IocLifestyle lifestyle, IIocResolver resolver, object instance) {
-      ServiceType = serviceType;
+    public IocRegistration(Type implementationType, IIocResolver resolver, object instance) {
       ImplementationType = implementationType;
-      Lifestyle = lifestyle;
       Resolver = resolver;
       Instance = instance;
     }

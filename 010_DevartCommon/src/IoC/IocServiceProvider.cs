@@ -5,7 +5,6 @@ namespace Devart.IoC {
   /// The container as an IServiceProvider, with the service-container style AddService/RemoveService.
   /// </summary>
   public class IocServiceProvider : IocContainer, IServiceProvider {
-    private readonly IocServiceProvider parent;
     private readonly IServiceProvider outerProvider;
 
     public IocServiceProvider() : this(null) {
@@ -15,23 +14,12 @@ namespace Devart.IoC {
     /// A parent that is no IocServiceProvider (the host's provider) is only asked by GetService.
     /// </summary>
     public IocServiceProvider(IServiceProvider parent) : base(parent as IocContainer) {
-      this.parent = parent as IocServiceProvider;
       if (!(parent is IocContainer))
         outerProvider = parent;
     }
 
     public void AddService(Type serviceType, object serviceInstance) {
       Add(serviceType, serviceInstance);
-    }
-
-    /// <summary>
-    /// With promote the service goes to the topmost provider, so every provider of the chain finds it.
-    /// </summary>
-    public void AddService(Type serviceType, object serviceInstance, bool promote) {
-      if (promote && parent != null)
-        parent.AddService(serviceType, serviceInstance, true);
-      else
-        Add(serviceType, serviceInstance);
     }
 
     public void RemoveService(Type serviceType) {

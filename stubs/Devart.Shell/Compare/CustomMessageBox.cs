@@ -122,9 +122,9 @@ namespace Devart.Shell.Compare
     }
 
     /// <summary>
-    /// With a help topic and a check box. The details text, when given, follows the message;
-    /// resultKey names the option the caller keeps the answer under, and the hint is the check
-    /// box's tool tip.
+    /// With a help topic and a check box. The details text, when given, follows the message, and
+    /// the hint is the check box's tool tip; resultKey names the option the caller keeps the answer
+    /// under, which the caller stores itself.
     /// </summary>
     public static DialogResult Show(string text, string caption, CustomMessageBoxButtons buttons, MessageBoxIcon icon, string details,
       int helpTopic, string resultKey, string checkBoxText, string checkBoxHint, CustomMessageBoxButtons defaultButton, ref bool checkBoxValue)
@@ -132,7 +132,6 @@ namespace Devart.Shell.Compare
       if (!string.IsNullOrEmpty(details))
         text += Environment.NewLine + Environment.NewLine + details;
       CustomMessageBox box = new CustomMessageBox(text, caption, buttons, icon, null, null, null, helpTopic, checkBoxText ?? string.Empty, defaultButton);
-      box.Name = resultKey;
       if (checkBoxHint != null)
         new ToolTip().SetToolTip(box.checkBox, checkBoxHint);
       box.checkBox.Checked = checkBoxValue;
