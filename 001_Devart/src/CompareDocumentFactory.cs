@@ -10,9 +10,9 @@ using Devart.Shell.Studio;
 [Guid("2F9C544F-5F1F-44c2-B70F-C2A61624AB24")]
 internal sealed class CompareDocumentFactory : DocumentFactoryBase
 {
-    protected override string SupportedExtension
+    protected override string SupportedExtension()
     {
-        get { return ResourceStrings.LoadString(1148275289); }
+        return ResourceStrings.LoadString(1148275289);
     }
 
     protected override IDocument CreateDocumentCore(string templateName, IHierarchy hierarchy, INode node, string platformName)

@@ -1,4 +1,5 @@
 using System;
+using Devart.Common;
 using System.Collections.Generic;
 using Devart.CodeCompare.Studio;
 using Devart.FileCompare;
@@ -8,13 +9,13 @@ using Devart.Shell.Studio;
 
 /// <summary>
 /// Static helpers that locate open comparison documents and validate files before a comparison
-/// starts. SetServiceProvider must run before CompareFiles, which reads the provider without a null
+/// starts. Initialize must run before ValidateFiles, which reads the provider without a null
 /// check.
 /// </summary>
 internal sealed class ComparisonWindows
 {
     private static IServiceProvider serviceProvider;
-    public static void SetServiceProvider(IServiceProvider provider)
+    public static void Initialize(IServiceProvider provider)
     {
         serviceProvider = provider;
     }
@@ -24,7 +25,7 @@ internal sealed class ComparisonWindows
     /// is exact, case-sensitive string containment, and extra files in the document do not prevent
     /// a match.
     /// </summary>
-    internal static FileCompareDocument GetFileCompareResourceByPath(string[] paths) {
+    internal static FileCompareDocument GetComparisonByFile(string[] paths) {
         return FindDocument<FileCompareDocument>(paths, (fileCompareDocument) =>
         {
             var temp = new List<string>(fileCompareDocument.GetComparedFiles());
@@ -41,7 +42,7 @@ internal sealed class ComparisonWindows
     /// Matches a folder document whose source and target equal the two paths in either order, so
     /// swapped sides still find the same document.
     /// </summary>
-    internal static CompareDocument2 GetFolderCompareResourceByPath(string source, string target) {
+    internal static CompareDocument2 GetComparisonByFolder(string source, string target) {
         return FindDocument<CompareDocument2>(new string[] { source, target }, (resource) =>
         {
             return PathHelper.PathsAreEqual(resource.GetSourcePath(), source) && PathHelper.PathsAreEqual(resource.GetTargetPath(), target) ||
@@ -49,10 +50,10 @@ internal sealed class ComparisonWindows
         });
     }
 
-    internal static bool CompareFile(string fileName)
+    internal static bool ValidateFile(string fileName)
     {
         var fileCompareItem = new ComparedFile(fileName, string.Empty, string.Empty, ComparedItemType.OpenFile, false);           
-        return CompareFiles(new[] { fileCompareItem });
+        return ValidateFiles(new[] { fileCompareItem });
     }
 
     /// <summary>
@@ -60,7 +61,7 @@ internal sealed class ComparisonWindows
     /// message. It returns false after the first invalid path or the first pair of identical file
     /// names, and shows one message in either case.
     /// </summary>
-    internal static bool CompareFiles(ComparedFile[] items)
+    internal static bool ValidateFiles(ComparedFile[] items)
     {
         if (items == null || items.Length == 0)
             throw new ArgumentException(ResourceStrings.LoadString(1148280266));

@@ -41,9 +41,9 @@ internal sealed class DocumentSearchView : DocumentViewControlBase, ISearchable,
         ServiceManager.Documents.DocumentActivated += OnDocumentActivated;
 	}
 
-    internal override string DocumentName()
+    internal override string DocumentName
 	{
-		return _folderControl != null ? _folderControl.DocumentName : string.Empty;
+		get { return _folderControl != null ? _folderControl.DocumentName : string.Empty; }
     }
 
     internal override bool Modified
@@ -65,7 +65,7 @@ internal sealed class DocumentSearchView : DocumentViewControlBase, ISearchable,
 
 	private void OnDocumentNameChanged(object sender, EventArgs args)
 	{
-        GetServiceProvider().Resolve<IDocument>().Name = DocumentName();
+        GetServiceProvider().Resolve<IDocument>().Name = DocumentName;
     }
 
     private void OnDocumentActivated(IDocument document)

@@ -215,7 +215,7 @@ internal abstract class CompareDocument : Devart.Shell.Utils.Document, ICommandT
     private Devart.Shell.Utils.CommandTargetHelper commandTaget;
     private IStatusProvider statusProvider;
 
-    protected abstract string HelpKeyword();
+    protected abstract string HelpKeyword { get; }
     protected abstract DocumentViewControlBase CreateViewControl();
 
     public CompareDocument(string composeDocumentName, IHierarchy hierarchy, INode node, string viewName, string viewDescription)
@@ -318,7 +318,7 @@ internal abstract class CompareDocument : Devart.Shell.Utils.Document, ICommandT
 
     private void HelpInvokeHandler(ICommand command, ref CommandStatus status, object arguments)
     {
-        ServiceManager.Help.ShowHelpFromF1Keyword(HelpKeyword());
+        ServiceManager.Help.ShowHelpFromF1Keyword(HelpKeyword);
         status = CommandStatus.Handled;
     }
 

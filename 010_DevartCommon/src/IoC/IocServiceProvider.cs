@@ -1,9 +1,13 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace Devart.IoC {
   /// <summary>
   /// The container as an IServiceProvider, with the service-container style AddService/RemoveService.
+  /// A shell module serves it under this GUID (the GUID the standalone program's lookup gives in
+  /// this build).
   /// </summary>
+  [Guid("44715e38-0000-0000-0000-000000000000")]
   public class IocServiceProvider : IocContainer, IServiceProvider {
     private readonly IServiceProvider outerProvider;
 

@@ -81,7 +81,7 @@ namespace Devart.CodeCompare.Studio
 
 		private bool CheckConditions(bool ShowMsg)
 		{
-			FileCompareOptionGroup options = ServiceManager.Options.GetOptionGroup("General") as FileCompareOptionGroup;
+			FileCompareOptionGroup options = ServiceManager.Options.GetOptionGroup(ResourceStrings.LoadString(1148282135)) as FileCompareOptionGroup;
 			if (options == null)
 				return false;
 			ClosingByEscBehavior closingByEscBehavior = (ClosingByEscBehavior)options.GetValue(Compare.Resources.ClosingByEsc);

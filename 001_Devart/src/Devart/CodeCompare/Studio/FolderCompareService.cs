@@ -1,4 +1,5 @@
 using System;
+using Devart.Common;
 
 using Devart.Shell;
 using Devart.Shell.Compare;

@@ -39,7 +39,7 @@ namespace Devart.CodeCompare.Studio
       // LanguageExt, if set, overrides the file path's extension.
       string extension = string.IsNullOrEmpty(baseUnit.ComparedFile.LanguageExt) ? Path.GetExtension(baseUnit.ComparedFile.File) : baseUnit.ComparedFile.LanguageExt;
       bool flag;
-      LanguageTypes txtType = LanguageRegistry.DetectLanguage(baseUnit.ComparedFile, out flag);
+      LanguageTypes txtType = LanguageRegistry.DetectLanguageFromFile(baseUnit.ComparedFile, out flag);
       // When the out flag is false and detection gives BasicScript, the extension is built from
       // the lowercased language name.
       if (!flag && txtType == LanguageTypes.BasicScript)
@@ -52,7 +52,7 @@ namespace Devart.CodeCompare.Studio
           string str = string.IsNullOrEmpty(fileCompareUnit.ComparedFile.LanguageExt) ? Path.GetExtension(fileCompareUnit.ComparedFile.File) : fileCompareUnit.ComparedFile.LanguageExt;
           // Only new, unmodified, non-temporary units with an extension and a different language
           // take the chosen file's extension, so edited files keep theirs.
-          if (!unit.Editor.Modified && !string.IsNullOrEmpty(str) && (txtType != LanguageRegistry.GetFileLanguage(fileCompareUnit.ComparedFile) && ((IocContainer) this.ServiceProvider).Resolve<IStudioFilesHelper>().IsFileNew((BaseFileCompareUnit) fileCompareUnit)) && !fileCompareUnit.ComparedFile.IsTempFile)
+          if (!unit.Editor.Modified && !string.IsNullOrEmpty(str) && (txtType != LanguageRegistry.DetectLanguage(fileCompareUnit.ComparedFile) && ((IocContainer) this.ServiceProvider).Resolve<IStudioFilesHelper>().IsFileNew((BaseFileCompareUnit) fileCompareUnit)) && !fileCompareUnit.ComparedFile.IsTempFile)
           {
             fileCompareUnit.SetExtension(extension, false);
             if (fileCompareUnit.Editor is ISyntaxEditor)
