@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Devart.Common;
 using Devart.Shell.Compare;
 using Devart.Shell.TextCompare;
 using Devart.Shell.TextEditor.Interfaces;
@@ -39,7 +40,7 @@ internal abstract class TempFileCompareBase
         using (FileStream fsRes = new FileStream(resFile, FileMode.Create, FileAccess.Write))
         {
             using (StreamWriter writeRes = new StreamWriter(fsRes))
-                WriteResult(writeRes, files, blocks, lineRefactorOperations);
+                Beautify(writeRes, files, blocks, lineRefactorOperations);
         }
 
         // The tie branch compares the same keys reversed, so it yields zero again; blocks with
@@ -61,7 +62,7 @@ internal abstract class TempFileCompareBase
         //show diff result
         string result;
         ProcessExecutor.Execute(classMergeDiff,
-            String.Format("-f \"{0}\" -r -mb1 -mb2 \"{1}\" \"{2}\"", caption, GetExtension(), resFile), out result);
+            String.Format("-f \"{0}\" -r -mb1 -mb2 \"{1}\" \"{2}\"", caption, BeautifierName, resFile), out result);
 
         // Deletion failures are swallowed so a locked or vanished result file never fails the
         // compare.
@@ -73,7 +74,7 @@ internal abstract class TempFileCompareBase
         { }
     }
 
-    protected abstract string GetExtension();
+    protected abstract string BeautifierName { get; }
 
     /// <summary>
     /// Writes the specified writer.
@@ -82,7 +83,7 @@ internal abstract class TempFileCompareBase
     /// <param name="files">Files.</param>
     /// <param name="blocks">Blocks.</param>
     /// <param name="lineRefactorOperations">Line refactor operations.</param>
-    protected abstract void WriteResult(
+    protected abstract void Beautify(
         TextWriter writer,
         string[] files,
         List<BlockScope> blocks,

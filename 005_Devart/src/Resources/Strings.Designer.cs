@@ -102,5 +102,140 @@ namespace Resources {
                 return ResourceManager.GetString("UnsupportedFileWarningText", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Fragment was added.
+        /// </summary>
+        internal static string AddedHint {
+            get {
+                return ResourceManager.GetString("AddedHint", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Fragment format was changed.
+        /// </summary>
+        internal static string ChangedFormatHint {
+            get {
+                return ResourceManager.GetString("ChangedFormatHint", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Fragment was changed.
+        /// </summary>
+        internal static string ChangedHint {
+            get {
+                return ResourceManager.GetString("ChangedHint", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The host panel is not valid for a compare unit.
+        /// </summary>
+        internal static string CompareUnitInvalidHostPanel {
+            get {
+                return ResourceManager.GetString("CompareUnitInvalidHostPanel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loading file....
+        /// </summary>
+        internal static string Compare_StatusLoadingFile {
+            get {
+                return ResourceManager.GetString("Compare_StatusLoadingFile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Ready.
+        /// </summary>
+        internal static string Compare_StatusReady {
+            get {
+                return ResourceManager.GetString("Compare_StatusReady", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to New File Comparison.
+        /// </summary>
+        internal static string CreateComparisonDescription {
+            get {
+                return ResourceManager.GetString("CreateComparisonDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Fragment was deleted.
+        /// </summary>
+        internal static string DeletedHint {
+            get {
+                return ResourceManager.GetString("DeletedHint", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} has been changed. Save the changes?.
+        /// </summary>
+        internal static string DocumentChanged {
+            get {
+                return ResourceManager.GetString("DocumentChanged", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The file {0} is not on disk.
+        /// </summary>
+        internal static string DocumentIsNotOnDisk {
+            get {
+                return ResourceManager.GetString("DocumentIsNotOnDisk", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The file is already compared.
+        /// </summary>
+        internal static string FileAlreadyCompared {
+            get {
+                return ResourceManager.GetString("FileAlreadyCompared", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Open First File.
+        /// </summary>
+        internal static string OpenFirstFile {
+            get {
+                return ResourceManager.GetString("OpenFirstFile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Open Second File.
+        /// </summary>
+        internal static string OpenSecondFile {
+            get {
+                return ResourceManager.GetString("OpenSecondFile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Open Third File.
+        /// </summary>
+        internal static string OpenThirdFile {
+            get {
+                return ResourceManager.GetString("OpenThirdFile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Type a file path or browse for a file.
+        /// </summary>
+        internal static string ToolTip_FileCompareUnitBrowseControl {
+            get {
+                return ResourceManager.GetString("ToolTip_FileCompareUnitBrowseControl", resourceCulture);
+            }
+        }
     }
 }

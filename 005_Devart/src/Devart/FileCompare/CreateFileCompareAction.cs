@@ -77,7 +77,7 @@ namespace Devart.FileCompare {
 		/// Gets displayed description of the action
 		/// </summary>
 		public string Description {
-			get { return Strings.CreateComparisonDescription; }
+			get { return Resources.Strings.CreateComparisonDescription; }
 		}
 
 		/// <summary>

@@ -143,7 +143,7 @@ namespace Devart.FileCompare {
 					return false;
 				foreach (string file in fileList) {
 					if (compareControl.IsFileAlreadyOpened(file)) {
-						compareControl.GetService<IMessageService>().ShowMessage(Strings.FileAlreadyCompared, System.Windows.Forms.MessageBoxIcon.Error);
+						compareControl.GetService<IMessageService>().ShowMessage(Resources.Strings.FileAlreadyCompared, System.Windows.Forms.MessageBoxIcon.Error);
 						return false;
 					}
 				}

@@ -11,7 +11,7 @@ namespace Devart.FileCompare
   using Devart.Shell;
   using Devart.Shell.Compare;
   using Devart.Shell.TextCompare;
-  using Resources;
+  using global::Resources;
 
   /// <summary>
   /// One side of a file comparison: owns the browse bar and warning indicator above the editor, and

@@ -1,7 +1,7 @@
 namespace Devart.FileCompare
 {
   using Devart.Shell.Compare;
-  using Resources;
+  using global::Resources;
 
   public class FileNotFoundWarning : Warning
   {
