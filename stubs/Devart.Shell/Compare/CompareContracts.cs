@@ -1,6 +1,6 @@
 // Stand-in for the shell framework's comparison-side contracts (Devart.Shell.Compare), written from
 // their callers: the message service a host registers for the comparison controls, the error and
-// status reporting of a comparison, the shortcut text of an action, and the context-menu state.
+// status reporting of a comparison, and the shortcut text of an action.
 using System;
 using System.Windows.Forms;
 
@@ -56,10 +56,5 @@ namespace Devart.Shell.Compare
   public interface IShortcutProvider
   {
     string GetShortcut(Type actionType);
-  }
-
-  public interface IContextMenuService
-  {
-    bool IsContextMenuShown { get; }
   }
 }
