@@ -11,6 +11,11 @@ namespace Devart.FileCompare
         Cpp,
         Java,
         JavaScript,
-        Xml
+        Xml,
+        // Languages and names the standalone GUI's language service uses (001 LanguageObtainService).
+        Pascal,
+        Python,
+        Plain = None,
+        CPlusPlus = Cpp
     }
 }

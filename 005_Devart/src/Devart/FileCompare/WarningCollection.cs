@@ -62,6 +62,15 @@ namespace Devart.FileCompare
             }
         }
 
+        public void RemoveAll(Predicate<Warning> match)
+        {
+            // Matches are collected first, as in RemoveAll<T>, and each removal raises Changed.
+            foreach (Warning warning in warnings.FindAll(match))
+            {
+                Remove(warning);
+            }
+        }
+
         public bool Contains(Warning warning)
         {
             return warnings.Contains(warning);
