@@ -1,6 +1,7 @@
 using System;
 using Devart.FileCompare;
 using Devart.Shell;
+using Devart.Shell.Compare;
 using Devart.Shell.TextCompare;
 using QWhale.Syntax.Lexer;
 using QWhale.Syntax.Parsers;

@@ -52,7 +52,7 @@ sealed class ElementDescriptionFactory
           case 3:
             if (data.GetAccessType()==AccessType.None)
               data.SetAccessType(AccessType.Private);
-            return new ClassDescription(data.GetName(), data.GetAccessType(), data.GetBaseTypes(), false, data.GetLineNumber());
+            return new ClassDescription(data.GetName(), data.GetAccessType(), data.GetBaseTypes(), false, data.GetLineNumber(), false);
           case 4:
             // Methods take no return type here; a type tag holding "/overload" marks them generic.
             return new MethodDescription(data.GetName(), data.GetAccessType(), string.Empty, data.GetParameters(), false, data.IsGenericType(), false, false);

@@ -68,6 +68,12 @@ namespace Devart.Shell.Compare
       }
     }
 
+    public ToolTipIcon HintIcon
+    {
+      get { return toolTip.ToolTipIcon; }
+      set { toolTip.ToolTipIcon = value; }
+    }
+
     private void UpdateToolTip()
     {
       toolTip.ToolTipTitle = hintTitle;

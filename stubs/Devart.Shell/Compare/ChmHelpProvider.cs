@@ -39,6 +39,22 @@ namespace Devart.Shell.Compare
       Help.ShowHelp(helpOwner, HelpFile, HelpNavigator.TopicId, topic.ToString());
     }
 
+    /// <summary>
+    /// Shows the help file at its start page, when it is there.
+    /// </summary>
+    public static void ShowHelp()
+    {
+      if (!File.Exists(HelpFile))
+        return;
+      if (helpOwner == null || helpOwner.IsDisposed)
+      {
+        helpOwner = new Form();
+        helpOwner.ShowInTaskbar = false;
+        helpOwner.CreateControl();
+      }
+      Help.ShowHelp(helpOwner, HelpFile);
+    }
+
     public static void CloseHelp()
     {
       if (helpOwner != null)

@@ -3,6 +3,7 @@ namespace Devart.FileCompare
   using System;
   using System.Collections.Generic;
   using System.IO;
+  using Devart.Common;
   using Devart.Shell.Compare;
   using Devart.Shell.TextCompare;
   using Devart.IoC;

@@ -7,6 +7,7 @@ using System.Threading;
 
 using Devart.IoC;
 using Devart.CodeCompare;
+using Devart.Common;
 using Devart.Shell;
 using Devart.Shell.Compare;
 using Devart.Shell.TextCompare;

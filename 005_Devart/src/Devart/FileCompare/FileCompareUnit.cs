@@ -421,7 +421,7 @@ namespace Devart.FileCompare
         string docTitle = isNew ? this.ComparedFile.Title : this.ComparedFile.File;
         string prompt = string.Format(Strings.DocumentChanged, docTitle);
 
-        switch (ServiceProvider.Resolve<IMessageService>().ShowPromptYesNoCancel(prompt, string.Empty))
+        switch ((DialogResult)ServiceProvider.Resolve<IMessageService>().ShowPromptYesNoCancel(prompt, string.Empty))
         {
           case DialogResult.No:
             break;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Devart.Shell;
 using Devart.Shell.TextCompare;
 
 namespace Devart.FileCompare
