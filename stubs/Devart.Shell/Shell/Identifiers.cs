@@ -1,4 +1,5 @@
-// Stand-in for the shell framework's own identifiers (Devart.Shell, Devart.Shell.Composition),
+// Stand-in for the shell framework's own identifiers (Devart.Shell, Devart.Shell.Composition;
+// Composition is a class, since 004 names Composition.VSShellConsts under "using Devart.Shell"),
 // written from their callers: the group of the shell's standard commands, the editor commands an
 // editor registers handlers for, and the names of the shell's own menus and bars that modules may
 // name as parents.
@@ -67,16 +68,19 @@ namespace Devart.Shell
   }
 }
 
-namespace Devart.Shell.Composition
+namespace Devart.Shell
 {
-  /// <summary>
-  /// The Visual Studio names of the editor commands, as the shell's standard group has them.
-  /// </summary>
-  public static class VSShellConsts
+  public static class Composition
   {
-    public const string EditListMembersCmd = "ListMembers";
-    public const string EditParameterInfoCmd = Devart.Shell.ContextMenuManager.Identifiers.ParameterInfo;
-    public const string EditCompleteWordCmd = Devart.Shell.ContextMenuManager.Identifiers.CompleteWord;
-    public const string EditQuickInfoCmd = Devart.Shell.ContextMenuManager.Identifiers.QuickInfo;
+    /// <summary>
+    /// The Visual Studio names of the editor commands, as the shell's standard group has them.
+    /// </summary>
+    public static class VSShellConsts
+    {
+      public const string EditListMembersCmd = "ListMembers";
+      public const string EditParameterInfoCmd = Devart.Shell.ContextMenuManager.Identifiers.ParameterInfo;
+      public const string EditCompleteWordCmd = Devart.Shell.ContextMenuManager.Identifiers.CompleteWord;
+      public const string EditQuickInfoCmd = Devart.Shell.ContextMenuManager.Identifiers.QuickInfo;
+    }
   }
 }

@@ -127,6 +127,12 @@ namespace Devart.Shell
       get { return GetService<IVisualStyleService>(); }
     }
 
+    /// <summary>Makes the editors of the code editor documents.</summary>
+    public static ITextEditorService TextEditors
+    {
+      get { return GetService<ITextEditorService>(); }
+    }
+
     /// <summary>Null: this stand-in has no error list.</summary>
     public static IErrorListService ErrorList
     {

@@ -256,6 +256,7 @@ namespace Devart.Shell.Studio
       services[typeof(IHelpService)] = HelpService;
       services[typeof(IImageService)] = ImageService;
       services[typeof(IShortcutManager)] = ShortcutManager;
+      services[typeof(ITextEditorService)] = new Devart.Shell.Services.TextEditorService();
       foreach (KeyValuePair<int, System.Drawing.Image> image in Layout.Images)
         ImageService.RegisterImage(image.Key, image.Value);
 
