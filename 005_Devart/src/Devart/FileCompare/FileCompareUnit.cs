@@ -11,7 +11,7 @@ namespace Devart.FileCompare
   using Devart.Shell;
   using Devart.Shell.Compare;
   using Devart.Shell.TextCompare;
-  using Resources;
+  using global::Resources;
 
   /// <summary>
   /// One side of a file comparison: owns the browse bar and warning indicator above the editor, and
@@ -421,7 +421,7 @@ namespace Devart.FileCompare
         string docTitle = isNew ? this.ComparedFile.Title : this.ComparedFile.File;
         string prompt = string.Format(Strings.DocumentChanged, docTitle);
 
-        switch (ServiceProvider.Resolve<IMessageService>().ShowPromptYesNoCancel(prompt, string.Empty))
+        switch ((DialogResult)ServiceProvider.Resolve<IMessageService>().ShowPromptYesNoCancel(prompt, string.Empty))
         {
           case DialogResult.No:
             break;
