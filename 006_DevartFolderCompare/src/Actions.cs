@@ -110,18 +110,18 @@ namespace Devart.FolderCompare
             var node = isSource ? result.SourceNode : result.TargetNode;
 
             // If the access check fails, the method stops here and the clipboard is not touched.
-            if (!compareControl.GetActions().CheckAccess(isSource, node, false))
+            if (!compareControl.GetActions().CanModifyNode(isSource, node, false))
             {
                 return false;
             }
             string path = String.Empty;
             if (isSource)
             {
-                path = compareControl.GetLeftTree().BuildPath(NodePath.FromNode(node));
+                path = compareControl.GetLeftTree().GetDisplayName(NodePath.FromNode(node));
             }
             else
             {
-                path = compareControl.GetRightTree().BuildPath(NodePath.FromNode(node));
+                path = compareControl.GetRightTree().GetDisplayName(NodePath.FromNode(node));
             }
             
             // An empty path is never put on the clipboard; the method returns false instead.
@@ -225,9 +225,9 @@ namespace Devart.FolderCompare
                 {
                     ComparisonState state = view.Result.State;
                     // The command is enabled as soon as one selected item has a state other than
-                    // None and exists on the active side. For example, with the left tree active,
+                    // Unknown and exists on the active side. For example, with the left tree active,
                     // a selection of only OnlyInTarget items keeps it disabled.
-                    if (state != ComparisonState.None && state != correctState)
+                    if (state != ComparisonState.Unknown && state != correctState)
                     {
                         return true;
                     }
@@ -314,7 +314,7 @@ namespace Devart.FolderCompare
             SupportedStates.Remove(ComparisonState.OnlyInSource);
         }
 
-        internal override System.Collections.Generic.List<CompareItem> GetItemsToCopy()
+        internal override System.Collections.Generic.List<CompareItem> GetComparisonRows()
         {
             System.Collections.Generic.List<CompareItem> list = this.CompareControl.GetRightSelectedItems();
             // The right-side selection is preferred as the copy source.
@@ -328,14 +328,14 @@ namespace Devart.FolderCompare
                     // the left, a CompareItem for the opposite side of the same result is built. A
                     // single left-side selection can then be copied leftward. With two or more
                     // left-side items, an empty list is returned.
-                    targetList.Add(new CompareItem(sourceList[0].Result, !sourceList[0].IsSource));
+                    targetList.Add(new CompareItem(sourceList[0].Result, !sourceList[0].IsSource()));
                     list = targetList;
                 }
             }
             return list;
         }
 
-        internal override bool CanCopy()
+        internal override bool IsSourceToTarget()
         {
             return true;
         }
@@ -366,7 +366,7 @@ namespace Devart.FolderCompare
             SupportedStates.Remove(ComparisonState.OnlyInTarget);
         }
 
-        internal override System.Collections.Generic.List<CompareItem> GetItemsToCopy()
+        internal override System.Collections.Generic.List<CompareItem> GetComparisonRows()
         {
             System.Collections.Generic.List<CompareItem> list = this.CompareControl.GetLeftSelectedItems();
             // The left-side selection is preferred as the copy source.
@@ -379,14 +379,14 @@ namespace Devart.FolderCompare
                     // When nothing is selected on the left but exactly one item is selected on the
                     // right, an item for the opposite side of the same result is created. This
                     // mirrors CopyToLeftAction.
-                    sourceList.Add(new CompareItem(targetList[0].Result, !targetList[0].IsSource));
+                    sourceList.Add(new CompareItem(targetList[0].Result, !targetList[0].IsSource()));
                     list = sourceList;
                 }
             }
             return list;
         }
 
-        internal override bool CanCopy()
+        internal override bool IsSourceToTarget()
         {
             return true;
         }
@@ -491,7 +491,7 @@ namespace Devart.FolderCompare
             }
             // With no selection, a null result is passed, and the active side chooses which tree
             // gets the folder.
-            return compareControl.GetActions().CreateFolder(result, compareControl.IsLeftActive());
+            return compareControl.GetActions().CreateFolderAndEdit(result, compareControl.IsLeftActive());
         }
 
         #endregion  IAction Members
@@ -531,7 +531,7 @@ namespace Devart.FolderCompare
 
         private bool CheckDelete(CompareItem view)
         {
-            return CheckDelete(String.Format(SR.MsgDelete_OneConfirm, view.IsFolder ? SR.wordFolder : SR.wordFile, view.Node.Name));
+            return CheckDelete(String.Format(SR.MsgDelete_OneConfirm, view.IsFolder() ? SR.wordFolder : SR.wordFile, view.Node.Name));
         }
 
         private bool CheckDelete()
@@ -605,7 +605,7 @@ namespace Devart.FolderCompare
             // Any other count gets the generic multi-item prompt.
             bool result = (list.Count == 1) ? CheckDelete(list[0]) : CheckDelete();
             // Nothing is deleted unless the prompt returns OK.
-            return (result) && compareControl.GetActions().Delete(list, isShiftPressed);
+            return (result) && compareControl.GetActions().DeleteItems(list, isShiftPressed);
         }
 
         #endregion  IAction Members
@@ -674,7 +674,7 @@ namespace Devart.FolderCompare
         public bool Execute(params object[] args)
         {
             // This always reports success; the outcome of ExpandAll is not checked.
-            compareControl.GetActions().ExpandAll();
+            compareControl.GetActions().ExpandAllNodes();
             return true;
         }
 

@@ -3,6 +3,7 @@
 using System;
 using System.Windows.Forms;
 using Devart.IoC;
+using Devart.Common;
 using Devart.Shell.Compare;
 
 #endregion

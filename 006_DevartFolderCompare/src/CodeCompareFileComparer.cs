@@ -2,6 +2,7 @@
 
 using System;
 using System.IO;
+using Devart.Common;
 using Devart.Shell.Compare;
 
 #endregion

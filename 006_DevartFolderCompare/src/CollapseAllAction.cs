@@ -29,7 +29,7 @@ namespace Devart.FolderCompare
 
     public bool Execute(params object[] args)
     {
-      compareControl.GetActions().CollapseAll();
+      compareControl.GetActions().CollapseAllNodes();
       return true;
     }
     

@@ -87,11 +87,11 @@ namespace Devart.FolderCompare
       {
         // Either node may be null, and its path then stays empty; the comparer receives only the
         // present side.
-        if (sourceNode != null && !compareControl.GetActions().CanCompareNode(true, sourceNode, false))
+        if (sourceNode != null && !compareControl.GetActions().CanModifyNode(true, sourceNode, false))
         {
           return false;
         }
-        if (targetNode != null && !compareControl.GetActions().CanCompareNode(false, targetNode, false))
+        if (targetNode != null && !compareControl.GetActions().CanModifyNode(false, targetNode, false))
         {
           return false;
         }

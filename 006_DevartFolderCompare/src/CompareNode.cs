@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using Devart.Common;
 using Devart.Shell.Compare;
 
 #endregion

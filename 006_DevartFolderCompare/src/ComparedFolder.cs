@@ -1,4 +1,5 @@
 using System;
+using Devart.Common;
 using Devart.Shell.Compare;
 
 namespace Devart.FolderCompare

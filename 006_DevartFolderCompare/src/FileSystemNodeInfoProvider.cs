@@ -177,7 +177,7 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 				if ((attrs & FileAttributes.ReadOnly) != 0)
 				{
 					var operationStatus = prepareFileFunc(fullPath);
-					if(operationStatus == OperationStatus.Ok)
+					if(operationStatus == OperationStatus.OK)
 					{
 						attrs &= ~FileAttributes.ReadOnly;
 						File.SetAttributes(fullPath, attrs);
@@ -237,7 +237,7 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 		}
 		return res;
 	}
-	public bool Move(NodePath source, NodePath target, bool isFolder)
+	public bool TryRenameNode(NodePath source, NodePath target, bool isFolder)
 	{
 		if (source.IsEmpty)
 		{

@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
 using Devart.Shell.Compare;
-using Devart.Shell.Utils.Collections;
 
 namespace Devart.FolderCompare
 {

@@ -14,8 +14,8 @@ internal interface IFileSystemAccess
 	/// </summary>
 	Stream OpenStream(NodePath path, FileAccess fileAccess, Func<string, OperationStatus> asTextPrompter, out bool changed);
 	bool TryCreateDirectory(NodePath path, bool asUtcTime, bool force);
-	bool TryCopyAttributes(NodePath sourcePath, NodePath targetPath, bool changeSpecificFileAttributes);
-	string GetValueOrDefault(NodePath path, string defaultValue);
+	bool TryRenameNode(NodePath sourcePath, NodePath targetPath, bool changeSpecificFileAttributes);
+	string GetUniqueName(NodePath path, string defaultValue);
 	/// <summary>
 	/// Fills state by reference and reports success; the state is left to the caller on failure.
 	/// </summary>

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Devart.CodeCompare;
+using Devart.Shell;
 
 namespace Devart.FolderCompare
 {

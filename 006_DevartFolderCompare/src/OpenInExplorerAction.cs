@@ -100,11 +100,11 @@ namespace Devart.FolderCompare
 			string fullName = string.Empty;
 			if (isSource)
 			{
-				fullName = _compareControl.GetLeftTree().GetFullName(NodePath.FromNode(node));
+				fullName = _compareControl.GetLeftTree().GetDisplayName(NodePath.FromNode(node));
 			}
 			else
 			{
-				fullName = _compareControl.GetRightTree().GetFullName(NodePath.FromNode(node));
+				fullName = _compareControl.GetRightTree().GetDisplayName(NodePath.FromNode(node));
 			}
 			// If no full name is found nothing is opened, but the action still reports success.
 			if (!string.IsNullOrEmpty(fullName))

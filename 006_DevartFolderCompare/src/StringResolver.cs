@@ -443,6 +443,11 @@ internal static partial class StringResolver
                     part = (1537529983 ^ seed) - mix;
                     nameBuilder.Append((char)part);
                     Stream resourceStream = executingAssembly.GetManifestResourceStream(nameBuilder.ToString());
+                    // The hidden resource is not in this build: the id alone makes the placeholder.
+                    if (resourceStream == null)
+                    {
+                        return new Guid(id, 0, 0, new byte[8]).ToString();
+                    }
                     int depth = 1;
                     StackTrace stackTrace = new StackTrace(depth, false);
                     state ^= 1420034267 - seed + mix | depth;

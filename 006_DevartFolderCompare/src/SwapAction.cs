@@ -54,7 +54,7 @@ namespace Devart.FolderCompare
       {
 	      // Swapping is delegated entirely to the control's action set; this action adds no state
 	      // of its own and always reports success.
-	      this._compareControl.GetActions().qa();
+	      this._compareControl.GetActions().SwapSourceAndTarget();
 	      return true;
       }
     #endregion

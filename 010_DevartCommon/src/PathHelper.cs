@@ -9,6 +9,11 @@ namespace Devart.Common
 	/// </summary>
 	public static class PathHelper
 	{
+		/// <summary>
+		/// The separator of folders in a path, as a string.
+		/// </summary>
+		public static readonly string PathSeparator = Path.DirectorySeparatorChar.ToString();
+
 		public static bool IsValidRootDirectory(string path)
 		{
 			try

@@ -92,6 +92,16 @@ int PostMessage(void *window, int message, int wParam, int lParam)
     return 0;
 }
 
+/* A message sent to a handle that names no window is not delivered: 0, as Windows answers. */
+intptr_t SendMessage(void *window, int message, int wParam, int lParam)
+{
+    (void)window;
+    (void)message;
+    (void)wParam;
+    (void)lParam;
+    return 0;
+}
+
 /* The windows of other programs: X11 top-level windows, found through the display that
    DISPLAY names, their process through the X-Resource extension. Both libraries are loaded
    when first needed; without them or a display there are no windows. */

@@ -19,6 +19,10 @@ namespace Devart.IoC {
       this.parent = parent;
     }
 
+    protected IocContainer Parent {
+      get { return parent; }
+    }
+
     public void Add(Type serviceType, Type implementationType) {
       lock (registrations)
         registrations[serviceType] = new IocRegistration(implementationType, constructorResolver, null);

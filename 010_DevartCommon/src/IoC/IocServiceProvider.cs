@@ -26,6 +26,15 @@ namespace Devart.IoC {
       Remove(serviceType);
     }
 
+    /// <summary>
+    /// With promote, the parent providers drop the service too.
+    /// </summary>
+    public void RemoveService(Type serviceType, bool promote) {
+      Remove(serviceType);
+      if (promote && Parent is IocServiceProvider)
+        ((IocServiceProvider)Parent).RemoveService(serviceType, true);
+    }
+
     public object GetService(Type serviceType) {
       if (CanResolve(serviceType))
         return Resolve(serviceType);

@@ -38,5 +38,8 @@ namespace Devart.Shell.Compare
   public interface IFolderCompareService
   {
     bool Compare(CodeCompareCloseHandler closeHandler, string folder1, string folder2);
+
+    /// <summary>Opens the options dialog at the named page.</summary>
+    void ShowOptionDialog(string navigateTo);
   }
 }

@@ -34,10 +34,16 @@ namespace Devart.Shell
   /// </summary>
   public static class InlineEditorAccount
   {
+    private static bool reportedActive;
+
+    /// <summary>Also true while a view reports an inline editor of its own (set).</summary>
     public static bool IsInlineEditorActive
     {
+      set { reportedActive = value; }
       get
       {
+        if (reportedActive)
+          return true;
         System.Windows.Forms.Control control = System.Windows.Forms.Form.ActiveForm;
         while (control is System.Windows.Forms.ContainerControl && ((System.Windows.Forms.ContainerControl)control).ActiveControl != null)
           control = ((System.Windows.Forms.ContainerControl)control).ActiveControl;
