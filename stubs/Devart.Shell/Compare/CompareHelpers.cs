@@ -1,7 +1,8 @@
 // Stand-in for small helpers of the shell framework's comparison side (Devart.Shell.Compare,
 // Devart.Shell.TextCompare), written from their callers: trace output, cancellation of a running
 // comparison, splitting text into lines, an image strip cut into equal images, the plain texts
-// of the comparison actions, and a combo-box item for an enum value.
+// of the comparison actions, and a combo-box item for an enum value. UsageTracker stands in for the
+// framework's usage telemetry: a no-op here (it sends nothing; it writes a trace line).
 using System;
 using System.Diagnostics;
 using System.Drawing;

@@ -195,6 +195,7 @@ namespace Devart.Shell.TextCompare
     private Point anchor;
     private int topLine;
     private List<int> shownLines;
+    private bool settingScrollBars;
     private int leftColumn;
     private float charWidth = 8;
     private int lineHeight = 16;
@@ -219,8 +220,8 @@ namespace Devart.Shell.TextCompare
       hScroll.Dock = DockStyle.Bottom;
       vScroll.Cursor = Cursors.Default;
       hScroll.Cursor = Cursors.Default;
-      vScroll.ValueChanged += delegate { if (topLine != vScroll.Value) { topLine = vScroll.Value; Invalidate(); RaiseScrollChanged(true); } };
-      hScroll.ValueChanged += delegate { if (leftColumn != hScroll.Value) { leftColumn = hScroll.Value; Invalidate(); RaiseScrollChanged(false); } };
+      vScroll.ValueChanged += delegate { if (!settingScrollBars && topLine != vScroll.Value) { topLine = vScroll.Value; Invalidate(); RaiseScrollChanged(true); } };
+      hScroll.ValueChanged += delegate { if (!settingScrollBars && leftColumn != hScroll.Value) { leftColumn = hScroll.Value; Invalidate(); RaiseScrollChanged(false); } };
       Controls.Add(vScroll);
       Controls.Add(hScroll);
       SymbolsPrecisionBackgroundColor = Color.FromArgb(96, 0, 120, 215);
@@ -613,6 +614,20 @@ namespace Devart.Shell.TextCompare
     {
       if (updateCount > 0)
         return;
+      settingScrollBars = true;
+      try
+      {
+        SetScrollBars();
+      }
+      finally
+      {
+        settingScrollBars = false;
+      }
+    }
+
+    /// <summary>The scroll bars follow the text's size and the scroll positions (which they do not change).</summary>
+    private void SetScrollBars()
+    {
       int visible = VisibleLines;
       vScroll.Minimum = 0;
       vScroll.LargeChange = visible;
@@ -680,9 +695,17 @@ namespace Devart.Shell.TextCompare
         if (position == topLine)
           return;
         topLine = position;
-        if (vScroll.Maximum < position)
-          vScroll.Maximum = position;
-        vScroll.Value = position;
+        settingScrollBars = true;
+        try
+        {
+          if (vScroll.Maximum < position)
+            vScroll.Maximum = position;
+          vScroll.Value = position;
+        }
+        finally
+        {
+          settingScrollBars = false;
+        }
       }
       else
       {
@@ -690,9 +713,17 @@ namespace Devart.Shell.TextCompare
         if (position == leftColumn)
           return;
         leftColumn = position;
-        if (hScroll.Maximum < position)
-          hScroll.Maximum = position;
-        hScroll.Value = position;
+        settingScrollBars = true;
+        try
+        {
+          if (hScroll.Maximum < position)
+            hScroll.Maximum = position;
+          hScroll.Value = position;
+        }
+        finally
+        {
+          settingScrollBars = false;
+        }
       }
       Invalidate();
       RaiseScrollChanged(vertical);
