@@ -344,7 +344,7 @@ namespace Devart.Shell.TextCompare
     /// <summary>Draws the pane's changed and moved blocks.</summary>
     private void OnHostRender(object sender, RenderEventArgs e)
     {
-      if (editor == null || e.Renderer == null)
+      if (editor == null || e.Renderer == null || !compareControl.ShowDifferences)
         return;
       bool focused = compareControl.ActiveUnit == this;
       int count = editor.LinesCount;

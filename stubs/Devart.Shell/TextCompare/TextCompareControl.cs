@@ -38,11 +38,16 @@ namespace Devart.Shell.TextCompare
     private bool scrolling;
     private bool isDisposed;
     private bool unchangedRegionsCollapsed;
+    private bool showDifferences = true;
+    private bool comparedAfterShow;
     private const int CollapseContext = 3;
 
     public event EventHandler LocalOptionsChanged;
     public event EventHandler ComparedUnitActivated;
     public event EventHandler StatusChanged;
+
+    /// <summary>The state the host's commands show changed (a comparison finished, the current change or pane moved).</summary>
+    public event EventHandler RequestUpdateUI;
 
     /// <summary>
     /// initialize false leaves Initialize to the subclass's constructor, after it has set what its
@@ -101,9 +106,29 @@ namespace Devart.Shell.TextCompare
       return serviceProvider.GetService(typeof(T)) as T;
     }
 
-    object IServiceProvider.GetService(Type serviceType)
+    public new object GetService(Type serviceType)
     {
       return serviceProvider.GetService(serviceType);
+    }
+
+    private void OnRequestUpdateUI()
+    {
+      EventHandler handler = RequestUpdateUI;
+      if (handler != null)
+        handler(this, EventArgs.Empty);
+    }
+
+    /// <summary>The changed blocks are drawn on the editors (the host may hide them).</summary>
+    public bool ShowDifferences
+    {
+      get { return showDifferences; }
+      set
+      {
+        if (showDifferences == value)
+          return;
+        showDifferences = value;
+        RedrawUnits();
+      }
     }
 
     public IActionService ActionService
@@ -315,6 +340,7 @@ namespace Devart.Shell.TextCompare
         return;
       activeUnit = unit;
       RedrawUnits();
+      OnRequestUpdateUI();
       EventHandler handler = ComparedUnitActivated;
       if (handler != null)
         handler(this, EventArgs.Empty);
@@ -361,6 +387,7 @@ namespace Devart.Shell.TextCompare
           return;
         activeResult = value;
         RedrawUnits();
+        OnRequestUpdateUI();
       }
     }
 
@@ -468,6 +495,7 @@ namespace Devart.Shell.TextCompare
         inProgress = false;
       }
       RedrawUnits();
+      OnRequestUpdateUI();
     }
 
     /// <summary>Puts a pair's blocks into the two panes' containers, by which side the neighbour stands.</summary>
@@ -693,6 +721,20 @@ namespace Devart.Shell.TextCompare
     }
 
     #endregion
+
+    /// <summary>
+    /// Once the control is shown the panes are compared again, so that listeners a subclass
+    /// subscribes after Initialize (in its constructor) get a CompareCompleted too.
+    /// </summary>
+    protected override void OnHandleCreated(EventArgs e)
+    {
+      base.OnHandleCreated(e);
+      if (!comparedAfterShow && initialized)
+      {
+        comparedAfterShow = true;
+        BeginInvoke(new MethodInvoker(RecompareTexts));
+      }
+    }
 
     /// <summary>Ctrl+Tab and Ctrl+Shift+Tab move to the next and previous pane.</summary>
     protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
