@@ -44,14 +44,6 @@ namespace Devart.Shell
     SearchResultState State { get; set; }
   }
 
-  public interface ITextSearchProvider
-  {
-    int ItemCount { get; }
-    ITextSearchProvider NextTarget { get; }
-    ITextSearchProvider SearchTarget { get; }
-    void SetSearchFilter(string searchFilter);
-  }
-
   public interface ITargetSelection
   {
     bool IsEmpty { get; }
