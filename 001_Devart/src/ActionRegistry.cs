@@ -28,6 +28,11 @@ internal sealed class ActionRegistry
         Register(t, command, group);
     }
 
+    public void Add(Type t, string command, string group, CommandHandler commandHandler, CommandHandler statusHandler)
+    {
+        Register(t, command, group, commandHandler, statusHandler);
+    }
+
     public void AddMenusCommands(Type t, string command, string group)
     {
         Register(t, command, group);

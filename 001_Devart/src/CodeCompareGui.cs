@@ -18,7 +18,6 @@ using Devart.FileCompare;
 using Devart.CodeCompare;
 using Devart.CodeCompare.Studio;
 
-using Devart.FolderCompare;
 
 
 /// <summary>

@@ -15,6 +15,8 @@ internal sealed class CompareDocumentFactory : DocumentFactoryBase
         return ResourceStrings.LoadString(1148275289);
     }
 
+    protected override bool IsComparisonMoniker(string fileName) => Devart.FileCompare.ComparedArgsMap.Instance.ContainsKey(fileName);
+
     protected override IDocument CreateDocumentCore(string templateName, IHierarchy hierarchy, INode node, string platformName)
     {
         return new FileCompareDocument(templateName, hierarchy, node, platformName);

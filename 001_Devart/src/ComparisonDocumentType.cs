@@ -27,6 +27,8 @@ internal sealed class ComparisonDocumentType : DocumentFactoryBase
     return ResourceStrings.LoadString(1148275326);
   }
 
+  protected override bool IsComparisonMoniker(string fileName) => Devart.FolderCompare.ComparedArgsMap.Instance.ContainsKey(fileName);
+
   /// <summary>
   /// Every document this factory creates is a CompareDocument2 for the given file, owner and node.
   /// </summary>

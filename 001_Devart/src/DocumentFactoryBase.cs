@@ -12,6 +12,11 @@ internal abstract class DocumentFactoryBase : IDocumentFactory
 	protected abstract string SupportedExtension();
 
 	/// <summary>
+	/// Whether the name is one the factory's comparison put its arguments under; such a name opens
+	/// here whatever its extension (the extension and the name come from different resource strings).</summary>
+	protected abstract bool IsComparisonMoniker(string fileName);
+
+	/// <summary>
 	/// Creates a document for the specified file.</summary>
 	protected abstract IDocument CreateDocumentCore(string fileName, IHierarchy hierarchy, INode node, string caption);
 
@@ -29,7 +34,7 @@ internal abstract class DocumentFactoryBase : IDocumentFactory
 		{
 			// Returning null tells the caller this factory does not handle the file; encoding and
 			// forceOpen are not used here.
-			if (extension != SupportedExtension())
+			if (extension != SupportedExtension() && !IsComparisonMoniker(fileName))
 				return null;
 
 			if (string.IsNullOrEmpty(caption))

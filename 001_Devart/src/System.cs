@@ -177,6 +177,11 @@ internal sealed class FileCompareOptionGroup : Devart.Shell.Studio.StudioShellOp
         AddOption("AutoBackupProgramFileMaxSize", 10485760L);
         AddOption("AutoBackupProgramFolder", true);
         AddOption("AutoBackupProgramFolderMaxSize", 524288L);
+        // The editor's size limits that the Text Editor page edits and the comparisons read.
+        AddOption(ResourceStrings.LoadString(1148281798), true);
+        AddOption(ResourceStrings.LoadString(1148281826), 5 * 1024 * 1024);
+        AddOption(ResourceStrings.LoadString(1148281758), true);
+        AddOption(ResourceStrings.LoadString(1148281767), 5 * 1024 * 1024);
     }
 
     /// <summary>

@@ -177,6 +177,7 @@ namespace Devart.Shell
     public static void TraceException(Exception exception)
     {
       Trace.WriteLine(exception.ToString(), ShellRes.ErrorCaption);
+      Console.Error.WriteLine(ShellRes.ErrorCaption + ": " + exception);
     }
   }
 }

@@ -15,9 +15,7 @@ using Devart.Shell.Studio;
 using Devart.Shell.Controls;
 using Devart.Shell.Utils.Misc;
 using Devart.FileCompare;
-using Devart.CodeCompare.VS;
 using Devart.IoC;
-using Devart.XUtils;
 
 namespace Devart.CodeCompare.Studio
 {

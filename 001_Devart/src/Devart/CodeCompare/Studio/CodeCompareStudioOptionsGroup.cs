@@ -4,7 +4,6 @@ using System.Xml;
 using Devart.Shell.Compare;
 using Devart.Shell.TextEditor;
 using Devart.FileCompare;
-using Devart.CodeCompare.Editors;
 
 namespace Devart.CodeCompare.Studio
 {

@@ -43,7 +43,7 @@ namespace Devart.CodeCompare.Studio
 
     private void InitializeComponent()
     {
-      this.pageControl = new Devart.CodeCompare.Studio.ColorsPageControl();
+      this.pageControl = new Devart.CodeCompare.ColorsPageControl();
       this.SuspendLayout();
       // 
       // pageControl

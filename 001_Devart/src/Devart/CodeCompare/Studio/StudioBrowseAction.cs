@@ -52,7 +52,7 @@ namespace Devart.CodeCompare.Studio
           string str = string.IsNullOrEmpty(fileCompareUnit.ComparedFile.LanguageExt) ? Path.GetExtension(fileCompareUnit.ComparedFile.File) : fileCompareUnit.ComparedFile.LanguageExt;
           // Only new, unmodified, non-temporary units with an extension and a different language
           // take the chosen file's extension, so edited files keep theirs.
-          if (!unit.Editor.Modified && !string.IsNullOrEmpty(str) && (txtType != LanguageRegistry.DetectLanguage(fileCompareUnit.ComparedFile) && ((IocContainer) this.ServiceProvider).Resolve<IStudioFilesHelper>().IsFileNew((BaseFileCompareUnit) fileCompareUnit)) && !fileCompareUnit.ComparedFile.IsTempFile)
+          if (!unit.Editor.Modified && !string.IsNullOrEmpty(str) && (txtType != LanguageRegistry.DetectLanguage(fileCompareUnit.ComparedFile) && ((IocContainer) this.ServiceProvider).Resolve<IStudioFilesHelper>().IsFileNew(fileCompareUnit)) && !fileCompareUnit.ComparedFile.IsTempFile)
           {
             fileCompareUnit.SetExtension(extension, false);
             if (fileCompareUnit.Editor is ISyntaxEditor)
