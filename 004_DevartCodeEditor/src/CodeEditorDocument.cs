@@ -312,14 +312,14 @@ namespace Devart.CodeEditor
 				// 1 MB, since MemoryFailPoint rejects zero. A 10 MB file reserves 40 MB.
 				long length = FileUtils.GetFileLength(fileName);
 				if (length > 0)
-					length *= 4;
+					length = length * 4 / (1024 * 1024) + 1;
 				else
 					length = 1;
 
 				// Throws InsufficientMemoryException before reading if that much memory is not
 				// likely to be available, which the catch below turns into a file-too-large
-				// message.
-				using (MemoryFailPoint memoryFailPoint = new MemoryFailPoint((int)length))
+				// message. Mono has no MemoryFailPoint, so the check is made on Windows only.
+				using (MemoryFailPoint memoryFailPoint = Environment.OSVersion.Platform == PlatformID.Win32NT ? new MemoryFailPoint((int)length) : null)
 				{
 					using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
 					{

@@ -254,7 +254,8 @@ namespace Devart.Shell.TextCompare
     public override string Text
     {
       get { return string.Join(Environment.NewLine, lines.ToArray()); }
-      set { ReplaceText(Point.Empty, EndPosition, value ?? string.Empty); }
+      // As with a text box, new text is shown from its start.
+      set { ReplaceText(Point.Empty, EndPosition, value ?? string.Empty); CaretPosition = Point.Empty; }
     }
 
     private Point EndPosition

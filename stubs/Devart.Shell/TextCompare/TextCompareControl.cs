@@ -172,13 +172,10 @@ namespace Devart.Shell.TextCompare
       serviceProvider.Add(typeof(TextCompareControl), this);
       serviceProvider.Add(typeof(IStatusProvider), this);
       serviceProvider.Add(typeof(ITextCompareEngine), engine);
-      if (serviceProvider.CanResolve(typeof(IActionService)))
-        actionService = serviceProvider.Resolve<IActionService>();
-      else
-      {
-        actionService = new ActionService(serviceProvider);
-        serviceProvider.Add(typeof(IActionService), actionService);
-      }
+      // The control's actions are made in its own scope, over the host's actions when it has any.
+      IActionService parent = serviceProvider.CanResolve(typeof(IActionService)) ? serviceProvider.Resolve<IActionService>() : null;
+      actionService = new ActionService(serviceProvider, parent);
+      serviceProvider.AddService(typeof(IActionService), actionService);
     }
 
     /// <summary>The actions of a text comparison: merging, navigation, swapping, view modes, options.</summary>
