@@ -12,11 +12,13 @@ internal static class Resources
   public const string SaveChangesQuestion = "Save changes to {0}?";
   public const string StatusReadyText = "Ready";
   public const string ViewOpenTextFilesMode = "Text";
-  public const string StandardCommandsGroupGUIDstring = "6c8e1d4a-3b1f-4f6e-9d0a-1a2b3c4d5e01";
+  // The command groups a comparison document gates: the shell's standard commands and the
+  // comparison commands (group B: file comparison, group C: folder comparison).
+  public const string StandardCommandsGroupGUIDstring = Devart.Shell.MenuManager.Identifiers.StandardCommandGroup;
   public const string ComparisonCommandsGroupGUIDstring = "6c8e1d4a-3b1f-4f6e-9d0a-1a2b3c4d5e02";
-  public const string MergeCommandsGroupGUIDstring = "6c8e1d4a-3b1f-4f6e-9d0a-1a2b3c4d5e03";
-  public const string NavigationCommandsGroupGUIDstring = "6c8e1d4a-3b1f-4f6e-9d0a-1a2b3c4d5e04";
-  public const string MergeByButtonCommandsGroupGUIDstring = "6c8e1d4a-3b1f-4f6e-9d0a-1a2b3c4d5e05";
+  public const string MergeCommandsGroupGUIDstring = OpenDialogDescription;
+  public const string NavigationCommandsGroupGUIDstring = AllFiles;
+  public const string MergeByButtonCommandsGroupGUIDstring = OpenDialogDescription;
   public const string GlobalHelpCommandsGroupGUID = "6c8e1d4a-3b1f-4f6e-9d0a-1a2b3c4d5e06";
 }
 

@@ -37,15 +37,28 @@ namespace Devart.Shell.Utils
 
     /// <summary>
     /// NotSupported without a status handler; otherwise Handled unless the handler says else.
+    /// A registration whose first name is a command group (its second names the group's command
+    /// list) gives a status handler for every command of that group; it runs after the command's own.
     /// </summary>
     public virtual CommandStatus UpdateCommand(ICommand command, object arguments)
     {
       Handlers entry;
-      if (!handlers.TryGetValue(Key(command.Name, command.Group), out entry) || entry.Update == null)
-        return CommandStatus.NotSupported;
-      CommandStatus status = CommandStatus.Handled;
-      entry.Update(command, ref status, arguments);
-      return status;
+      CommandStatus result = CommandStatus.NotSupported;
+      if (handlers.TryGetValue(Key(command.Name, command.Group), out entry) && entry.Update != null)
+      {
+        result = CommandStatus.Handled;
+        entry.Update(command, ref result, arguments);
+      }
+      foreach (KeyValuePair<KeyValuePair<string, string>, Handlers> pair in handlers)
+      {
+        if (pair.Key.Key != (command.Group ?? string.Empty) || pair.Value.Update == null)
+          continue;
+        CommandStatus status = CommandStatus.Handled;
+        pair.Value.Update(command, ref status, arguments);
+        if (result == CommandStatus.NotSupported)
+          result = status;
+      }
+      return result;
     }
 
     /// <summary>
