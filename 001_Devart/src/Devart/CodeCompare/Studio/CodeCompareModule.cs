@@ -178,10 +178,10 @@ namespace Devart.CodeCompare.Studio
 			switch (name)
 			{
 			  case "Environment":
-               return new EnvOptionsPageGeneral("Devart Code Compare");
+               return new EnvOptionsPageGeneral(ResourceStrings.LoadString(1148282135));
 
 			  case "Text Editor":
-               return new TextEditorOptionsPageAdvanced("Devart Code Compare");
+               return new TextEditorOptionsPageAdvanced(ResourceStrings.LoadString(1148282135));
               
               case "Text Files":
 					return new OptionsPageGeneral();
