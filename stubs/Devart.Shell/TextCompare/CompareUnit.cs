@@ -523,10 +523,12 @@ namespace Devart.Shell.TextCompare
       return true;
     }
 
+    /// <summary>A stub keeps no undo, so there are no steps to group.</summary>
     public void StartCompoundAction(string name)
     {
     }
 
+    /// <summary>A stub keeps no undo, so there are no steps to group.</summary>
     public void FinishCompoundAction()
     {
     }
@@ -549,6 +551,7 @@ namespace Devart.Shell.TextCompare
       visibleUnits = 1;
     }
 
+    /// <summary>A stub shows nothing, so it has nothing to scroll.</summary>
     public void SetScrollPosition(bool vertical, int position)
     {
     }
@@ -662,14 +665,17 @@ namespace Devart.Shell.TextCompare
     {
     }
 
+    /// <summary>A stub draws nothing, so there are no updates to hold back.</summary>
     public void BeginUpdate()
     {
     }
 
+    /// <summary>A stub draws nothing, so there are no updates to hold back.</summary>
     public void EndUpdate()
     {
     }
 
+    /// <summary>A stub holds no resources; a subclass that does releases them here.</summary>
     public virtual void Dispose()
     {
     }

@@ -254,7 +254,12 @@ namespace Devart.Shell.TextCompare
     public override string Text
     {
       get { return string.Join(Environment.NewLine, lines.ToArray()); }
-      set { ReplaceText(Point.Empty, EndPosition, value ?? string.Empty); }
+      // Setting the text is the program's doing, so it is not refused while read-only.
+      set
+      {
+        ApplyEdit(Point.Empty, EndPosition, value ?? string.Empty);
+        SetCaret(Point.Empty, false);
+      }
     }
 
     private Point EndPosition
@@ -1001,6 +1006,7 @@ namespace Devart.Shell.TextCompare
         case Keys.End:
         case Keys.PageUp:
         case Keys.PageDown:
+        case Keys.Enter:
           return true;
       }
       return base.IsInputKey(keyData);
