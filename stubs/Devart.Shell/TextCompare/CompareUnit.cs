@@ -124,6 +124,7 @@ namespace Devart.Shell.TextCompare
     private IComparableHost host;
     private ITextEditorEx editor;
     private bool disposed;
+    private readonly List<KeyValuePair<Rectangle, SyncMode>> buttons = new List<KeyValuePair<Rectangle, SyncMode>>();
 
     public event EventHandler EditorChanged;
     public event EventHandler EditorRemoving;
@@ -292,6 +293,7 @@ namespace Devart.Shell.TextCompare
       editor.ScrollChanged += OnEditorScrollChanged;
       editor.CaretPositionChanged += OnEditorCaretPositionChanged;
       editor.Activated += OnEditorActivated;
+      editor.MouseAction += OnEditorMouseAction;
     }
 
     private void UnsubscribeEditor()
@@ -300,6 +302,7 @@ namespace Devart.Shell.TextCompare
       editor.ScrollChanged -= OnEditorScrollChanged;
       editor.CaretPositionChanged -= OnEditorCaretPositionChanged;
       editor.Activated -= OnEditorActivated;
+      editor.MouseAction -= OnEditorMouseAction;
     }
 
     private void OnEditorTextChanged(ITextEditor sender, TextChangedEventArgs e)
@@ -349,6 +352,7 @@ namespace Devart.Shell.TextCompare
       bool focused = compareControl.ActiveUnit == this;
       int count = editor.LinesCount;
       double lineHeight = editor.GetLineHeight();
+      buttons.Clear();
       foreach (ResultsContainer results in ResultsContainers)
       {
         foreach (ComparedBlock block in results.MoveLinks)
@@ -359,7 +363,34 @@ namespace Devart.Shell.TextCompare
           int end = LineToY(block.Scope.EndLine, count, lineHeight);
           bool active = compareControl.ActiveResult == block.Result;
           e.Renderer.DrawBlock(start, end, block.State, compareControl.IsConflicting(block.Result), focused, true, active);
+          if (active && focused && !results.Partner.Editor.ReadOnly)
+          {
+            // The current change of the active pane gets a button that copies it to the neighbour.
+            SyncMode mode = results == leftResults ? SyncMode.ReplaceToLeft : SyncMode.ReplaceToRight;
+            Rectangle bounds = new Rectangle(2, start + 2 + buttons.Count * (EditorRendererUtils.ButtonHeight + 2), EditorRendererUtils.ButtonWidth, EditorRendererUtils.ButtonHeight);
+            buttons.Add(new KeyValuePair<Rectangle, SyncMode>(bounds, mode));
+            e.Renderer.DrawButton(mode, MergeButtonState.Normal, compareControl.IsConflicting(block.Result), bounds.X, bounds.Y);
+          }
         }
+      }
+    }
+
+    /// <summary>A click on a merge button copies the current change to the neighbour it points to.</summary>
+    private void OnEditorMouseAction(object sender, TextMouseEventArgs e)
+    {
+      if (e.Action != TextMouseAction.MouseDown || e.Button != MouseButtons.Left || e.Handled)
+        return;
+      foreach (KeyValuePair<Rectangle, SyncMode> button in buttons)
+      {
+        if (!button.Key.Contains(e.X, e.Y))
+          continue;
+        e.Handled = true;
+        TextCompareAction action = button.Value == SyncMode.ReplaceToLeft
+          ? (TextCompareAction)new MergeReplaceToLeftAction(compareControl)
+          : new MergeReplaceToRightAction(compareControl);
+        if (action.Enabled)
+          action.Execute();
+        return;
       }
     }
 

@@ -649,7 +649,7 @@ namespace Devart.Shell.TextCompare
         {
           foreach (CompareUnit unit in unitsContainer)
           {
-            ILineHidingEditor editor = unit.Editor as ILineHidingEditor;
+            ILineHidingEditor editor = FindLineHidingEditor(unit.Editor);
             if (editor != null)
               editor.SetHiddenLines(null);
           }
@@ -660,11 +660,32 @@ namespace Devart.Shell.TextCompare
       }
     }
 
+    /// <summary>
+    /// The editor itself when it can hide lines, else an editor control inside it that can (an
+    /// editor wrapping the shell's editor, as 004's code editor does, shows the same lines).
+    /// </summary>
+    private static ILineHidingEditor FindLineHidingEditor(ITextEditor editor)
+    {
+      ILineHidingEditor found = editor as ILineHidingEditor;
+      if (found != null)
+        return found;
+      Control control = editor as Control;
+      if (control == null)
+        return null;
+      foreach (Control child in control.Controls)
+      {
+        found = FindLineHidingEditor(child as ITextEditor) ?? (child as ILineHidingEditor);
+        if (found != null)
+          return found;
+      }
+      return null;
+    }
+
     private void ApplyCollapsedRegions()
     {
       foreach (CompareUnit unit in unitsContainer.VisibleUnits)
       {
-        ILineHidingEditor editor = unit.Editor as ILineHidingEditor;
+        ILineHidingEditor editor = FindLineHidingEditor(unit.Editor);
         if (editor == null)
           continue;
         int count = unit.Editor.LinesCount;
