@@ -254,8 +254,12 @@ namespace Devart.Shell.TextCompare
     public override string Text
     {
       get { return string.Join(Environment.NewLine, lines.ToArray()); }
-      // As with a text box, new text is shown from its start.
-      set { ReplaceText(Point.Empty, EndPosition, value ?? string.Empty); CaretPosition = Point.Empty; }
+      // Setting the text is the program's doing, so it is not refused while read-only.
+      set
+      {
+        ApplyEdit(Point.Empty, EndPosition, value ?? string.Empty);
+        SetCaret(Point.Empty, false);
+      }
     }
 
     private Point EndPosition
@@ -1002,6 +1006,7 @@ namespace Devart.Shell.TextCompare
         case Keys.End:
         case Keys.PageUp:
         case Keys.PageDown:
+        case Keys.Enter:
           return true;
       }
       return base.IsInputKey(keyData);
