@@ -659,7 +659,7 @@ namespace Devart.FolderCompare
         {
             FileSizeFormatProvider provider = new FileSizeFormatProvider();
 
-            return string.Format(provider, "{0:S}", size);
+            return string.Format(provider, "{0:FS}", size);
         }
 
         private string FormatDateTime(DateTime dateTime)

@@ -88,7 +88,7 @@ namespace Devart.FolderCompare
             else
             {
                 suffix = " bytes";
-                numberFormat = "D";
+                numberFormat = "0";
             }
             
             // This uses the current culture, not formatProvider.

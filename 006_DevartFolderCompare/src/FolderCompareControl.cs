@@ -106,7 +106,7 @@ namespace Devart.FolderCompare
                 if (!string.IsNullOrEmpty(FComparedArgs.SourceComparedFolder.Title) || !string.IsNullOrEmpty(FComparedArgs.SourceComparedFolder.Path))
                 {
                     if (string.IsNullOrEmpty(FComparedArgs.SourceComparedFolder.Title))
-                        list.Add(Path.GetFileName(FComparedArgs.SourceComparedFolder.Path.TrimEnd('\\')));
+                        list.Add(Path.GetFileName(FComparedArgs.SourceComparedFolder.Path.TrimEnd('\\', '/')));
                     else
                         list.Add(FComparedArgs.SourceComparedFolder.Title);
                 }
@@ -115,7 +115,7 @@ namespace Devart.FolderCompare
                 if (!string.IsNullOrEmpty(FComparedArgs.TargetComparedFolder.Title) || !string.IsNullOrEmpty(FComparedArgs.TargetComparedFolder.Path))
                 {
                     if (string.IsNullOrEmpty(FComparedArgs.TargetComparedFolder.Title))
-                        list.Add(Path.GetFileName(FComparedArgs.TargetComparedFolder.Path.TrimEnd('\\')));
+                        list.Add(Path.GetFileName(FComparedArgs.TargetComparedFolder.Path.TrimEnd('\\', '/')));
                     else
                         list.Add(FComparedArgs.TargetComparedFolder.Title);
                 }
@@ -1416,9 +1416,8 @@ namespace Devart.FolderCompare
                         stringBuilder.AppendLine(AppendCountItemEntry("{0} folder{1} will be created in source", createdFolders));
                     if (deletedFolders > 0)
                         stringBuilder.AppendLine(AppendCountItemEntry(StringResolver.LookupString(755387087), deletedFolders));
-                    // Replaces a character near the end of the last line with a full stop.
-                    // AppendLine adds "\r\n", so Length - 3 is the line's final character.
-                    stringBuilder[stringBuilder.Length - 3] = '.';
+                    // Ends the last line with a full stop, before the line break AppendLine added.
+                    stringBuilder.Insert(stringBuilder.Length - Environment.NewLine.Length, '.');
                     stringBuilder.AppendLine("Do you want to continue?");
 
                     IMessageService messageService = mCompare.mServices.Resolve<IMessageService>();

@@ -156,7 +156,7 @@ namespace Devart.Shell.Compare
       browseButton.Click += delegate { OpenDialog(); };
 
       pathBox = new ComboBox();
-      pathBox.Dock = DockStyle.Fill;
+      pathBox.Dock = DockStyle.Top;
       pathBox.DropDownStyle = ComboBoxStyle.DropDown;
       pathBox.AutoCompleteMode = AutoCompleteMode.SuggestAppend;
       pathBox.AutoCompleteSource = mode == BrowseControlMode.FolderPathHistoryList ? AutoCompleteSource.FileSystemDirectories : AutoCompleteSource.FileSystem;
@@ -167,7 +167,12 @@ namespace Devart.Shell.Compare
       pathBox.Leave += PathBoxLeave;
       pathBox.TextChanged += delegate { if (!settingText) showingInitial = false; };
 
-      Controls.Add(pathBox);
+      // The box keeps its own height, at the top of the space the other parts leave.
+      Panel pathPanel = new Panel();
+      pathPanel.Dock = DockStyle.Fill;
+      pathPanel.Controls.Add(pathBox);
+      Height = Math.Max(pathBox.Height, 22) + Padding.Vertical;
+      Controls.Add(pathPanel);
       Controls.Add(MarkingPicture);
       Controls.Add(NotificationPanel);
       Controls.Add(browseButton);

@@ -972,6 +972,10 @@ namespace Devart.Shell.Compare.TreeViewEx
       }
       if (ViewOptions.ShowGridLines)
         g.DrawLine(TreeListPainter.GridLinePen, rowRect.X, rowRect.Bottom - 1, rowRect.Right, rowRect.Bottom - 1);
+      // Selected rows are outlined whatever colours the painter gave them.
+      if (IsSelectedNode(node))
+        using (Pen pen = new Pen(Focused ? SystemColors.Highlight : SystemColors.GrayText))
+          g.DrawRectangle(pen, rowRect.X, rowRect.Y, rowRect.Width - 1, rowRect.Height - 1);
     }
 
     private void PaintExpander(Graphics g, Node node, Rectangle area)
