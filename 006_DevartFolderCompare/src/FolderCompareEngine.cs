@@ -140,9 +140,8 @@ internal sealed class FolderCompareEngine
 				AddNodes(equalNodes, out modifiedChild);
 				modified = modified || modifiedChild;
 
-				// When empty folders are hidden, a pair is added only once something modified has
-				// been seen at this level.
-				if (!GetOptions().IsHideEmptyFolders || modified)
+				// When empty folders are hidden, a pair is added only when it holds a file.
+				if (!GetOptions().IsHideEmptyFolders || modifiedChild)
 				{
 					node.Add(equalNodes);
 				}

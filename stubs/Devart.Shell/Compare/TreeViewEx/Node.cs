@@ -273,19 +273,25 @@ namespace Devart.Shell.Compare.TreeViewEx
         throw new ArgumentNullException("node");
       if (node.Owner != null)
         node.Owner.Remove(node);
-      list.Insert(index, node);
-      node.Owner = this;
       TreeListView owner = Tree;
+      lock (owner != null ? owner.SyncRoot : list)
+      {
+        list.Insert(index, node);
+        node.Owner = this;
+      }
       if (owner != null)
         owner.OnStructureChanged();
     }
 
     public void Remove(Node node)
     {
-      if (node == null || !list.Remove(node))
-        return;
       TreeListView owner = Tree;
-      node.Owner = null;
+      lock (owner != null ? owner.SyncRoot : list)
+      {
+        if (node == null || !list.Remove(node))
+          return;
+        node.Owner = null;
+      }
       if (owner != null)
         owner.OnNodesRemoved(new Node[] { node });
     }
@@ -295,10 +301,14 @@ namespace Devart.Shell.Compare.TreeViewEx
       if (list.Count == 0)
         return;
       TreeListView owner = Tree;
-      Node[] removed = list.ToArray();
-      list.Clear();
-      foreach (Node node in removed)
-        node.Owner = null;
+      Node[] removed;
+      lock (owner != null ? owner.SyncRoot : list)
+      {
+        removed = list.ToArray();
+        list.Clear();
+        foreach (Node node in removed)
+          node.Owner = null;
+      }
       if (owner != null)
         owner.OnNodesRemoved(removed);
     }

@@ -27,8 +27,9 @@ namespace Devart.Shell.Compare.TreeViewEx
     private readonly TreeListColumnCollection columns;
     private readonly VScrollBar vScrollBar;
     private readonly HScrollBar hScrollBar;
-    private readonly List<Node> rows = new List<Node>();
-    private readonly Dictionary<Node, int> rowIndex = new Dictionary<Node, int>();
+    private readonly object syncRoot = new object();
+    private List<Node> rows = new List<Node>();
+    private Dictionary<Node, int> rowIndex = new Dictionary<Node, int>();
     private CellPainter cellPainter;
     private Node focusedNode;
     private Node anchorNode;
@@ -258,37 +259,55 @@ namespace Devart.Shell.Compare.TreeViewEx
       return false;
     }
 
+    /// <summary>
+    /// Held while the nodes of this tree change and while its rows are listed, so that a tree
+    /// filled from a worker thread (before its handle exists) is never listed half changed.
+    /// </summary>
+    internal object SyncRoot
+    {
+      get { return syncRoot; }
+    }
+
+    /// <summary>The shown rows; a new list after each change, never changed itself.</summary>
     private List<Node> Rows
     {
       get
       {
-        if (rowsDirty)
+        lock (syncRoot)
         {
-          rows.Clear();
-          rowIndex.Clear();
-          AddRows(nodes);
-          rowsDirty = false;
+          if (rowsDirty)
+          {
+            List<Node> newRows = new List<Node>();
+            Dictionary<Node, int> newIndex = new Dictionary<Node, int>();
+            AddRows(nodes, newRows, newIndex);
+            rows = newRows;
+            rowIndex = newIndex;
+            rowsDirty = false;
+          }
+          return rows;
         }
-        return rows;
       }
     }
 
-    private void AddRows(NodeCollection collection)
+    private static void AddRows(NodeCollection collection, List<Node> list, Dictionary<Node, int> index)
     {
       foreach (Node node in collection)
       {
-        rowIndex[node] = rows.Count;
-        rows.Add(node);
+        index[node] = list.Count;
+        list.Add(node);
         if (node.Expanded)
-          AddRows(node.Nodes);
+          AddRows(node.Nodes, list, index);
       }
     }
 
     internal int GetVisibleIndex(Node node)
     {
-      List<Node> shown = Rows;
       int index;
-      return rowIndex.TryGetValue(node, out index) ? index : -1;
+      lock (syncRoot)
+      {
+        List<Node> shown = Rows;
+        return rowIndex.TryGetValue(node, out index) ? index : -1;
+      }
     }
     #endregion
 
@@ -420,7 +439,8 @@ namespace Devart.Shell.Compare.TreeViewEx
       if (!area.Contains(point))
         return null;
       int index = topRow + (point.Y - area.Y) / RowOptions.ItemHeight;
-      return index < Rows.Count ? Rows[index] : null;
+      List<Node> shown = Rows;
+      return index < shown.Count ? shown[index] : null;
     }
 
     public int GetIndentSize(Node node)
@@ -549,10 +569,11 @@ namespace Devart.Shell.Compare.TreeViewEx
 
     private void MoveFocus(int index, Keys modifiers)
     {
-      if (Rows.Count == 0)
+      List<Node> shown = Rows;
+      if (shown.Count == 0)
         return;
-      index = Math.Max(0, Math.Min(index, Rows.Count - 1));
-      Node node = Rows[index];
+      index = Math.Max(0, Math.Min(index, shown.Count - 1));
+      Node node = shown[index];
       if ((modifiers & Keys.Control) != 0 && (modifiers & Keys.Shift) == 0)
       {
         FocusedNode = node;
@@ -885,8 +906,9 @@ namespace Devart.Shell.Compare.TreeViewEx
       Rectangle area = RowsArea;
       Region clip = g.Clip;
       g.SetClip(area);
-      for (int i = 0; i < VisibleRowCount + 1 && topRow + i < Rows.Count; i++)
-        PaintRow(g, Rows[topRow + i], CalcRowRecangle(i), visible, offset);
+      List<Node> shown = Rows;
+      for (int i = 0; i < VisibleRowCount + 1 && topRow + i < shown.Count; i++)
+        PaintRow(g, shown[topRow + i], CalcRowRecangle(i), visible, offset);
       g.Clip = clip;
       if (ColumnsOptions.DrawColumnHeaders)
         PaintHeaders(g, visible, offset);
