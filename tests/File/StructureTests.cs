@@ -1,0 +1,152 @@
+using System.Collections.Generic;
+using System.Linq;
+using Devart.FileCompare;
+using Devart.Shell.Compare;
+using Devart.Shell.TextCompare;
+using Xunit;
+
+namespace Devart.Tests.Files
+{
+    [Collection("GlobalServices")]
+    public class StructureTests
+    {
+        const string SourceCs = @"using System;
+
+namespace Sample
+{
+    public class Shape
+    {
+        private int width = 10, height;
+
+        public int Area()
+        {
+            return width * height;
+        }
+
+        public void Draw(string canvas)
+        {
+            Console.WriteLine(canvas);
+        }
+    }
+}
+";
+        const string TargetCs = @"using System;
+
+namespace Sample
+{
+    public class Shape
+    {
+        private int width = 12, height;
+
+        public void Draw(string canvas)
+        {
+            Console.WriteLine(""on "" + canvas);
+        }
+
+        public int Area()
+        {
+            return width * height;
+        }
+    }
+}
+";
+
+        static CodeElement Find(CodeElement element, string name)
+        {
+            if (element.Description.Name == name)
+                return element;
+            return element.Children.Select(c => Find(c, name)).FirstOrDefault(c => c != null);
+        }
+
+        static string Tree(CodeElement element)
+        {
+            return element.Description.Type + ":" + element.Description.Name + "@" + element.Scope.StartLine + "-" + element.Scope.EndLine
+                + (element.Children.Count > 0 ? "(" + string.Join(" ", element.Children.Select(Tree)) + ")" : string.Empty);
+        }
+
+        [Fact]
+        public void CSharpMembersAreParsedLinkedAndTheMovedOneIsMarked()
+        {
+            using (var host = new FileCompareHost())
+            {
+                var control = host.Open(host.Write("a.cs", SourceCs), host.Write("b.cs", TargetCs));
+                CodeElement source = new CSharpStructureParser(SourceCs, control, host.Unit(UnitIndex.First)).GetCodeTree();
+                CodeElement target = new CSharpStructureParser(TargetCs, control, host.Unit(UnitIndex.Second)).GetCodeTree();
+
+                Assert.Equal("Class:Shape@4-18(Field:width@6-7 Field:height@6-7 Method:Area@8-12 Method:Draw@13-17)",
+                    Tree(Find(source, "Shape")));
+
+                CodeElementMap map = ElementLinker.Link(source, target, 150);
+                ElementMover.Process(source, map);
+                Assert.Same(Find(target, "Draw"), map.GetMappedElement(Find(source, "Draw"), true));
+                Assert.True(Find(source, "Area").IsMoved || Find(source, "Draw").IsMoved);
+
+                List<StructureResult> results = StructureDiffBuilder.BuildResults(source, target,
+                    StringSplitHelper.GetLines(SourceCs), StringSplitHelper.GetLines(TargetCs), map);
+                Assert.Contains(results, r => r.SourceScope.StartLine == 13 && r.TargetScope.StartLine == 8);
+            }
+        }
+
+        [Fact]
+        public void VisualBasicModulesAndJavaScriptFunctionsGiveTheirMembers()
+        {
+            using (var host = new FileCompareHost())
+            {
+                string vb = "Imports System\nModule Tools\n    Sub Run(ByVal x As Integer)\n    End Sub\n    Private count As Integer\nEnd Module\n";
+                string js = "var total = 0;\nfunction add(a, b) {\n  function inner() {}\n  return a + b;\n}\nclass Box {\n  get size() { return 1; }\n}\n";
+                var control = host.Open(host.Write("a.vb", vb), host.Write("b.js", js));
+
+                CodeElement vbTree = new CSharpStructureParser(vb, control, host.Unit(UnitIndex.First)).GetCodeTree();
+                Assert.Equal("Import:System@0-1 Class:Tools@1-6(Method:Run@2-4 Field:count@4-5)",
+                    string.Join(" ", vbTree.Children.Select(Tree)));
+                Assert.True(((ClassDescription)Find(vbTree, "Tools").Description).IsStatic);
+
+                CodeElement jsTree = new SyntaxTreeStructureParser(js, control, host.Unit(UnitIndex.Second)).GetCodeTree();
+                Assert.Equal("Field:total@0-1 Method:add@1-5(Method:inner@2-3) Class:Box@5-8(Property:size@6-7)",
+                    string.Join(" ", jsTree.Children.Select(Tree)));
+            }
+        }
+
+        [Fact]
+        public void XmlFilesAreRecognisedAndTheirElementsParsed()
+        {
+            using (var host = new FileCompareHost())
+            {
+                string xml = "<?xml version=\"1.0\"?>\n<root>\n  <item id=\"1\">a</item>\n  <other/>\n</root>\n";
+                string xmlFile = host.Write("a.xml", xml);
+                Assert.True(XmlChecker.IsContentXmlFile(xmlFile));
+                Assert.False(XmlChecker.IsContentXmlFile(host.Write("b.txt", "just text\n")));
+
+                var control = host.Open(xmlFile, host.Write("b.xml", xml));
+                CodeElement tree = new XmlStructureParser(xml, control, host.Unit(UnitIndex.First)).GetCodeTree();
+                Assert.Equal(new[] { "item", "other" }, Find(tree, "root").Children.Select(c => c.Description.Name).ToArray());
+            }
+        }
+
+        [Fact]
+        public void CodeTokensFollowTheIgnoreCommentsAndCaseOptions()
+        {
+            using (var host = new FileCompareHost())
+            {
+                var control = host.Open(host.Write("a.cs", "int X; // note\n"), host.Write("b.cs", "int x;\n"));
+                IWrappedParser parser = new CodeCompareLexicalParser(control, host.Unit(UnitIndex.First)).CreateLexicalParser("int X; // note\n");
+                parser.Options = new CodeLexicalParserOptions { IgnoreComments = true, IgnoreCase = true };
+                var tokens = new List<string>();
+                while (parser.NextToken())
+                    tokens.Add(parser.TokenType + ":" + parser.Token);
+                // spaces still count (as delimiters); the comment is passed over as white space
+                Assert.Equal(new[] { "Keyword:int", "Delimiter: ", "Identifier:x", "Delimiter:;", "Delimiter: ", "WhiteSpace:// note" }, tokens);
+            }
+        }
+
+        [Fact]
+        public void ExternalParserLinesAreReadByTheirTagKeys()
+        {
+            var info = new ElementInfoParser("Draw\tkind:method\tline:14\taccess:protected\tsignature:(int x, string name = \"a\")");
+            Assert.Equal("method", info.GetKind());
+            Assert.Equal(13, info.GetLineNumber());
+            Assert.Equal(AccessType.Protected, info.GetAccessType());
+            Assert.Equal(new[] { new Parameter("int", "x"), new Parameter("string", "name") }, info.GetParameters());
+        }
+    }
+}
