@@ -646,8 +646,10 @@ namespace Devart.Shell.TextCompare
       hScroll.Minimum = 0;
       hScroll.LargeChange = columns;
       hScroll.SmallChange = 1;
-      hScroll.Maximum = Math.Max(0, width + columns - 1);
-      leftColumn = Math.Max(0, Math.Min(leftColumn, width));
+      // The widest line's end can be brought to the right edge.
+      hScroll.Maximum = Math.Max(0, width);
+      hScroll.Enabled = width > columns;
+      leftColumn = Math.Max(0, Math.Min(leftColumn, Math.Max(0, width - columns + 1)));
       if (hScroll.Value != leftColumn)
         hScroll.Value = Math.Min(leftColumn, hScroll.Maximum);
     }
