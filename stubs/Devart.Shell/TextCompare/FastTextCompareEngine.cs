@@ -321,7 +321,7 @@ namespace Devart.Shell.TextCompare
 
     /// <summary>
     /// The ranges of a and b in order: equal runs and the changes between them (Myers' greedy
-    /// algorithm on what is left after the common head and tail).
+    /// linear-space algorithm on what is left after the common head and tail).
     /// </summary>
     internal static List<Hunk> Diff(int[] a, int[] b)
     {
@@ -364,76 +364,103 @@ namespace Devart.Shell.TextCompare
       return hunks;
     }
 
+    /// <summary>
+    /// The matching pairs of a range, in order (Myers' linear-space refinement: the middle snake of
+    /// the edit graph splits the range in two, each compared the same way).
+    /// </summary>
     private static void Myers(int[] a, int aStart, int aEnd, int[] b, int bStart, int bEnd, List<KeyValuePair<int, int>> matches)
     {
-      int n = aEnd - aStart, m = bEnd - bStart;
-      if (n == 0 || m == 0)
-        return;
-      int max = n + m;
-      int offset = max + 1;
-      int[] v = new int[2 * max + 3];
-      List<int[]> trace = new List<int[]>();
-      int found = -1;
-      for (int d = 0; d <= max && found < 0; d++)
+      while (aStart < aEnd && bStart < bEnd && a[aStart] == b[bStart])
       {
-        if ((d & 63) == 0)
-          ThreadCanceler.CheckCancel();
-        trace.Add((int[])v.Clone());
+        matches.Add(new KeyValuePair<int, int>(aStart, bStart));
+        aStart++;
+        bStart++;
+      }
+      int tail = 0;
+      while (aEnd > aStart && bEnd > bStart && a[aEnd - 1] == b[bEnd - 1])
+      {
+        aEnd--;
+        bEnd--;
+        tail++;
+      }
+      if (aStart < aEnd && bStart < bEnd)
+      {
+        ThreadCanceler.CheckCancel();
+        int startX, startY, endX, endY;
+        if (MiddleSnake(a, aStart, aEnd, b, bStart, bEnd, out startX, out startY, out endX, out endY))
+        {
+          Myers(a, aStart, startX, b, bStart, startY, matches);
+          for (int i = 0; i < endX - startX; i++)
+            matches.Add(new KeyValuePair<int, int>(startX + i, startY + i));
+          Myers(a, endX, aEnd, b, endY, bEnd, matches);
+        }
+      }
+      for (int i = 0; i < tail; i++)
+        matches.Add(new KeyValuePair<int, int>(aEnd + i, bEnd + i));
+    }
+
+    /// <summary>
+    /// The middle snake of the range (both ends differ, so the edit script has at least two
+    /// steps): where the furthest forward and backward paths meet, in absolute positions.
+    /// </summary>
+    private static bool MiddleSnake(int[] a, int a0, int a1, int[] b, int b0, int b1, out int startX, out int startY, out int endX, out int endY)
+    {
+      int n = a1 - a0, m = b1 - b0;
+      int delta = n - m;
+      bool odd = (delta & 1) != 0;
+      int max = (n + m + 1) / 2;
+      int offset = max + 1;
+      int[] forward = new int[2 * max + 3];
+      int[] backward = new int[2 * max + 3];
+      for (int d = 0; d <= max; d++)
+      {
         for (int k = -d; k <= d; k += 2)
         {
-          int x;
-          if (k == -d || (k != d && v[offset + k - 1] < v[offset + k + 1]))
-            x = v[offset + k + 1];
-          else
-            x = v[offset + k - 1] + 1;
+          int x = k == -d || (k != d && forward[offset + k - 1] < forward[offset + k + 1]) ? forward[offset + k + 1] : forward[offset + k - 1] + 1;
           int y = x - k;
-          while (x < n && y < m && a[aStart + x] == b[bStart + y])
+          int x0 = x, y0 = y;
+          while (x < n && y < m && a[a0 + x] == b[b0 + y])
           {
             x++;
             y++;
           }
-          v[offset + k] = x;
-          if (x >= n && y >= m)
+          forward[offset + k] = x;
+          int reverseK = delta - k;
+          if (odd && reverseK >= -(d - 1) && reverseK <= d - 1 && x + backward[offset + reverseK] >= n)
           {
-            found = d;
-            break;
+            startX = a0 + x0;
+            startY = b0 + y0;
+            endX = a0 + x;
+            endY = b0 + y;
+            return true;
+          }
+        }
+        for (int k = -d; k <= d; k += 2)
+        {
+          int x = k == -d || (k != d && backward[offset + k - 1] < backward[offset + k + 1]) ? backward[offset + k + 1] : backward[offset + k - 1] + 1;
+          int y = x - k;
+          int x0 = x, y0 = y;
+          while (x < n && y < m && a[a1 - 1 - x] == b[b1 - 1 - y])
+          {
+            x++;
+            y++;
+          }
+          backward[offset + k] = x;
+          int forwardK = delta - k;
+          if (!odd && forwardK >= -d && forwardK <= d && x + forward[offset + forwardK] >= n)
+          {
+            startX = a0 + n - x;
+            startY = b0 + m - y;
+            endX = a0 + n - x0;
+            endY = b0 + m - y0;
+            return true;
           }
         }
       }
-
-      // Walks the trace back from the end, collecting the diagonal (matching) steps.
-      List<KeyValuePair<int, int>> reversed = new List<KeyValuePair<int, int>>();
-      int cx = n, cy = m;
-      for (int d = found; d > 0; d--)
-      {
-        int[] pv = trace[d];
-        int k = cx - cy;
-        int prevK;
-        if (k == -d || (k != d && pv[offset + k - 1] < pv[offset + k + 1]))
-          prevK = k + 1;
-        else
-          prevK = k - 1;
-        int prevX = pv[offset + prevK];
-        int prevY = prevX - prevK;
-        int startX = prevK == k + 1 ? prevX : prevX + 1;
-        int startY = startX - k;
-        while (cx > startX && cy > startY)
-        {
-          cx--;
-          cy--;
-          reversed.Add(new KeyValuePair<int, int>(aStart + cx, bStart + cy));
-        }
-        cx = prevX;
-        cy = prevY;
-      }
-      while (cx > 0 && cy > 0)
-      {
-        cx--;
-        cy--;
-        reversed.Add(new KeyValuePair<int, int>(aStart + cx, bStart + cy));
-      }
-      for (int i = reversed.Count - 1; i >= 0; i--)
-        matches.Add(reversed[i]);
+      // Not reached: paths of length max always meet. The whole range would count as changed.
+      startX = endX = a1;
+      startY = endY = b1;
+      return false;
     }
 
     #endregion
