@@ -2,7 +2,8 @@
 // written from its callers: 005 wraps its language parsers as IWrappedParser (a token stream with
 // the token's kind, text and line) and hands them to the engine through a CodeLexicalParser; plain
 // text goes through TextLexicalParser. The options tell a wrapped parser what to report as white
-// space (ignored) and how to fold case.
+// space (ignored) and how to fold case; SymbolComparisonType (Devart.Shell) is the level of the
+// comparison inside changed lines.
 using System;
 using System.Text;
 

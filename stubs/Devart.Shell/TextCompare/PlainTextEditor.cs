@@ -3,7 +3,9 @@
 // WinForms editor with line numbers, caret and selection, typing, clipboard, undo and redo, scroll
 // bars, coloured spans (Markers), and a TextPainted event raised after the background is painted and
 // before the text, where the comparison draws its blocks. There is no syntax colouring, outlining or
-// language service: CanParse, CanOutlining and CanGotoDefinition answer false.
+// language service: CanParse, CanOutlining and CanGotoDefinition answer false. The editor service
+// that makes it (Devart.Shell.Services) and the line hiding it offers (Devart.Shell.TextEditor.Interfaces)
+// are here too.
 using System;
 using System.Collections;
 using System.Collections.Generic;

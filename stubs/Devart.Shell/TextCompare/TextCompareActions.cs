@@ -2,7 +2,8 @@
 // from their callers: 001 binds commands to them by type, 005 registers some and derives from
 // SymbolComparisonAction, SmartCollapseAction and OpenFileBaseAction. They act on the control that
 // the service provider gives them: navigation between changes and conflicts, merging the change at
-// the caret between neighbouring panes, swapping panes, view modes and layout, and options.
+// the caret between neighbouring panes, swapping panes, view modes and layout, and options;
+// OpenFileBaseAction (Devart.Shell.Actions) opens a file into a pane.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
