@@ -371,6 +371,9 @@ namespace Devart.Shell.TextCompare
       shownLines = null;
       undoManager.Record(new TextUndoManager.Edit { Start = start, OldText = oldText, NewText = text, CaretBefore = caretBefore, CaretAfter = newEnd });
       modified = true;
+      // The caret and the selection's other end stay inside the text (an edit elsewhere may shorten it).
+      caret = Clamp(caret);
+      anchor = Clamp(anchor);
       UpdateScrollBars();
       Invalidate();
       TextChangedEventHandler handler = TextChanged;
