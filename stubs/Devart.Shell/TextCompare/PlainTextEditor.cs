@@ -3,7 +3,9 @@
 // WinForms editor with line numbers, caret and selection, typing, clipboard, undo and redo, scroll
 // bars, coloured spans (Markers), and a TextPainted event raised after the background is painted and
 // before the text, where the comparison draws its blocks. There is no syntax colouring, outlining or
-// language service: CanParse, CanOutlining and CanGotoDefinition answer false.
+// language service: CanParse, CanOutlining and CanGotoDefinition answer false. The editor service
+// that makes it (Devart.Shell.Services) and the line hiding it offers (Devart.Shell.TextEditor.Interfaces)
+// are here too.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -369,6 +371,9 @@ namespace Devart.Shell.TextCompare
       shownLines = null;
       undoManager.Record(new TextUndoManager.Edit { Start = start, OldText = oldText, NewText = text, CaretBefore = caretBefore, CaretAfter = newEnd });
       modified = true;
+      // The caret and the selection's other end stay inside the text (an edit elsewhere may shorten it).
+      caret = Clamp(caret);
+      anchor = Clamp(anchor);
       UpdateScrollBars();
       Invalidate();
       TextChangedEventHandler handler = TextChanged;
@@ -646,8 +651,10 @@ namespace Devart.Shell.TextCompare
       hScroll.Minimum = 0;
       hScroll.LargeChange = columns;
       hScroll.SmallChange = 1;
-      hScroll.Maximum = Math.Max(0, width + columns - 1);
-      leftColumn = Math.Max(0, Math.Min(leftColumn, width));
+      // The widest line's end can be brought to the right edge.
+      hScroll.Maximum = Math.Max(0, width);
+      hScroll.Enabled = width > columns;
+      leftColumn = Math.Max(0, Math.Min(leftColumn, Math.Max(0, width - columns + 1)));
       if (hScroll.Value != leftColumn)
         hScroll.Value = Math.Min(leftColumn, hScroll.Maximum);
     }
