@@ -347,6 +347,15 @@ namespace Devart.Shell.Compare
 
     private void PathBoxDropDown(object sender, EventArgs e)
     {
+      FillHistory();
+    }
+
+    /// <summary>
+    /// The drop-down lists the side's history; filled when the box gets the focus too, since the
+    /// list is sized before the drop-down opens.
+    /// </summary>
+    private void FillHistory()
+    {
       string text = pathBox.Text;
       bool initial = showingInitial;
       pathBox.Items.Clear();
@@ -381,6 +390,7 @@ namespace Devart.Shell.Compare
 
     private void PathBoxEnter(object sender, EventArgs e)
     {
+      FillHistory();
       if (showingInitial && title.Length > 0)
       {
         SetText(initialPath);

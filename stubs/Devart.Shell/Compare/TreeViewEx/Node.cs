@@ -419,14 +419,14 @@ namespace Devart.Shell.Compare.TreeViewEx
 
     private void OnNodeChanged(Node node)
     {
-      tree.Invalidate();
+      tree.Repaint();
       if (UpdateNodeRequired != null)
         UpdateNodeRequired(node);
     }
 
     private void OnNodesChanged()
     {
-      tree.Invalidate();
+      tree.Repaint();
       if (UpdateNodesRequired != null)
         UpdateNodesRequired(this, EventArgs.Empty);
     }

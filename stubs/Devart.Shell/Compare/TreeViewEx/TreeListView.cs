@@ -190,26 +190,43 @@ namespace Devart.Shell.Compare.TreeViewEx
       if (updateCount > 0)
         updateCount--;
       if (updateCount == 0)
-      {
-        UpdateScrollBars();
-        Invalidate();
-      }
+        RefreshLayout();
     }
 
     internal void OnStructureChanged()
     {
       rowsDirty = true;
       if (updateCount == 0)
-      {
-        UpdateScrollBars();
-        Invalidate();
-      }
+        RefreshLayout();
     }
 
     internal void InvalidateNodes()
     {
       if (updateCount == 0)
+        Repaint();
+    }
+
+    /// <summary>
+    /// Invalidates from any thread: a change made on another thread than the window's is
+    /// repainted on the window's thread, as Windows does for a window invalidated from elsewhere.
+    /// </summary>
+    internal void Repaint()
+    {
+      if (IsHandleCreated && InvokeRequired)
+        BeginInvoke(new MethodInvoker(Repaint));
+      else
         Invalidate();
+    }
+
+    private void RefreshLayout()
+    {
+      if (IsHandleCreated && InvokeRequired)
+      {
+        BeginInvoke(new MethodInvoker(RefreshLayout));
+        return;
+      }
+      UpdateScrollBars();
+      Invalidate();
     }
 
     internal void OnNodesRemoved(Node[] removed)
