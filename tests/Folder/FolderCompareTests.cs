@@ -262,6 +262,32 @@ namespace Devart.Tests.Folder
         }
 
         [Fact]
+        public void RefreshShowsAChangeMadeOnDisk()
+        {
+            MakeFolders();
+            Open();
+
+            File.WriteAllText(Path.Combine(Right, "same.txt"), "changed");
+            Execute<RefreshAction>();
+
+            Assert.Equal(ComparisonState.Modified, State("same.txt"));
+        }
+
+        [Fact]
+        public void NextDifferenceGoesFromTheFocusedRowToTheNextDifferingFile()
+        {
+            MakeFolders();
+            Open();
+
+            // Rows: mod.txt, same.txt, dir, dir/inner.txt, left.txt, right.txt; folders and equal files are passed over.
+            Select("same.txt");
+            Execute<NavigateToNextAction>();
+            Assert.Same(Rows()["dir/inner.txt"], control.ActiveTreeView.FocusedNode);
+            Execute<NavigateToNextAction>();
+            Assert.Same(Rows()["left.txt"], control.ActiveTreeView.FocusedNode);
+        }
+
+        [Fact]
         public void HidingEmptyFoldersDropsAnEmptyPairThatFollowsAFolderWithFiles()
         {
             // A pair seen after a sibling that holds files must still be dropped when it holds none.
