@@ -466,6 +466,7 @@ internal sealed class FolderCompareEngine
 			{
 				if (whitespaceCount >= line.Length) // empty/whitespace line
 				{
+					builder.Length = 0;
 					continue;
 				}
 			}

@@ -304,6 +304,21 @@ namespace Devart.Tests.Folder
         }
 
         [Fact]
+        public void RulesBasedCompareIgnoringLineBreaksPassesOverABlankLineOfSpaces()
+        {
+            Write("L/a.txt", "x\n\ny\n");
+            Write("R/a.txt", "x\n   \ny\n");
+            Open();
+            control.Options.BeginUpdate();
+            control.Options.CompareContentMode = CompareContentMode.RulesBased;
+            control.Options.CompareContentRulesBasedIgnoreLineBreaks = true;
+            control.Options.EndUpdate();
+            WaitIdle();
+
+            Assert.Equal(ComparisonState.Identical, State("a.txt"));
+        }
+
+        [Fact]
         public void SizesFormatAsBytesUpToOneKilobyte()
         {
             FileSizeFormatProvider provider = new FileSizeFormatProvider();
