@@ -112,7 +112,6 @@ namespace Devart.Shell.Compare
       "All files (*.*)|*.*"
     };
 
-    private readonly IocServiceProvider serviceProvider;
     private readonly BrowseControlMode mode;
     private readonly PathChoosing pathChoosing;
     private readonly ComboBox pathBox;
@@ -123,12 +122,12 @@ namespace Devart.Shell.Compare
     private bool showingInitial = true;
     private bool settingText;
 
+    /// <param name="serviceProvider">The comparison's services; the bar itself needs none of them.</param>
     /// <param name="unitIndex">The side's slot in PathHistoryStore (0 first).</param>
     /// <param name="showNotifications">Whether NotificationPanel is shown.</param>
     public BrowseControl(IocServiceProvider serviceProvider, BrowseControlMode mode, int unitIndex, bool showNotifications,
       PathChoosing pathChoosing, Parameters parameters)
     {
-      this.serviceProvider = serviceProvider;
       this.mode = mode;
       this.pathChoosing = pathChoosing;
       UnitIndex = unitIndex;

@@ -124,7 +124,7 @@ namespace Devart.Shell.Compare.TreeViewEx
           return;
         focusedNode = value;
         anchorNode = value;
-        Invalidate();
+        Repaint();
         if (AfterSelect != null)
           AfterSelect(value);
       }
@@ -340,9 +340,9 @@ namespace Devart.Shell.Compare.TreeViewEx
       if (value == topRow)
         return;
       topRow = value;
-      if (vScrollBar.Visible && vScrollBar.Value != value && value <= vScrollBar.Maximum)
+      if (vScrollBar.Visible && vScrollBar.Value != value && value <= vScrollBar.Maximum && !InvokeRequired)
         vScrollBar.Value = value;
-      Invalidate();
+      Repaint();
       if (VScrollChanged != null)
         VScrollChanged(0, value);
     }
