@@ -262,6 +262,32 @@ namespace Devart.Tests.Folder
         }
 
         [Fact]
+        public void RefreshShowsAChangeMadeOnDisk()
+        {
+            MakeFolders();
+            Open();
+
+            File.WriteAllText(Path.Combine(Right, "same.txt"), "changed");
+            Execute<RefreshAction>();
+
+            Assert.Equal(ComparisonState.Modified, State("same.txt"));
+        }
+
+        [Fact]
+        public void NextDifferenceGoesFromTheFocusedRowToTheNextDifferingFile()
+        {
+            MakeFolders();
+            Open();
+
+            // Rows: mod.txt, same.txt, dir, dir/inner.txt, left.txt, right.txt; folders and equal files are passed over.
+            Select("same.txt");
+            Execute<NavigateToNextAction>();
+            Assert.Same(Rows()["dir/inner.txt"], control.ActiveTreeView.FocusedNode);
+            Execute<NavigateToNextAction>();
+            Assert.Same(Rows()["left.txt"], control.ActiveTreeView.FocusedNode);
+        }
+
+        [Fact]
         public void HidingEmptyFoldersDropsAnEmptyPairThatFollowsAFolderWithFiles()
         {
             // A pair seen after a sibling that holds files must still be dropped when it holds none.
@@ -275,6 +301,21 @@ namespace Devart.Tests.Folder
 
             Assert.True(Rows().ContainsKey("a/f.txt"));
             Assert.False(Rows().ContainsKey("b"));
+        }
+
+        [Fact]
+        public void RulesBasedCompareIgnoringLineBreaksPassesOverABlankLineOfSpaces()
+        {
+            Write("L/a.txt", "x\n\ny\n");
+            Write("R/a.txt", "x\n   \ny\n");
+            Open();
+            control.Options.BeginUpdate();
+            control.Options.CompareContentMode = CompareContentMode.RulesBased;
+            control.Options.CompareContentRulesBasedIgnoreLineBreaks = true;
+            control.Options.EndUpdate();
+            WaitIdle();
+
+            Assert.Equal(ComparisonState.Identical, State("a.txt"));
         }
 
         [Fact]

@@ -118,7 +118,6 @@ namespace Devart.Shell.Compare
       "All files (*.*)|*.*"
     };
 
-    private readonly IocServiceProvider serviceProvider;
     private readonly BrowseControlMode mode;
     private readonly PathChoosing pathChoosing;
     private readonly ComboBox pathBox;
@@ -129,12 +128,12 @@ namespace Devart.Shell.Compare
     private bool showingInitial = true;
     private bool settingText;
 
+    /// <param name="serviceProvider">The comparison's services; the bar itself needs none of them.</param>
     /// <param name="unitIndex">The side's slot in PathHistoryStore (0 first).</param>
     /// <param name="showNotifications">Whether NotificationPanel is shown.</param>
     public BrowseControl(IocServiceProvider serviceProvider, BrowseControlMode mode, int unitIndex, bool showNotifications,
       PathChoosing pathChoosing, Parameters parameters)
     {
-      this.serviceProvider = serviceProvider;
       this.mode = mode;
       this.pathChoosing = pathChoosing;
       UnitIndex = unitIndex;
@@ -353,6 +352,15 @@ namespace Devart.Shell.Compare
 
     private void PathBoxDropDown(object sender, EventArgs e)
     {
+      FillHistory();
+    }
+
+    /// <summary>
+    /// The drop-down lists the side's history; filled when the box gets the focus too, since the
+    /// list is sized before the drop-down opens.
+    /// </summary>
+    private void FillHistory()
+    {
       string text = pathBox.Text;
       bool initial = showingInitial;
       pathBox.Items.Clear();
@@ -387,6 +395,7 @@ namespace Devart.Shell.Compare
 
     private void PathBoxEnter(object sender, EventArgs e)
     {
+      FillHistory();
       if (showingInitial && title.Length > 0)
       {
         SetText(initialPath);

@@ -124,7 +124,7 @@ namespace Devart.Shell.Compare.TreeViewEx
           return;
         focusedNode = value;
         anchorNode = value;
-        Invalidate();
+        Repaint();
         if (AfterSelect != null)
           AfterSelect(value);
       }
@@ -190,26 +190,43 @@ namespace Devart.Shell.Compare.TreeViewEx
       if (updateCount > 0)
         updateCount--;
       if (updateCount == 0)
-      {
-        UpdateScrollBars();
-        Invalidate();
-      }
+        RefreshLayout();
     }
 
     internal void OnStructureChanged()
     {
       rowsDirty = true;
       if (updateCount == 0)
-      {
-        UpdateScrollBars();
-        Invalidate();
-      }
+        RefreshLayout();
     }
 
     internal void InvalidateNodes()
     {
       if (updateCount == 0)
+        Repaint();
+    }
+
+    /// <summary>
+    /// Invalidates from any thread: a change made on another thread than the window's is
+    /// repainted on the window's thread, as Windows does for a window invalidated from elsewhere.
+    /// </summary>
+    internal void Repaint()
+    {
+      if (IsHandleCreated && InvokeRequired)
+        BeginInvoke(new MethodInvoker(Repaint));
+      else
         Invalidate();
+    }
+
+    private void RefreshLayout()
+    {
+      if (IsHandleCreated && InvokeRequired)
+      {
+        BeginInvoke(new MethodInvoker(RefreshLayout));
+        return;
+      }
+      UpdateScrollBars();
+      Invalidate();
     }
 
     internal void OnNodesRemoved(Node[] removed)
@@ -323,9 +340,9 @@ namespace Devart.Shell.Compare.TreeViewEx
       if (value == topRow)
         return;
       topRow = value;
-      if (vScrollBar.Visible && vScrollBar.Value != value && value <= vScrollBar.Maximum)
+      if (vScrollBar.Visible && vScrollBar.Value != value && value <= vScrollBar.Maximum && !InvokeRequired)
         vScrollBar.Value = value;
-      Invalidate();
+      Repaint();
       if (VScrollChanged != null)
         VScrollChanged(0, value);
     }
