@@ -6,9 +6,19 @@ using Devart.FileCompare;
 using Devart.IoC;
 using Devart.Shell.Compare;
 using Devart.Shell.TextCompare;
+using Xunit;
 
 namespace Devart.Tests.Files
 {
+    /// <summary>
+    /// The file comparison tests build WinForms controls in the test process, which Mono's drawing
+    /// can't share with another thread doing the same (the GUI tests): they run alone.
+    /// </summary>
+    [CollectionDefinition("FileCompare", DisableParallelization = true)]
+    public class FileCompareCollection
+    {
+    }
+
     /// <summary>
     /// A FileCompareControl in a form, with the services a host registers (as 001's
     /// FileCompareDocumentView has them): panes are plain editors loaded from the files, the

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Devart.Tests.Files
 {
-    [Collection("GlobalServices")]
+    [Collection("FileCompare")]
     public class FileCompareTests
     {
         static List<string> Changes(CompareUnit unit)

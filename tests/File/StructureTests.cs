@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Devart.Tests.Files
 {
-    [Collection("GlobalServices")]
+    [Collection("FileCompare")]
     public class StructureTests
     {
         const string SourceCs = @"using System;
