@@ -3,7 +3,9 @@
 // WinForms editor with line numbers, caret and selection, typing, clipboard, undo and redo, scroll
 // bars, coloured spans (Markers), and a TextPainted event raised after the background is painted and
 // before the text, where the comparison draws its blocks. There is no syntax colouring, outlining or
-// language service: CanParse, CanOutlining and CanGotoDefinition answer false.
+// language service: CanParse, CanOutlining and CanGotoDefinition answer false. The editor service
+// that makes it (Devart.Shell.Services) and the line hiding it offers (Devart.Shell.TextEditor.Interfaces)
+// are here too.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -195,6 +197,7 @@ namespace Devart.Shell.TextCompare
     private Point anchor;
     private int topLine;
     private List<int> shownLines;
+    private bool settingScrollBars;
     private int leftColumn;
     private float charWidth = 8;
     private int lineHeight = 16;
@@ -219,8 +222,8 @@ namespace Devart.Shell.TextCompare
       hScroll.Dock = DockStyle.Bottom;
       vScroll.Cursor = Cursors.Default;
       hScroll.Cursor = Cursors.Default;
-      vScroll.ValueChanged += delegate { if (topLine != vScroll.Value) { topLine = vScroll.Value; Invalidate(); RaiseScrollChanged(true); } };
-      hScroll.ValueChanged += delegate { if (leftColumn != hScroll.Value) { leftColumn = hScroll.Value; Invalidate(); RaiseScrollChanged(false); } };
+      vScroll.ValueChanged += delegate { if (!settingScrollBars && topLine != vScroll.Value) { topLine = vScroll.Value; Invalidate(); RaiseScrollChanged(true); } };
+      hScroll.ValueChanged += delegate { if (!settingScrollBars && leftColumn != hScroll.Value) { leftColumn = hScroll.Value; Invalidate(); RaiseScrollChanged(false); } };
       Controls.Add(vScroll);
       Controls.Add(hScroll);
       SymbolsPrecisionBackgroundColor = Color.FromArgb(96, 0, 120, 215);
@@ -253,7 +256,12 @@ namespace Devart.Shell.TextCompare
     public override string Text
     {
       get { return string.Join(Environment.NewLine, lines.ToArray()); }
-      set { ReplaceText(Point.Empty, EndPosition, value ?? string.Empty); }
+      // Setting the text is the program's doing, so it is not refused while read-only.
+      set
+      {
+        ApplyEdit(Point.Empty, EndPosition, value ?? string.Empty);
+        SetCaret(Point.Empty, false);
+      }
     }
 
     private Point EndPosition
@@ -363,6 +371,9 @@ namespace Devart.Shell.TextCompare
       shownLines = null;
       undoManager.Record(new TextUndoManager.Edit { Start = start, OldText = oldText, NewText = text, CaretBefore = caretBefore, CaretAfter = newEnd });
       modified = true;
+      // The caret and the selection's other end stay inside the text (an edit elsewhere may shorten it).
+      caret = Clamp(caret);
+      anchor = Clamp(anchor);
       UpdateScrollBars();
       Invalidate();
       TextChangedEventHandler handler = TextChanged;
@@ -613,6 +624,20 @@ namespace Devart.Shell.TextCompare
     {
       if (updateCount > 0)
         return;
+      settingScrollBars = true;
+      try
+      {
+        SetScrollBars();
+      }
+      finally
+      {
+        settingScrollBars = false;
+      }
+    }
+
+    /// <summary>The scroll bars follow the text's size and the scroll positions (which they do not change).</summary>
+    private void SetScrollBars()
+    {
       int visible = VisibleLines;
       vScroll.Minimum = 0;
       vScroll.LargeChange = visible;
@@ -626,8 +651,10 @@ namespace Devart.Shell.TextCompare
       hScroll.Minimum = 0;
       hScroll.LargeChange = columns;
       hScroll.SmallChange = 1;
-      hScroll.Maximum = Math.Max(0, width + columns - 1);
-      leftColumn = Math.Max(0, Math.Min(leftColumn, width));
+      // The widest line's end can be brought to the right edge.
+      hScroll.Maximum = Math.Max(0, width);
+      hScroll.Enabled = width > columns;
+      leftColumn = Math.Max(0, Math.Min(leftColumn, Math.Max(0, width - columns + 1)));
       if (hScroll.Value != leftColumn)
         hScroll.Value = Math.Min(leftColumn, hScroll.Maximum);
     }
@@ -680,9 +707,17 @@ namespace Devart.Shell.TextCompare
         if (position == topLine)
           return;
         topLine = position;
-        if (vScroll.Maximum < position)
-          vScroll.Maximum = position;
-        vScroll.Value = position;
+        settingScrollBars = true;
+        try
+        {
+          if (vScroll.Maximum < position)
+            vScroll.Maximum = position;
+          vScroll.Value = position;
+        }
+        finally
+        {
+          settingScrollBars = false;
+        }
       }
       else
       {
@@ -690,9 +725,17 @@ namespace Devart.Shell.TextCompare
         if (position == leftColumn)
           return;
         leftColumn = position;
-        if (hScroll.Maximum < position)
-          hScroll.Maximum = position;
-        hScroll.Value = position;
+        settingScrollBars = true;
+        try
+        {
+          if (hScroll.Maximum < position)
+            hScroll.Maximum = position;
+          hScroll.Value = position;
+        }
+        finally
+        {
+          settingScrollBars = false;
+        }
       }
       Invalidate();
       RaiseScrollChanged(vertical);
@@ -970,6 +1013,7 @@ namespace Devart.Shell.TextCompare
         case Keys.End:
         case Keys.PageUp:
         case Keys.PageDown:
+        case Keys.Enter:
           return true;
       }
       return base.IsInputKey(keyData);
