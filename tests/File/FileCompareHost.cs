@@ -57,6 +57,11 @@ namespace Devart.Tests.Files
             var compared = new ComparedFile[files.Length];
             for (int i = 0; i < files.Length; i++)
                 compared[i] = new ComparedFile(files[i]);
+            return Open(compared);
+        }
+
+        public FileCompareControl Open(params ComparedFile[] compared)
+        {
             Control = new FileCompareControl(Services, new ComparedArgs(null, null, ComparisonLayout.RightToLeft, compared), new BrowseControl.Parameters(true));
             Control.Dock = DockStyle.Fill;
             Form.Controls.Add(Control);

@@ -38,6 +38,19 @@ namespace Devart.Tests.Files
         }
 
         [Fact]
+        public void TwoRevisionsInTemporaryFilesCanBeCompared()
+        {
+            using (var host = new FileCompareHost())
+            {
+                var control = host.Open(
+                    new ComparedFile(host.Write("r1.txt", "one\n"), "r1", ".txt", Devart.Shell.Compare.ComparedItemType.TempFile, true),
+                    new ComparedFile(host.Write("r2.txt", "two\n"), "r2", ".txt", Devart.Shell.Compare.ComparedItemType.TempFile, true));
+                Assert.Equal("r1 - r2", control.DocumentName);
+                Assert.Contains("Modified@0-1", Changes(host.Unit(UnitIndex.First)));
+            }
+        }
+
+        [Fact]
         public void BrowseActionLoadsAnotherFileIntoThePane()
         {
             using (var host = new FileCompareHost())

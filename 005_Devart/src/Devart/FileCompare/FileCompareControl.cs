@@ -711,14 +711,14 @@ namespace Devart.FileCompare
     private sealed class FileChangeTracker
     {
       private readonly FileCompareControl owner;
-      private readonly Dictionary<ComparedItemType, DateTime> documentsActualInfo;
+      private readonly Dictionary<string, DateTime> documentsActualInfo;
 
       #region Constructors
 
       public FileChangeTracker(FileCompareControl owner)
       {
         this.owner = owner;
-        this.documentsActualInfo = new Dictionary<ComparedItemType, DateTime>();
+        this.documentsActualInfo = new Dictionary<string, DateTime>();
         this.InitializeDocumentsTracking();
       }
 
@@ -759,7 +759,7 @@ namespace Devart.FileCompare
           {
             if (IsComparedFileSignificant(file) && File.Exists(file.File))
             {
-              DateTime actualInfo = this.documentsActualInfo[file.Type];
+              DateTime actualInfo = this.documentsActualInfo[file.File];
               DateTime info = this.GetFileInfo(file);
               if (actualInfo != info)
               {
@@ -820,8 +820,8 @@ namespace Devart.FileCompare
       }
 
       /// <summary>
-      /// Write times are keyed by item Type, so each Type can be tracked only once. Dictionary.Add
-      /// throws on a second item of the same Type.
+      /// Write times are keyed by file name, so two items of one type (two revisions in temporary
+      /// files) are both tracked.
       /// </summary>
       private void InitializeDocumentsTracking()
       {
@@ -831,7 +831,7 @@ namespace Devart.FileCompare
           {
             if (IsComparedFileSignificant(file))
             {
-              this.documentsActualInfo.Add(file.Type, this.GetFileInfo(file));
+              this.documentsActualInfo.Add(file.File, this.GetFileInfo(file));
             }
           }
         }
