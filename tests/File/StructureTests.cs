@@ -88,7 +88,7 @@ namespace Sample
         }
 
         [Fact]
-        public void VisualBasicModulesAndJavaScriptFunctionsGiveTheirMembers()
+        public void VisualBasicJavaAndJavaScriptFilesGiveTheirMembers()
         {
             using (var host = new FileCompareHost())
             {
@@ -104,6 +104,13 @@ namespace Sample
                 CodeElement jsTree = new SyntaxTreeStructureParser(js, control, host.Unit(UnitIndex.Second)).GetCodeTree();
                 Assert.Equal("Field:total@0-1 Method:add@1-5(Method:inner@2-3) Class:Box@5-8(Property:size@6-7)",
                     string.Join(" ", jsTree.Children.Select(Tree)));
+
+                string java = "package app;\npublic class Box extends Base {\n  private int size;\n  @Override\n  public int get(int i) { return size; }\n}\n";
+                control = host.Open(host.Write("Box.java", java), host.Write("Box2.java", java));
+                CodeElement javaTree = new SyntaxTreeStructureParser(java, control, host.Unit(UnitIndex.First)).GetCodeTree();
+                Assert.Equal("Namespace:app@0-1 Class:Box@1-6(Field:size@2-3 Method:get@3-5)",
+                    string.Join(" ", javaTree.Children.Select(Tree)));
+                Assert.True(((MethodDescription)Find(javaTree, "get").Description).IsOverride);
             }
         }
 
