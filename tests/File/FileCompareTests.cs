@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Devart.Tests.Files
 {
-    [Collection("GlobalServices")]
+    [Collection("FileCompare")]
     public class FileCompareTests
     {
         static List<string> Changes(CompareUnit unit)
@@ -34,6 +34,19 @@ namespace Devart.Tests.Files
                 Assert.DoesNotContain("Modified@1-2", Changes(host.Unit(UnitIndex.First)));
                 Assert.Contains("Added@3-4", Changes(host.Unit(UnitIndex.Second)));
                 control.Options.IgnoreCase = false;
+            }
+        }
+
+        [Fact]
+        public void TwoRevisionsInTemporaryFilesCanBeCompared()
+        {
+            using (var host = new FileCompareHost())
+            {
+                var control = host.Open(
+                    new ComparedFile(host.Write("r1.txt", "one\n"), "r1", ".txt", Devart.Shell.Compare.ComparedItemType.TempFile, true),
+                    new ComparedFile(host.Write("r2.txt", "two\n"), "r2", ".txt", Devart.Shell.Compare.ComparedItemType.TempFile, true));
+                Assert.Equal("r1 - r2", control.DocumentName);
+                Assert.Contains("Modified@0-1", Changes(host.Unit(UnitIndex.First)));
             }
         }
 
