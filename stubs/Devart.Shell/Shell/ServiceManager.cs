@@ -149,7 +149,9 @@ namespace Devart.Shell
         return;
       if (exception is System.Reflection.TargetInvocationException && exception.InnerException != null)
         exception = exception.InnerException;
-      if (exception is OperationAbortedException)
+      // An operation the user or the program stopped is no error (a worker thread is aborted when
+      // its work is started again).
+      if (exception is OperationAbortedException || exception is System.Threading.ThreadAbortException)
         return;
       TraceException(exception);
       string caption = shell != null ? shell.InitParameters.ApplicationName : Application.ProductName;
