@@ -113,9 +113,10 @@ namespace Devart.Shell.Compare
     }
 
     /// <summary>
-    /// With own captions for the Yes, No and OK buttons (null keeps the plain caption).
+    /// With own captions for the OK, Yes and No buttons (null keeps the plain caption); the callers
+    /// name them in that order (OK is the "never" answer, No the "this time" one).
     /// </summary>
-    public static DialogResult Show(string text, string caption, CustomMessageBoxButtons buttons, string yesText, string noText, string okText,
+    public static DialogResult Show(string text, string caption, CustomMessageBoxButtons buttons, string okText, string yesText, string noText,
       int helpTopic, CustomMessageBoxButtons defaultButton, MessageBoxIcon icon)
     {
       return new CustomMessageBox(text, caption, buttons, icon, yesText, noText, okText, helpTopic, null, defaultButton).ShowBox();

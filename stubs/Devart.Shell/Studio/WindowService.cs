@@ -435,10 +435,10 @@ namespace Devart.Shell.Studio
       shell.UIContextsService.SetActiveContexts(names);
     }
 
-    /// <summary>Takes a closed document's window away (a tab is removed).</summary>
+    /// <summary>Takes a closed document's window away (a tab is removed); the view controls it
+    /// shows go with it, before the document itself is disposed.</summary>
     internal void RemoveWindow(DocumentWindow window)
     {
-      window.DetachViews();
       if (activeWindow == window)
         activeWindow = null;
       if (window.TabPage != null)

@@ -42,6 +42,17 @@ namespace Devart.Shell.Compare.TreeViewEx
     private int resizeStartX;
     private int resizeStartWidth;
 
+    /// <summary>
+    /// As on .NET, a control leaves its parent when it is disposed, so the parent does not dispose
+    /// it a second time (Mono disposes every child it still holds).
+    /// </summary>
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing && Parent != null)
+        Parent.Controls.Remove(this);
+      base.Dispose(disposing);
+    }
+
     public TreeListView()
     {
       SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer |
