@@ -562,7 +562,9 @@ namespace Devart.CodeEditor
 		{
 			if (view.Control == null)
 			{
-				// Only one editor is kept; creating a view replaces the field with a new control.
+				// Only one editor is kept; creating a view replaces the field with a new control. The
+				// text is taken before, while it is still in textBuffer.
+				string text = GetText();
 				editor = new CodeEditor((ISyntaxEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.Synex));
 				editor.SetProperty("EOLVisible", false);
 				editor.TextChanged += new TextChangedEventHandler(OnTextChanged);
@@ -571,7 +573,7 @@ namespace Devart.CodeEditor
 				editor.Document = this;
 				// Text moved from textBuffer into the new editor is suppressed as a change.
 				loading = true;
-				editor.Text = GetText();
+				editor.Text = text;
 				loading = false;
 			}
 			view.Visible = true;

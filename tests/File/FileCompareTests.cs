@@ -132,9 +132,9 @@ namespace Devart.Tests.Files
             // the same file twice is compared with an empty pane
             Assert.Equal(string.Empty, args.GetComparedFile(UnitIndex.Middle).File);
 
-            action.Opened = null;
+            // with no arguments a new comparison of two blank files opens
             Assert.True(action.Execute());
-            Assert.Null(action.Opened);
+            Assert.Equal(string.Empty, action.Opened.GetComparedFile(UnitIndex.Left).File);
         }
 
         [Fact]

@@ -16,47 +16,32 @@ using Xunit;
 
 namespace Devart.Tests.Gui
 {
-    /// <summary>
-    /// A module as the program's own: its commands come from CodeCompareUI.SetupUI.
-    /// </summary>
-    [Guid("3C1F2B7A-6D4E-4F1A-9B2C-8E7D6A5B4C3D")]
-    public sealed class ProbeModule : CommandTargetHelper, IModule
-    {
-        internal const string Group = "Compare:";
-        internal static readonly string NewFileCompare = new Guid(1148281089, 0, 0, new byte[8]).ToString();
-        internal static int Invoked;
-
-        public void SetupUI()
-        {
-            ServiceManager.Commands.RegisterCommandGroup(Group, typeof(ProbeModule).GUID);
-            CodeCompareUI.SetupUI();
-        }
-
-        public void Attach()
-        {
-            RegisterCommandHandlers(NewFileCompare, Group,
-                delegate(ICommand command, ref CommandStatus status, object argument) { Invoked++; status = CommandStatus.Executed; },
-                delegate(ICommand command, ref CommandStatus status, object argument) { command.Enabled = true; });
-        }
-
-        public void Detach() { }
-        public IToolWindowControl CreateToolWindowControl(Guid toolWindow) { return null; }
-        public object GetService(Guid serviceId) { return null; }
-    }
-
     [Collection("Ipc")]
     public class GuiTests
     {
+        /// <summary>
+        /// The shell with the program's modules, found beside the tests as beside the program.
+        /// </summary>
         private sealed class TestShell : StudioShell
         {
             public bool Invoked;
+            public string OpenedDocument;
 
-            public TestShell() : base(new StudioInitParameters(CodeCompareUtils.CreateProductInfo())) { }
+            public TestShell() : base(new StudioInitParameters(CodeCompareUtils.CreateProductInfo()))
+            {
+                // As the program starts it.
+                InitParameters.Features.CheckTrialOnFirstDocumentActivation = false;
+            }
 
             protected override void OnFirstIdle()
             {
-                ICommand command = ServiceManager.Commands.FindCommand(ProbeModule.Group, ProbeModule.NewFileCompare);
+                // The comparison module's "new file comparison" command, added by CodeCompareUI.SetupUI.
+                ICommand command = ServiceManager.Commands.FindCommand("Compare:", new Guid(1148281089, 0, 0, new byte[8]).ToString());
                 Invoked = command != null && ServiceManager.Commands.InvokeCommand(command, null);
+                IDocument document = ServiceManager.Documents.ActiveDocument;
+                OpenedDocument = document == null ? null : document.GetType().Name;
+                if (document != null)
+                    ServiceManager.Documents.CloseDocument(document, SaveOptions.NoSave);
                 ((Form)ServiceManager.GetService<IMainForm>()).Close();
             }
         }
@@ -65,9 +50,11 @@ namespace Devart.Tests.Gui
         public void CommandRegisteredBySetupUIReachesItsHandlerThroughTheShell()
         {
             GlobalServices.OptionsStorage.GetOptions<CodeCompareOptions>().StandaloneClosingBehavior = ClosingBehavior.Close;
-            using (var shell = new TestShell())
+            TestShell shell = new TestShell();
+            using (shell)
                 shell.Start();
-            Assert.Equal(1, ProbeModule.Invoked);
+            Assert.True(shell.Invoked);
+            Assert.Equal("FileCompareDocument", shell.OpenedDocument);
         }
 
         [Fact]

@@ -22,6 +22,14 @@ namespace Devart.Shell.Compare
       mainThreadControl = control;
     }
 
+    internal static void ReleaseMainThread()
+    {
+      Control control = mainThreadControl;
+      mainThreadControl = null;
+      if (control != null)
+        control.Dispose();
+    }
+
     public static object Invoke(Delegate method, params object[] args)
     {
       return Invoke(mainThreadControl, method, args);

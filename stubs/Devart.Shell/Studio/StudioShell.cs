@@ -321,6 +321,8 @@ namespace Devart.Shell.Studio
       updateTimer.Start();
       Application.Idle += Application_FirstIdle;
       Application.Run(mainForm);
+      // The main thread's message loop has ended: work is no longer handed to it.
+      Devart.Shell.Compare.SafeInvoker.ReleaseMainThread();
     }
 
     private void Application_FirstIdle(object sender, EventArgs e)

@@ -256,10 +256,12 @@ namespace Devart.Shell.TextCompare
     public override string Text
     {
       get { return string.Join(Environment.NewLine, lines.ToArray()); }
-      // Setting the text is the program's doing, so it is not refused while read-only.
+      // Setting the text is the program's doing, so it is not refused while read-only and, as
+      // with a text box, leaves the editor unmodified.
       set
       {
         ApplyEdit(Point.Empty, EndPosition, value ?? string.Empty);
+        modified = false;
         SetCaret(Point.Empty, false);
       }
     }

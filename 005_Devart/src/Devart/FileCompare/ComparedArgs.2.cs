@@ -1,10 +1,11 @@
 namespace Devart.FileCompare {
 	public partial class ComparedArgs {
 		/// <summary>
-		/// Initializes an empty set: no files, no close handler, no source control.
+		/// Initializes the set of a new comparison: two blank files (each opens as an unnamed
+		/// document), no close handler, no source control.
 		/// </summary>
 		public ComparedArgs()
-			: this(null, null, default(Devart.Shell.Compare.ComparisonLayout)) {
+			: this(null, null, default(Devart.Shell.Compare.ComparisonLayout), ComparedFile.Empty, ComparedFile.Empty) {
 		}
 	}
 }

@@ -157,6 +157,8 @@ namespace Devart.CodeCompare.Studio
     {
       if (notifyIcon != null)
       {
+        // The option handler shows the icon, so it goes with it.
+        GlobalServices.OptionsStorage.GetOptions<CodeCompareOptions>().OptionChanged -= IpcStudioModule_OptionChanged;
         notifyIcon.Dispose();
         notifyIcon = null;
       }
