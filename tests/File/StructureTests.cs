@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Devart.FileCompare;
+using Devart.Shell;
 using Devart.Shell.Compare;
 using Devart.Shell.TextCompare;
 using Xunit;
@@ -65,7 +66,7 @@ namespace Sample
         }
 
         [Fact]
-        public void CSharpMembersAreParsedLinkedAndTheMovedOneIsMarked()
+        public void CSharpMembersAreParsedLinkedComparedAndTheMovedOneIsMarked()
         {
             using (var host = new FileCompareHost())
             {
@@ -84,6 +85,13 @@ namespace Sample
                 List<StructureResult> results = StructureDiffBuilder.BuildResults(source, target,
                     StringSplitHelper.GetLines(SourceCs), StringSplitHelper.GetLines(TargetCs), map);
                 Assert.Contains(results, r => r.SourceScope.StartLine == 13 && r.TargetScope.StartLine == 8);
+
+                // the engine fills the pairs' states, which go up the trees as CodeComparer does it
+                new FastTextCompareEngine().CompareTexts(StringSplitHelper.GetLines(SourceCs), StringSplitHelper.GetLines(TargetCs),
+                    results, new TextLexicalParser(), new TextLexicalParser());
+                StatePropagator.PropagateState(source, ComparisonState.None);
+                Assert.Equal(ComparisonState.Identical, Find(source, "Area").ComparisonState);
+                Assert.Equal(ComparisonState.Modified, Find(source, "Draw").ComparisonState);
             }
         }
 
