@@ -75,10 +75,7 @@ namespace ICSharpCode.NRefactory
 				foreach (EnumMemberDeclarationSyntax m in enumSyntax.Members)
 				{
 					var field = RoslynParser.Place(new FieldDeclaration { Modifier = Modifiers.Public | Modifiers.Const, TypeReference = new TypeReference(declaration.Name) }, m);
-					var variable = RoslynParser.Place(new VariableDeclaration(m.Identifier.ValueText,
-						m.EqualsValue != null ? new Expression(m.EqualsValue.Value.ToString()) : null, field.TypeReference), m);
-					variable.Parent = field;
-					field.Fields.Add(variable);
+					RoslynParser.AddVariable(field, m.Identifier.ValueText, m.EqualsValue?.Value, field.TypeReference, m);
 					declaration.AddChild(field);
 				}
 				parent.AddChild(declaration);
@@ -198,10 +195,7 @@ namespace ICSharpCode.NRefactory
 				declaration.TypeReference = TypeReference.Parse(fieldSyntax.Declaration.Type.ToString());
 				foreach (VariableDeclaratorSyntax v in fieldSyntax.Declaration.Variables)
 				{
-					var variable = RoslynParser.Place(new VariableDeclaration(v.Identifier.ValueText,
-						v.Initializer != null ? new Expression(v.Initializer.Value.ToString()) : null, declaration.TypeReference), v);
-					variable.Parent = declaration;
-					declaration.Fields.Add(variable);
+					RoslynParser.AddVariable(declaration, v.Identifier.ValueText, v.Initializer?.Value, declaration.TypeReference, v);
 				}
 				parent.AddChild(declaration);
 			}

@@ -126,6 +126,14 @@ namespace ICSharpCode.NRefactory
 			return new Location(p.Character + 1, p.Line + 1);
 		}
 
+		/// <summary>A variable of the field, with its initializer text when it has one.</summary>
+		internal static void AddVariable(FieldDeclaration field, string name, SyntaxNode initializer, TypeReference type, SyntaxNode source)
+		{
+			var variable = Place(new VariableDeclaration(name, initializer != null ? new Expression(initializer.ToString()) : null, type), source);
+			variable.Parent = field;
+			field.Fields.Add(variable);
+		}
+
 		internal static T Place<T>(T node, SyntaxNode source) where T : AbstractNode
 		{
 			node.StartLocation = Start(source);

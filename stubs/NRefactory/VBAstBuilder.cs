@@ -81,10 +81,7 @@ namespace ICSharpCode.NRefactory
 				foreach (EnumMemberDeclarationSyntax m in enumBlock.Members.OfType<EnumMemberDeclarationSyntax>())
 				{
 					var field = RoslynParser.Place(new FieldDeclaration { Modifier = Modifiers.Public | Modifiers.Const, TypeReference = new TypeReference(declaration.Name) }, m);
-					var variable = RoslynParser.Place(new VariableDeclaration(m.Identifier.ValueText,
-						m.Initializer != null ? new Expression(m.Initializer.Value.ToString()) : null, field.TypeReference), m);
-					variable.Parent = field;
-					field.Fields.Add(variable);
+					RoslynParser.AddVariable(field, m.Identifier.ValueText, m.Initializer?.Value, field.TypeReference, m);
 					declaration.AddChild(field);
 				}
 				parent.AddChild(declaration);
@@ -199,10 +196,7 @@ namespace ICSharpCode.NRefactory
 						declaration.TypeReference = typeReference;
 					foreach (ModifiedIdentifierSyntax name in declarator.Names)
 					{
-						var variable = RoslynParser.Place(new VariableDeclaration(name.Identifier.ValueText,
-							declarator.Initializer != null ? new Expression(declarator.Initializer.Value.ToString()) : null, typeReference), name);
-						variable.Parent = declaration;
-						declaration.Fields.Add(variable);
+						RoslynParser.AddVariable(declaration, name.Identifier.ValueText, declarator.Initializer?.Value, typeReference, name);
 					}
 				}
 				parent.AddChild(declaration);

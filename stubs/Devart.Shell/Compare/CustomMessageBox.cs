@@ -76,7 +76,7 @@ namespace Devart.Shell.Compare
         CancelButton = control;
     }
 
-    private static Icon GetIcon(MessageBoxIcon icon)
+    internal static Icon GetIcon(MessageBoxIcon icon)
     {
       switch (icon)
       {

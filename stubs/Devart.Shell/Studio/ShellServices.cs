@@ -55,7 +55,7 @@ namespace Devart.Shell.Studio
         ShowInTaskbar = false;
 
         int left = margin;
-        Icon systemIcon = GetIcon(icon);
+        Icon systemIcon = Devart.Shell.Compare.CustomMessageBox.GetIcon(icon);
         if (systemIcon != null)
         {
           Controls.Add(new PictureBox { Image = systemIcon.ToBitmap(), Bounds = new Rectangle(margin, margin, 32, 32) });
@@ -95,18 +95,6 @@ namespace Devart.Shell.Studio
         ClientSize = new Size(width, top + buttonHeight + margin);
         if (AcceptButton != null)
           ActiveControl = (Control)AcceptButton;
-      }
-
-      private static Icon GetIcon(MessageBoxIcon icon)
-      {
-        switch (icon)
-        {
-          case MessageBoxIcon.Hand: return SystemIcons.Hand;
-          case MessageBoxIcon.Question: return SystemIcons.Question;
-          case MessageBoxIcon.Exclamation: return SystemIcons.Exclamation;
-          case MessageBoxIcon.Asterisk: return SystemIcons.Asterisk;
-          default: return null;
-        }
       }
     }
   }

@@ -709,17 +709,7 @@ namespace Devart.Shell.TextCompare
         if (position == topLine)
           return;
         topLine = position;
-        settingScrollBars = true;
-        try
-        {
-          if (vScroll.Maximum < position)
-            vScroll.Maximum = position;
-          vScroll.Value = position;
-        }
-        finally
-        {
-          settingScrollBars = false;
-        }
+        SetBarValue(vScroll, position);
       }
       else
       {
@@ -727,20 +717,25 @@ namespace Devart.Shell.TextCompare
         if (position == leftColumn)
           return;
         leftColumn = position;
-        settingScrollBars = true;
-        try
-        {
-          if (hScroll.Maximum < position)
-            hScroll.Maximum = position;
-          hScroll.Value = position;
-        }
-        finally
-        {
-          settingScrollBars = false;
-        }
+        SetBarValue(hScroll, position);
       }
       Invalidate();
       RaiseScrollChanged(vertical);
+    }
+
+    private void SetBarValue(ScrollBar bar, int position)
+    {
+      settingScrollBars = true;
+      try
+      {
+        if (bar.Maximum < position)
+          bar.Maximum = position;
+        bar.Value = position;
+      }
+      finally
+      {
+        settingScrollBars = false;
+      }
     }
 
     private static int VisualColumn(string line, int column)
