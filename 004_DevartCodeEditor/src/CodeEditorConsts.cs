@@ -8,7 +8,7 @@ namespace Devart.CodeEditor
 	/// </summary>
 	static class CodeEditorConsts
 	{
-		public const string CodeEditor = "CodeEditor";
+		public const string CodeEditor = MenuManager.Identifiers.CodeEditorBar;
 		public const string CodeEditorTarget = "Devart.CodeEditor";
 		public const string CommandBarItem = MenuManager.Identifiers.EditMenu;
 		public const string EditCodeCompletionBar = "EditCodeCompletion";

@@ -25,6 +25,7 @@ namespace Devart.Shell.CommonRes
     public static string WindowMenu { get { return "&Window"; } }
     public static string HelpMenu { get { return "&Help"; } }
     public static string StandardToolbar { get { return "Standard"; } }
+    public static string CodeEditorBar { get { return "Text Editor"; } }
 
     public static string FileNew { get { return "&New File"; } }
     public static string FileOpen { get { return "&Open File..."; } }

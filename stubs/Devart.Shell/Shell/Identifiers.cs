@@ -18,6 +18,7 @@ namespace Devart.Shell
       public const string ToolsMenu = "Tools";
       public const string WindowMenu = "Window";
       public const string HelpMenu = "Help";
+      public const string CodeEditorBar = "CodeEditor";
 
       public const string FileNew = "FileNew";
       public const string FileOpen = "FileOpen";

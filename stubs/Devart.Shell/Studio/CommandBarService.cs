@@ -311,6 +311,16 @@ namespace Devart.Shell.Studio
       return index >= 0 ? shell.ImageService.ImageList.Images[index] : null;
     }
 
+    /// <summary>Shows a popup bar that no menu holds (an editor's) as a context menu.</summary>
+    public void ShowContextMenu(string barName, Control control, Point location)
+    {
+      ContextMenuStrip menu = new ContextMenuStrip();
+      AddItems(menu.Items, barName, false, false);
+      UpdateItems(menu.Items);
+      menu.Closed += delegate { control.BeginInvoke((MethodInvoker)menu.Dispose); };
+      menu.Show(control, location);
+    }
+
     #endregion
 
     #region State

@@ -85,6 +85,9 @@ namespace Devart.Shell.Studio
       AddEditorCommand(Editor.CommentSelection, ShellRes.EditCommentSelection);
       AddEditorCommand(Editor.UncommentSelection, ShellRes.EditUncommentSelection);
       AddEditorCommand(Editor.GoToDefinition, ShellRes.EditGoToDefinition);
+      // The editor's own bars, which editor modules fill: its toolbar and the context menu it shows.
+      bars.AddCommandBar(CommandBarType.Toolbar, Ids.CodeEditorBar, ShellRes.CodeEditorBar, null, 40, true, null, null, Guid.Empty);
+      bars.AddCommandBar(CommandBarType.Popup, Editor.EditorContextMenu, null, null, 0, true, null, null, Guid.Empty);
 
       bars.AddCommandBar(CommandBarType.Popup, Ids.ViewToolbars, ShellRes.ViewToolbars, Ids.ViewMenu, 110, true, null, null, Guid.Empty);
       bars.SetFiller(Ids.ViewToolbars, FillToolbars);

@@ -16,6 +16,7 @@ using System.Windows.Forms;
 using System.Xml;
 using Devart.Shell.Interfaces;
 using Devart.Shell.LanguageService;
+using Devart.Shell.Studio;
 using Devart.Shell.TextEditor.Interfaces;
 using Devart.Shell.Utils;
 
@@ -1181,7 +1182,9 @@ namespace Devart.Shell.TextCompare
     {
       base.OnMouseUp(e);
       mouseSelecting = false;
-      RaiseMouseAction(TextMouseAction.MouseUp, e);
+      CommandBarService bars = ServiceManager.CommandBars as CommandBarService;
+      if (!RaiseMouseAction(TextMouseAction.MouseUp, e) && e.Button == MouseButtons.Right && bars != null)
+        bars.ShowContextMenu(ContextMenuManager.Identifiers.EditorContextMenu, this, e.Location);
     }
 
     protected override void OnMouseDoubleClick(MouseEventArgs e)
