@@ -27,7 +27,7 @@ namespace Devart.FolderCompare
       {
         if (comparer == null)
         {
-          string cmdFile = @"Contents\Apps\CodeCompare.exe";
+          string cmdFile = Path.Combine("Contents", "Apps", "CodeCompare.exe");
           string installPath = String.Empty;
           installPath = RegistryHelper.GetHKLM64StringValue(@"Software\Devart\Code Compare", "InstallDir");
           // {0} and {1} are the file paths and {2} and {3} the titles; the target title goes after
