@@ -12,9 +12,9 @@ internal static class Resources
   public const string SaveChangesQuestion = "Save changes to {0}?";
   public const string StatusReadyText = "Ready";
   public const string ViewOpenTextFilesMode = "Text";
-  // The command groups a comparison document gates: the shell's standard commands and the
-  // comparison commands (group B: file comparison, group C: folder comparison).
-  public const string StandardCommandsGroupGUIDstring = Devart.Shell.MenuManager.Identifiers.StandardCommandGroup;
+  // The command groups a comparison document gates are the comparison's own groups, as
+  // ShellStrings hands them to its commands (A standard, B merge, C navigation).
+  public const string StandardCommandsGroupGUIDstring = CodeCompareMonikerBase;
   public const string ComparisonCommandsGroupGUIDstring = "6c8e1d4a-3b1f-4f6e-9d0a-1a2b3c4d5e02";
   public const string MergeCommandsGroupGUIDstring = OpenDialogDescription;
   public const string NavigationCommandsGroupGUIDstring = AllFiles;

@@ -26,6 +26,8 @@ namespace Devart.Tests.Gui
         {
             public bool Invoked;
             public string OpenedDocument;
+            public bool ComparisonCommandEnabled = true;
+            public bool OptionsEnabled;
 
             public TestShell() : base(new StudioInitParameters(CodeCompareUtils.CreateProductInfo()))
             {
@@ -38,6 +40,10 @@ namespace Devart.Tests.Gui
                 // The comparison module's "new file comparison" command, added by CodeCompareUI.SetupUI.
                 ICommand command = ServiceManager.Commands.FindCommand("Compare:", new Guid(1148281089, 0, 0, new byte[8]).ToString());
                 Invoked = command != null && ServiceManager.Commands.InvokeCommand(command, null);
+                // With the comparison open and no licence, the trial gate disables the comparison's
+                // own commands and leaves the shell's.
+                ComparisonCommandEnabled = ServiceManager.Commands.UpdateCommand(command);
+                OptionsEnabled = ServiceManager.Commands.UpdateCommand(ServiceManager.Commands.FindCommand(MenuManager.Identifiers.StandardCommandGroup, MenuManager.Identifiers.ToolsOptions));
                 IDocument document = ServiceManager.Documents.ActiveDocument;
                 OpenedDocument = document == null ? null : document.GetType().Name;
                 if (document != null)
@@ -55,6 +61,75 @@ namespace Devart.Tests.Gui
                 shell.Start();
             Assert.True(shell.Invoked);
             Assert.Equal("FileCompareDocument", shell.OpenedDocument);
+            Assert.False(shell.ComparisonCommandEnabled);
+            Assert.True(shell.OptionsEnabled);
+        }
+
+        [Fact]
+        public void PairFromAFolderComparisonReachesTheGuiThroughTheInstalledLauncher()
+        {
+            // Installed as the README says: InstallDir in the machine registry, the launcher (built
+            // beside the tests) under Contents/Apps of a folder of its own.
+            string root = Path.Combine(Path.GetTempPath(), "inst-" + Guid.NewGuid().ToString("N"));
+            string key = Path.Combine(root, "LocalMachine", "software", "devart", "code compare");
+            Directory.CreateDirectory(key);
+            Directory.CreateDirectory(Path.Combine(root, "Contents"));
+            File.WriteAllText(Path.Combine(key, "values.xml"), "<values><value name=\"InstallDir\" type=\"string\">" + root + "</value></values>");
+            Process.Start("ln", "-s \"" + AppDomain.CurrentDomain.BaseDirectory + "\" \"" + Path.Combine(root, "Contents", "Apps") + "\"").WaitForExit();
+            string left = Path.Combine(root, "a.cs"), right = Path.Combine(root, "b.cs");
+            File.WriteAllText(left, "a");
+            File.WriteAllText(right, "b");
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", root);
+            // The comparer is made once, from the registry, on first use.
+            typeof(Devart.FolderCompare.CodeCompareFileComparer).GetField("comparer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+
+            SafeInvoker.SetCurrentThreadAsMain();
+            // A listener counts while its process shows a main window.
+            Form window = new Form();
+            window.Show();
+            PipeIdentifier listener = IPCService.InitializeListener(ListenerType.Standalone);
+            IpcCommand received = default(IpcCommand);
+            bool got = false;
+            // The launcher asks first whether the files can be opened (Ok), then sends them.
+            EventHandler<IpcCommandEventArgs> handler = (s, e) =>
+            {
+                e.Result = IpcResult.Ok;
+                if (e.Command.CommandType == IpcCommandType.CompareFiles)
+                {
+                    received = e.Command;
+                    got = true;
+                    e.Result = IpcResult.Processed;
+                }
+            };
+            bool launcherDone = false;
+            Devart.FolderCompare.CodeCompareFileComparer.Comparer.ComparisonCompleted += delegate { launcherDone = true; };
+            IPCService.IpcCommandReceived += handler;
+            try
+            {
+                for (int i = 0; i < 50 && !PipeClient.IsAlive(listener); i++)
+                    Thread.Sleep(100);
+                Devart.FolderCompare.CodeCompareFileComparer.Comparer.Compare(left, right, string.Empty, string.Empty, false, false);
+                for (int i = 0; i < 600 && !got; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(100);
+                }
+                Assert.True(got);
+                Assert.Equal(IpcCommandType.CompareFiles, received.CommandType);
+                Assert.Equal(left, received.Items[0].FileName);
+                Assert.Equal(right, received.Items[1].FileName);
+            }
+            finally
+            {
+                IPCService.IpcCommandReceived -= handler;
+                IPCService.FinalizeListener();
+                window.Close();
+                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", null);
+            }
+            // The launcher waits for the comparison until its listener goes away.
+            for (int i = 0; i < 300 && !launcherDone; i++)
+                Thread.Sleep(100);
+            Assert.True(launcherDone);
         }
 
         [Fact]

@@ -78,7 +78,7 @@ namespace Devart.Shell
     /// </summary>
     public static class VSShellConsts
     {
-      public const string EditListMembersCmd = "ListMembers";
+      public const string EditListMembersCmd = Devart.Shell.ContextMenuManager.Identifiers.InsertSnippet;
       public const string EditParameterInfoCmd = Devart.Shell.ContextMenuManager.Identifiers.ParameterInfo;
       public const string EditCompleteWordCmd = Devart.Shell.ContextMenuManager.Identifiers.CompleteWord;
       public const string EditQuickInfoCmd = Devart.Shell.ContextMenuManager.Identifiers.QuickInfo;
