@@ -4,6 +4,7 @@ namespace Devart.CodeCompare.Vs
     using System.Collections.Generic;
     using System.Drawing;
     using System.Runtime.CompilerServices;
+    using Devart.Common;
     using EnvDTE;
     using Microsoft.VisualStudio.Text.Editor;
 
@@ -17,7 +18,7 @@ namespace Devart.CodeCompare.Vs
         public const string TagName = "MarkerFormatDefinition/CodeCompareDiff";
 
         private static bool colorThemeChanged;
-        private static readonly Bank<ITextView, IDiffTagger> taggers = new Bank<ITextView, IDiffTagger>();
+        private static readonly WeakRefDictionary<ITextView, IDiffTagger> taggers = new WeakRefDictionary<ITextView, IDiffTagger>();
         private static Color markerColor = Color.FromArgb(190, 240, 255);
 
         /// <summary>
@@ -54,7 +55,7 @@ namespace Devart.CodeCompare.Vs
             // only once per session unless UpdateColor runs again.
             InitCheck();
 
-            return taggers.TryGetValue(textView);
+            return taggers.GetValue(textView);
         }
 
         private static void SetColorThemeProperties()

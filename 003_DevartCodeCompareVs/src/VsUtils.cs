@@ -9,6 +9,7 @@ namespace Devart.CodeCompare.Vs
     using Microsoft.VisualStudio.Shell.Interop;
     using System.Diagnostics;
     using Devart.Shell.Compare;
+    using Devart.Common;
 
     public static class VsUtils
     {
@@ -53,7 +54,7 @@ namespace Devart.CodeCompare.Vs
                 // or the version string does not start with a digit.
                 if (!vsVersion.HasValue)
                 {
-                    vsVersion = FileVersionInfo.GetVersionInfo(Process.GetCurrentProcess().MainModule.FileName).FileMajorPart;
+                    vsVersion = FileVersionInfo.GetVersionInfo(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName).FileMajorPart;
                 }
             }
 
@@ -169,7 +170,7 @@ namespace Devart.CodeCompare.Vs
             object pvar = null;
             // The property is cast only when the call succeeds, so a failed query counts as not
             // hidden.
-            return ErrorHandler.Succeeded(vsShell.GetProperty((int)__VSSPROPID.VSSPROPID_IsInHiddenMode, out pvar)) &&
+            return ErrorHandler.Succeeded(vsShell.GetProperty((int)__VSSPROPID.VSSPROPID_IsInCommandLineMode, out pvar)) &&
                 (bool)pvar;
         }
 
