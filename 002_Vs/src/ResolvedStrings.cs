@@ -175,6 +175,11 @@ internal static class ResolvedStrings
                     chars = -882098757 - seed - offset;
                     resourceName.Append((char)chars);
                     Stream resource = executing.GetManifestResourceStream(resourceName.ToString());
+                    // The hidden resource is not in this build: the id alone makes the placeholder.
+                    if (resource == null)
+                    {
+                        return new Guid(id, 0, 0, new byte[8]).ToString();
+                    }
 
                     int depth = 1;
                     StackTrace trace = new StackTrace(depth, false);

@@ -28,6 +28,10 @@ namespace Devart.Shell
     public int StartLine;
     public int EndColumn;
     public int EndLine;
+
+    /// <summary>The start and end as Points (X the column, Y the line), as the Visual Studio parts read them.</summary>
+    public Point Start { get { return new Point(StartColumn, StartLine); } }
+    public Point End { get { return new Point(EndColumn, EndLine); } }
   }
 
   public class TextChangedEventArgs : EventArgs

@@ -30,4 +30,14 @@ namespace Devart.CodeCompare.Ipc.Vs
             ZOrder = 5;
         }
     }
+
+    /// <summary>
+    /// The same format under the name DiffTag's marker type has in this build (hidden string
+    /// 551437647 gives the placeholder made from its id): the two names agree only once decoded.
+    /// </summary>
+    [Export(typeof(EditorFormatDefinition))]
+    [Name("20de454f-0000-0000-0000-000000000000")]
+    public class DiffTagFormatDefinitionByMarkerName : DiffTagFormatDefinition
+    {
+    }
 }

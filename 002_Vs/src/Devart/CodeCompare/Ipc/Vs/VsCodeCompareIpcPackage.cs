@@ -115,7 +115,7 @@ namespace Devart.CodeCompare.Ipc.Vs
                     // check runs just for accessible documents.
                     if (!VsDocumentUtils.IsDocumentAccessible(vsSolution, fullPath))
                       e.Result |= checkingFileResults[i];
-                    else if (IsDocumentInAProject(fullPath) == __VSDOCINPROJECT.DOCINPROJ_DocInExternalFiles)
+                    else if (IsDocumentInAProject(fullPath) == __VSDOCINPROJECT.DOCINPROJ_DocInExtFilesProject)
                       e.Result |= checkDocInProjectResults[i];
                   }
                 }
