@@ -31,8 +31,17 @@ namespace Devart.Shell.Utils.Misc
         }
         Array.Sort(types, (a, b) => string.CompareOrdinal(a.FullName, b.FullName));
         foreach (Type type in types)
-          if (IsModule(type))
-            result.Add(type);
+        {
+          // A type whose base can't load here (a WPF class under Mono) is no module.
+          try
+          {
+            if (IsModule(type))
+              result.Add(type);
+          }
+          catch (TypeLoadException)
+          {
+          }
+        }
       }
       return result;
     }
