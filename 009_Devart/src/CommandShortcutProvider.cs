@@ -17,7 +17,6 @@ using EnvDTE;
 using EnvDTE80;
 using Microsoft.VisualStudio.Text.Editor;
 using Microsoft.VisualStudio.Text.Outlining;
-using Devart.Shell.Text;
 
 #endregion
 

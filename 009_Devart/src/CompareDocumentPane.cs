@@ -351,7 +351,7 @@ internal abstract class CompareDocumentPane : UserControl,
   /// <exclude/>
   public int OnShellPropertyChange(int propid, object var)
   {
-    if (propid == (int)__VSSPROPID.VSSPROPID_IsInEditMode) {
+    if (propid == (int)__VSSPROPID.VSSPROPID_Zombie) {
       // For this property the shell passes a boxed bool.
       bool isInEditMode = (bool)var;
       // Status text and animation are refreshed only when the shell leaves edit mode.

@@ -13,6 +13,7 @@ using Devart.IoC;
 using Devart.CodeCompare;
 using Devart.CodeCompare.Vs;
 using Devart.Shell.Compare;
+using Devart.Common;
 using Devart.Shell.TextCompare;
 
 internal sealed class CompareFrameCoordinator : IDisposable

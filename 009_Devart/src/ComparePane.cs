@@ -129,12 +129,12 @@ internal sealed class ComparePane : CompareDocumentPane, IStructureNavigateProvi
 			return base.GetStatusText();
 	}
 
-	protected override bool IsInProgress()
+	protected override bool IsAnimationEnable()
 	{
 		if (_control != null)
 			return _control.InProgress;
 		else
-			return base.IsInProgress();
+			return base.IsAnimationEnable();
 	}
 
 	protected override void OnStatusChanged()

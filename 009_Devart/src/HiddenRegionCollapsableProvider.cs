@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Runtime.InteropServices;
 using Devart.Shell;
+using TextSpan = Microsoft.VisualStudio.TextManager.Interop.TextSpan;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.TextManager.Interop;
 
@@ -20,7 +21,7 @@ internal sealed class HiddenRegionCollapsableProvider : TextLinesTracker
         this.hiddenTextSession = hiddenTextSession;
     }
 
-    public override bool IsCollapsingSupported
+    public override bool IsEnabled
     {
         get { return true; }
     }
@@ -36,7 +37,7 @@ internal sealed class HiddenRegionCollapsableProvider : TextLinesTracker
 
         IVsEnumHiddenRegions enumerator;
         // A failure throws here, before the try, so there is no enumerator to release.
-        ErrorHandler.ThrowOnFailure(hiddenTextSession.EnumHiddenRegions(0u, 0u, wholeText, out enumerator));
+        ErrorHandler.ThrowOnFailure(hiddenTextSession.EnumHiddenRegions(0u, IntPtr.Zero, wholeText, out enumerator));
         try
         {
             uint cachedCount = regions != null ? (uint)regions.Count : 0u;

@@ -47,7 +47,7 @@ internal sealed class OutliningTracker
 					controller.bufferInfo.AddChanged(new EventHandler(OnCollapsableRegionChanged));
 					// A tracker whose buffer cannot collapse regions is not cached, so each attach
 					// builds a fresh one and its change events find no tracker.
-					if (rr.CanCollapseRegions())
+					if (rr.IsEnabled)
 						lines.Add(textLines, controller);
 				}
 			}

@@ -80,5 +80,5 @@ abstract class TextLinesTracker
 		}
 	}
 
-	public abstract bool HasOutlining();
+	public abstract bool IsEnabled { get; }
 }

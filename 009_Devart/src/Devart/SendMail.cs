@@ -138,7 +138,7 @@ namespace Devart
                 // dialog, so the user can review the message before it is sent.
                 lastError = MAPISendMail(IntPtr.Zero, windowHandle, ref message, 0x00000008, 0);
             } catch (Exception ex) {
-                ServiceManager.TraceException(null, ex);
+                ServiceManager.TraceException(ex);
             }
             // Freed only after the call; the message struct points into these blocks. fDeleteOld
             // was false when copying, so only the blocks themselves need freeing.

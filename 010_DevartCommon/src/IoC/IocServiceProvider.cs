@@ -9,7 +9,7 @@ namespace Devart.IoC {
   /// </summary>
   [Guid("44715e38-0000-0000-0000-000000000000")]
   public class IocServiceProvider : IocContainer, IServiceProvider {
-    private readonly IServiceProvider outerProvider;
+    private IServiceProvider outerProvider;
 
     public IocServiceProvider() : this(null) {
     }
@@ -24,6 +24,24 @@ namespace Devart.IoC {
 
     public void AddService(Type serviceType, object serviceInstance) {
       Add(serviceType, serviceInstance);
+    }
+
+    /// <summary>
+    /// Sets the host's provider, asked by GetService for what the container doesn't hold.
+    /// </summary>
+    public void SetParent(IServiceProvider parent) {
+      outerProvider = parent;
+    }
+
+    /// <summary>
+    /// With promote, a host provider that is a service container (a Visual Studio package) serves
+    /// the instance too.
+    /// </summary>
+    public void AddService(Type serviceType, object serviceInstance, bool promote) {
+      Add(serviceType, serviceInstance);
+      var container = outerProvider as System.ComponentModel.Design.IServiceContainer;
+      if (promote && container != null)
+        container.AddService(serviceType, serviceInstance, true);
     }
 
     public void RemoveService(Type serviceType) {

@@ -154,6 +154,8 @@ namespace Devart.Shell
       if (exception is OperationAbortedException || exception is System.Threading.ThreadAbortException)
         return;
       TraceException(exception);
+      if (Devart.Shell.Utils.UnhandledExceptionHelper.Terminated)
+        return;
       string caption = shell != null ? shell.InitParameters.ApplicationName : Application.ProductName;
       string text = exception is MessageException ? exception.Message : exception.GetType().Name + ": " + exception.Message;
       IWin32Window owner = null;

@@ -321,6 +321,20 @@ namespace Devart.Shell.TextCompare
       get { return activeUnit; }
     }
 
+    /// <summary>Activates the active pane, or the first when none is active yet.</summary>
+    public void Activate()
+    {
+      Activate(activeUnit != null ? unitsContainer.GetIndex(activeUnit) : UnitIndex.Left);
+    }
+
+    /// <summary>Repaints the comparison where it shows that editor's pane.</summary>
+    public void Invalidate(ITextEditor editor)
+    {
+      foreach (CompareUnit unit in unitsContainer)
+        if (unit.Editor == editor)
+          Invalidate(true);
+    }
+
     /// <summary>Activates the pane of that index (its editor takes the focus).</summary>
     public void Activate(UnitIndex unitIndex)
     {

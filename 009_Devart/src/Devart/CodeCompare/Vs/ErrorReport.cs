@@ -2,7 +2,6 @@ using System;
 using EnvDTE;
 using EnvDTE80;
 using System.Windows.Forms;
-using Devart.Shell.Serialization;
 using Devart.Shell;
 
 namespace Devart.CodeCompare.Vs

@@ -1,12 +1,8 @@
 using System;
-using Devart.CodeCompare.Utils.Vs.Builds;
 using Devart.FileCompare;
 using Devart.IoC;
 using Devart.Shell.Compare;
 using Microsoft.VisualStudio.Shell;
-using Devart.FolderCompare.FolderComparison;
-using Devart.FolderCompare.Main;
-using Devart.FolderCompare.Options;
 using Microsoft.VisualStudio.Shell.Interop;
 using System.Windows.Forms;
 using Devart.Shell.TextCompare;

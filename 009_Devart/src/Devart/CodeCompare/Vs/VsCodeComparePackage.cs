@@ -25,6 +25,7 @@ using Microsoft.VisualStudio.Text.Editor;
 using System.Windows.Media;
 using Devart.FileCompare;
 using Devart.IoC;
+using Devart.Common;
 
 namespace Devart.CodeCompare.Vs
 {
@@ -495,6 +496,21 @@ namespace Devart.CodeCompare.Vs
       PathHistoryStore.InitalizeStore(appDataPath);
     }
     #endregion
+
+    // The services, actions and editors of the package, the common services they resolve first;
+    // then the close confirmation of the host's main window.
+    protected override void Initialize()
+    {
+      base.Initialize();
+      ServiceProvider.Add(typeof(SelectionMonitor), new SelectionMonitor(ServiceProvider));
+      InitializeCommon();
+      InitializeServices();
+      InitializeActions();
+      RegisterEditorFactory(new VsFileCompareEditorFactory(ServiceProvider));
+      RegisterEditorFactory(new VsFolderCompareEditorFactory(ServiceProvider));
+      Devart.Shell.Compare.AppCloseListener.MainWindowClose += new System.ComponentModel.CancelEventHandler(AppCloseListener_MainWindowClose);
+      Devart.Shell.Compare.AppCloseListener.MainWindowDestroy += new EventHandler(AppCloseListener_MainWindowDestroy);
+    }
 
     #region ServiceProvider
     public IocServiceProvider ServiceProvider

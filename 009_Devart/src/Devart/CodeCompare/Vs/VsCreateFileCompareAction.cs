@@ -27,7 +27,7 @@ namespace Devart.CodeCompare.Vs
         /// </summary>
         protected override string GenerateMoniker()
         {
-            string tmpFileName = VsCreateActionUtils.GetDefaultDiffName("DiffTmp", ref _diffCounter, ".cmphdr");
+            string tmpFileName = VsCreateActionUtils.GetDefaultDiffName("DiffTmp", ref _diffCounter, ".cdiff");
             if (File.Exists(tmpFileName))
                 File.Delete(tmpFileName);
             File.Create(tmpFileName).Close();

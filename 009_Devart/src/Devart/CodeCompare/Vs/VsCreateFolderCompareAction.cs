@@ -36,7 +36,7 @@ namespace Devart.CodeCompare.Vs
                 compAgs = args[0] as ComparedArgs;
             else
                 compAgs = ComparedArgs.Empty;
-            string tmpFileName = VsCreateActionUtils.GetDefaultDiffName("DiffTmp", ref _diffCounter, ".cmphdr");
+            string tmpFileName = VsCreateActionUtils.GetDefaultDiffName("DiffTmp", ref _diffCounter, ".fdiff");
             if (File.Exists(tmpFileName))
                 File.Delete(tmpFileName);
             File.Create(tmpFileName).Close();

@@ -12,9 +12,8 @@ using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
 using Microsoft.VisualStudio.OLE.Interop;
 
-using Devart.CodeCompare.Utils.Vs;
-using Devart.CodeCompare.Vs.GuiLogic;
 using Devart.Shell.Compare;
+using Devart.Common;
 using Devart.FileCompare;
 
 namespace Devart.CodeCompare.Vs

@@ -6,10 +6,10 @@ using System.Windows.Forms;
 using Devart.IoC;
 using Devart.Shell.Compare;
 using Devart.Shell.Utils;
+using Devart.Common;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
-using Devart.CodeCompare.Utils;
 
 namespace Devart.CodeCompare.Vs
 {
@@ -287,7 +287,7 @@ namespace Devart.CodeCompare.Vs
         IVsWindowFrame parentWindowFrame = VsDocumentUtils.GetDocumentParentFrame(windowFrame);
 
         // This check gates only the compare page fallback, not the direct lookup.
-        bool mainWindowIsAlive = AppCloseListener.IsMainWindowAlive(System.Diagnostics.Process.GetCurrentProcess());
+        bool mainWindowIsAlive = AppCloseListener.Instance.IsMainWindowAlive(System.Diagnostics.Process.GetCurrentProcess());
 
         if (windowFrame != null)
         {
