@@ -41,7 +41,7 @@ internal sealed partial class ErrorReportWriter: ErrorHandlerBase
   /// </summary>
   public override void AddErrorReportText(ErrorReportInfoType infoType, StringBuilder sb, object sender, Exception ex, IProductInfo productInfo) {
     switch (infoType) {
-      case ErrorReportInfoType.ProductInfo:
+      case ErrorReportInfoType.General:
         ProductInfo(sb, productInfo);
         break;
       case ErrorReportInfoType.Exception:
