@@ -35,13 +35,13 @@ namespace Devart.IoC {
 
     /// <summary>
     /// With promote, a host provider that is a service container (a Visual Studio package) serves
-    /// the instance too.
+    /// the instance too, to those who ask the host for it.
     /// </summary>
     public void AddService(Type serviceType, object serviceInstance, bool promote) {
       Add(serviceType, serviceInstance);
       var container = outerProvider as System.ComponentModel.Design.IServiceContainer;
       if (promote && container != null)
-        container.AddService(serviceType, serviceInstance, true);
+        container.AddService(serviceType, serviceInstance, false);
     }
 
     public void RemoveService(Type serviceType) {

@@ -39,7 +39,7 @@ namespace Devart.Shell.Utils.Misc
 
     public static bool IsModule(Type type)
     {
-      return type.IsClass && !type.IsAbstract && typeof(IModule).IsAssignableFrom(type) && type.IsDefined(typeof(GuidAttribute), false);
+      return type.IsClass && !type.IsAbstract && type.IsDefined(typeof(GuidAttribute), false) && typeof(IModule).IsAssignableFrom(type);
     }
 
     private static List<Assembly> GetModuleAssemblies(Assembly entry, string folder)
