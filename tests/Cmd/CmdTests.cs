@@ -128,6 +128,8 @@ namespace Devart.Tests.Cmd
             {
                 IPCService.IpcCommandReceived -= handler;
                 IPCService.FinalizeListener();
+                // As the shell does when its loop ends, so later tests' windows get no work posted here.
+                typeof(SafeInvoker).GetMethod("ReleaseMainThread", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             }
         }
     }

@@ -83,8 +83,8 @@ namespace Devart.Tests.Gui
             // The comparer is made once, from the registry, on first use.
             typeof(Devart.FolderCompare.CodeCompareFileComparer).GetField("comparer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 
-            SafeInvoker.SetCurrentThreadAsMain();
-            // A listener counts while its process shows a main window.
+            // A listener counts while its process shows a main window; the commands it receives are
+            // handled on its pipe's thread.
             Form window = new Form();
             window.Show();
             PipeIdentifier listener = IPCService.InitializeListener(ListenerType.Standalone);

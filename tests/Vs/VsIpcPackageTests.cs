@@ -20,6 +20,8 @@ namespace Devart.Tests.Vs
             var package = new VsCodeCompareIpcPackage();
             typeof(VsCodeCompareIpcPackage).GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(package, null);
             Assert.Same(before, handlers.GetValue(null));
+            // The package's constructor made this thread the main one; the shell would release it.
+            typeof(Devart.Shell.Compare.SafeInvoker).GetMethod("ReleaseMainThread", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         }
     }
 }
