@@ -48,7 +48,7 @@ namespace Devart.Shell.Utils.Misc
 
     public static bool IsModule(Type type)
     {
-      return type.IsClass && !type.IsAbstract && type.IsDefined(typeof(GuidAttribute), false) && typeof(IModule).IsAssignableFrom(type);
+      return type.IsClass && !type.IsAbstract && typeof(IModule).IsAssignableFrom(type) && type.IsDefined(typeof(GuidAttribute), false);
     }
 
     private static List<Assembly> GetModuleAssemblies(Assembly entry, string folder)
