@@ -193,7 +193,10 @@ namespace Devart.FolderCompare
             FSecondTreeListView.TabPressed += new TabEventHandler(SecondTreeListViewTabPressed);
 
             // Each side runs InitAdapter and StartComparison in turn. The second call aborts the
-            // first call's thread, so one comparison of both folders remains.
+            // first call's thread, so one comparison of both folders remains. The target's adapter
+            // is there before the first call, since its comparison may reach both sides before the
+            // abort does.
+            InitAdapter(false);
             UpdateInterface(true);
             UpdateInterface(false);
         }

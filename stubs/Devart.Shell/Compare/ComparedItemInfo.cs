@@ -31,11 +31,11 @@ namespace Devart.Shell.Compare
   }
 
   /// <summary>
-  /// A value type; Empty is the default value, and two items are equal when all fields are.
+  /// A value type; Empty is an item with an empty path, and two items are equal when all fields are.
   /// </summary>
   public struct ComparedItemInfo : System.IEquatable<ComparedItemInfo>
   {
-    public static readonly ComparedItemInfo Empty = new ComparedItemInfo();
+    public static readonly ComparedItemInfo Empty = new ComparedItemInfo { FileName = string.Empty };
 
     public string FileName;
     public string Title;

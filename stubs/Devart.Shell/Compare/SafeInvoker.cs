@@ -9,7 +9,8 @@ namespace Devart.Shell.Compare
 {
   /// <summary>
   /// Runs delegates on the thread marked as main. Until a thread is marked, or from that thread
-  /// itself, the delegate runs directly.
+  /// itself, the delegate runs directly. A thread that runs no message loop takes the mark only
+  /// while no thread holds it.
   /// </summary>
   public static class SafeInvoker
   {
@@ -17,6 +18,8 @@ namespace Devart.Shell.Compare
 
     public static void SetCurrentThreadAsMain()
     {
+      if (mainThreadControl != null && !Application.MessageLoop)
+        return;
       Control control = new Control();
       control.CreateControl();
       mainThreadControl = control;
