@@ -132,6 +132,93 @@ namespace Devart.Tests.Gui
             Assert.True(launcherDone);
         }
 
+        /// <summary>
+        /// Runs the program's Main on this thread; once its loop idles, steps run on another thread
+        /// with the main window. After them the main window closes, once an error box left open is
+        /// closed and its loop has ended. The test host's own arguments reach the program as its
+        /// command line and open a comparison of their own; steps look for theirs by the caption.
+        /// </summary>
+        private static void RunProgram(Action<Form> steps)
+        {
+            GlobalServices.OptionsStorage.GetOptions<CodeCompareOptions>().StandaloneClosingBehavior = ClosingBehavior.Close;
+            Exception failure = null;
+            EventHandler idle = null;
+            idle = (s, e) =>
+            {
+                Application.Idle -= idle;
+                Form main = (Form)ServiceManager.GetService<IMainForm>();
+                new Thread(() =>
+                {
+                    try { steps(main); }
+                    catch (Exception ex) { failure = ex; }
+                    finally
+                    {
+                        Func<Form[]> boxes = () => Application.OpenForms.Cast<Form>().Where(f => f != main).ToArray();
+                        for (int i = 0; i < 50 && ((Form[])main.Invoke(boxes)).Length > 0; i++, Thread.Sleep(200))
+                            main.BeginInvoke((Action)(() => Array.ForEach(boxes(), f => f.Close())));
+                        main.BeginInvoke((Action)main.Close);
+                    }
+                }).Start();
+            };
+            Application.Idle += idle;
+            // One main window per process: an earlier test's window has closed.
+            typeof(Devart.Common.AppCloseListenerBase).GetField("mainWindowDestroyed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+            typeof(FileCompareService).Assembly.EntryPoint.Invoke(null, null);
+            if (failure != null)
+                throw new Exception(failure.Message, failure);
+        }
+
+        private static void WaitForCaption(Form main, string start)
+        {
+            string caption = string.Empty;
+            for (int i = 0; i < 300 && !caption.StartsWith(start); i++, Thread.Sleep(100))
+                caption = (string)main.Invoke(new Func<string>(() => main.Text)) ?? string.Empty;
+            Assert.StartsWith(start, caption);
+        }
+
+        /// <summary>The launcher, built beside the tests, as a user starts it.</summary>
+        private static Process Launch(params string[] paths)
+        {
+            return Process.Start("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CodeCompare.exe") + "\" \"" + string.Join("\" \"", paths) + "\"");
+        }
+
+        private static string NewFile(string name, string text)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "gui-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, name), text);
+            return Path.Combine(dir, name);
+        }
+
+        [Fact]
+        public void FilesDroppedOnTheMainWindowOpenTheirComparisonAndTheLauncherStillReachesTheGui()
+        {
+            string c1 = NewFile("c1.txt", "one\ntwo\n"), c2 = NewFile("c2.txt", "one\n2\n");
+            string d1 = NewFile("d1.txt", "x\n"), d2 = NewFile("d2.txt", "y\n");
+            RunProgram(main =>
+            {
+                // As the main window takes a drop from a file manager.
+                DragEventArgs drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { c1, c2 }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+                main.Invoke((Action)(() => typeof(Control).GetMethod("OnDragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(main, new object[] { drop })));
+                WaitForCaption(main, "c1.txt - c2.txt");
+                using (Process launcher = Launch(d1, d2))
+                    try { WaitForCaption(main, "d1.txt - d2.txt"); }
+                    finally { launcher.Kill(); }
+            });
+        }
+
+        [Fact]
+        public void OneFileFromTheLauncherOpensAgainstAnEmptyPane()
+        {
+            string c1 = NewFile("c1.txt", "one\n");
+            RunProgram(main =>
+            {
+                using (Process launcher = Launch(c1))
+                    try { WaitForCaption(main, "c1.txt - [Empty"); }
+                    finally { launcher.Kill(); }
+            });
+        }
+
         [Fact]
         public void SecondStartForwardsToTheFirstAndExits()
         {
