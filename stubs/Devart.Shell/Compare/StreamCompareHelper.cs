@@ -34,14 +34,16 @@ namespace Devart.Shell.Compare
 
     /// <summary>
     /// Reads the byte order mark at the start of the stream: the encoding it names and its
-    /// length, or the default encoding and 0 without one. The stream is left after the mark.
+    /// length, or the default encoding (one that writes no mark) and 0 without one. The stream is
+    /// left after the mark.
     /// </summary>
     public static void GetEncoding(Stream stream, out Encoding encoding, out int skip)
     {
       stream.Position = 0;
       byte[] bom = new byte[4];
       int count = ReadBlock(stream, bom);
-      encoding = Encoding.Default;
+      // Mono's default encoding is UTF-8 with a mark; a file read without one is written back without.
+      encoding = Encoding.Default is UTF8Encoding ? new UTF8Encoding(false) : Encoding.Default;
       skip = 0;
       if (count >= 4 && bom[0] == 0xFF && bom[1] == 0xFE && bom[2] == 0 && bom[3] == 0)
       {

@@ -134,7 +134,7 @@ namespace Devart.Shell
     Default,
     /// <summary>Save to the document's own file, asking a name only for a new document.</summary>
     SaveWithoutPrompt,
-    /// <summary>Close: ask whether to save a modified document, as NotDefined.</summary>
+    /// <summary>Close: a part closed by its owner, which has asked about saving already; no question, no save.</summary>
     SaveToClose,
     /// <summary>Close without saving.</summary>
     NoSave

@@ -236,7 +236,7 @@ namespace Devart.Shell.Studio
       if (document == null || !documents.Contains(document) || closing.Contains(document))
         return true;
       // Saving comes first, so that a DocumentClosing handler sees whether the save went through.
-      if (saveOptions != SaveOptions.NoSave && document.Modified)
+      if (saveOptions != SaveOptions.NoSave && saveOptions != SaveOptions.SaveToClose && document.Modified)
       {
         int answer = shell.MessageBoxService.ShowCustomMessage(shell.WindowService.DialogOwner,
           string.Format(ShellRes.SaveChangesQuestion, document.Name), shell.InitParameters.ApplicationName,

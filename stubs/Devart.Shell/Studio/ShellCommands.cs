@@ -62,12 +62,16 @@ namespace Devart.Shell.Studio
       Add(Ids.EditUndo, ShellRes.EditUndo, Ids.EditMenu, 110, Keys.Control | Keys.Z,
         delegate { FocusedTextBox.Undo(); }, () => FocusedTextBox != null && FocusedTextBox.CanUndo);
       Add(Ids.EditRedo, ShellRes.EditRedo, Ids.EditMenu, 120, Keys.Control | Keys.Y, Redo, () => FocusedRichTextBox != null && FocusedRichTextBox.CanRedo);
+      // A focused editor's own clipboard commands stand beside a text box's.
       Add(Ids.EditCut, ShellRes.EditCut, Ids.EditMenu, 210, Keys.Control | Keys.X,
-        delegate { FocusedTextBox.Cut(); }, () => FocusedTextBox != null && !FocusedTextBox.ReadOnly && FocusedTextBox.SelectionLength > 0);
+        delegate { if (FocusedTextBox != null) FocusedTextBox.Cut(); else FocusedClipboardUser.Cut(); },
+        () => FocusedTextBox != null ? !FocusedTextBox.ReadOnly && FocusedTextBox.SelectionLength > 0 : FocusedClipboardUser != null && FocusedClipboardUser.CanCut);
       Add(Ids.EditCopy, ShellRes.EditCopy, Ids.EditMenu, 220, Keys.Control | Keys.C,
-        delegate { FocusedTextBox.Copy(); }, () => FocusedTextBox != null && FocusedTextBox.SelectionLength > 0);
+        delegate { if (FocusedTextBox != null) FocusedTextBox.Copy(); else FocusedClipboardUser.Copy(); },
+        () => FocusedTextBox != null ? FocusedTextBox.SelectionLength > 0 : FocusedClipboardUser != null && FocusedClipboardUser.CanCopy);
       Add(Ids.EditPaste, ShellRes.EditPaste, Ids.EditMenu, 230, Keys.Control | Keys.V,
-        delegate { FocusedTextBox.Paste(); }, () => FocusedTextBox != null && !FocusedTextBox.ReadOnly && Clipboard.ContainsText());
+        delegate { if (FocusedTextBox != null) FocusedTextBox.Paste(); else FocusedClipboardUser.Paste(); },
+        () => FocusedTextBox != null ? !FocusedTextBox.ReadOnly && Clipboard.ContainsText() : FocusedClipboardUser != null && FocusedClipboardUser.CanPaste);
       Add(Ids.EditSelectAll, ShellRes.EditSelectAll, Ids.EditMenu, 310, Keys.Control | Keys.A,
         delegate { FocusedTextBox.SelectAll(); }, () => FocusedTextBox != null);
 
@@ -195,6 +199,11 @@ namespace Devart.Shell.Studio
     private TextBoxBase FocusedTextBox
     {
       get { return FocusedControl as TextBoxBase; }
+    }
+
+    private IClipboardUser FocusedClipboardUser
+    {
+      get { return FocusedControl as IClipboardUser; }
     }
 
     private RichTextBox FocusedRichTextBox

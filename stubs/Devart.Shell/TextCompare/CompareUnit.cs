@@ -208,6 +208,8 @@ namespace Devart.Shell.TextCompare
     public void CreateEditor()
     {
       RemoveEditorCore();
+      // The new host may move the focus and so activate the pane: it keeps an empty editor till then.
+      editor = new EmptyStubTextEditor();
       IComparableHost newHost = CreateComparableHost();
       ITextEditorEx newEditor = null;
       if (newHost != null)
