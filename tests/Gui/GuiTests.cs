@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -8,9 +9,12 @@ using System.Windows.Forms;
 using Devart.CodeCompare;
 using Devart.CodeCompare.Ipc;
 using Devart.CodeCompare.Studio;
+using Devart.FileCompare;
 using Devart.Shell;
+using Devart.Shell.CommonRes;
 using Devart.Shell.Compare;
 using Devart.Shell.Studio;
+using Devart.Shell.TextCompare;
 using Devart.Shell.Utils;
 using Xunit;
 
@@ -135,8 +139,9 @@ namespace Devart.Tests.Gui
         /// <summary>
         /// Runs the program's Main on this thread; once its loop idles, steps run on another thread
         /// with the main window. After them the main window closes, once an error box left open is
-        /// closed and its loop has ended. The test host's own arguments reach the program as its
-        /// command line and open a comparison of their own; steps look for theirs by the caption.
+        /// closed, its documents unsaved, and its loop has ended. The test host's own arguments
+        /// reach the program as its command line and open a comparison of their own; steps look for
+        /// theirs by the caption.
         /// </summary>
         private static void RunProgram(Action<Form> steps)
         {
@@ -156,7 +161,8 @@ namespace Devart.Tests.Gui
                         Func<Form[]> boxes = () => Application.OpenForms.Cast<Form>().Where(f => f != main).ToArray();
                         for (int i = 0; i < 50 && ((Form[])main.Invoke(boxes)).Length > 0; i++, Thread.Sleep(200))
                             main.BeginInvoke((Action)(() => Array.ForEach(boxes(), f => f.Close())));
-                        main.BeginInvoke((Action)main.Close);
+                        // A document left modified closes unsaved, with no question to answer.
+                        main.BeginInvoke((Action)(() => { ServiceManager.Documents.CloseDocuments(null, SaveOptions.NoSave); main.Close(); }));
                     }
                 }).Start();
             };
@@ -190,6 +196,28 @@ namespace Devart.Tests.Gui
             return Path.Combine(dir, name);
         }
 
+        /// <summary>Drops the files on the main window as a file manager does, and waits for their tab.</summary>
+        private static void Drop(Form main, string caption, params string[] files)
+        {
+            DragEventArgs drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, files), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+            main.Invoke((Action)(() => typeof(Control).GetMethod("OnDragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(main, new object[] { drop })));
+            WaitForCaption(main, caption);
+        }
+
+        /// <summary>The file comparison of the active tab; on the GUI's thread.</summary>
+        private static FileCompareControl Comparison()
+        {
+            Func<Control, Control> find = null;
+            find = c => c is FileCompareControl ? c : c.Controls.Cast<Control>().Select(find).FirstOrDefault(f => f != null);
+            return (FileCompareControl)find(ServiceManager.Windows.ActiveDocumentWindow);
+        }
+
+        private static bool RunCommand(string name)
+        {
+            ICommand command = ServiceManager.Commands.FindCommand(MenuManager.Identifiers.StandardCommandGroup, name);
+            return ServiceManager.Commands.UpdateCommand(command) && ServiceManager.Commands.InvokeCommand(command, null);
+        }
+
         [Fact]
         public void FilesDroppedOnTheMainWindowOpenTheirComparisonAndTheLauncherStillReachesTheGui()
         {
@@ -197,10 +225,7 @@ namespace Devart.Tests.Gui
             string d1 = NewFile("d1.txt", "x\n"), d2 = NewFile("d2.txt", "y\n");
             RunProgram(main =>
             {
-                // As the main window takes a drop from a file manager.
-                DragEventArgs drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { c1, c2 }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
-                main.Invoke((Action)(() => typeof(Control).GetMethod("OnDragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(main, new object[] { drop })));
-                WaitForCaption(main, "c1.txt - c2.txt");
+                Drop(main, "c1.txt - c2.txt", c1, c2);
                 using (Process launcher = Launch(d1, d2))
                     try { WaitForCaption(main, "d1.txt - d2.txt"); }
                     finally { launcher.Kill(); }
@@ -216,6 +241,94 @@ namespace Devart.Tests.Gui
                 using (Process launcher = Launch(c1))
                     try { WaitForCaption(main, "c1.txt - [Empty"); }
                     finally { launcher.Kill(); }
+            });
+        }
+
+        [Fact]
+        public void AnotherFileChosenForAPaneLoadsWithNoException()
+        {
+            string c1 = NewFile("c1.txt", "one\n"), c2 = NewFile("c2.txt", "2\n"), c3 = NewFile("c3.txt", "3\n");
+            RunProgram(main =>
+            {
+                Drop(main, "c1.txt - c2.txt", c1, c2);
+                // As the left pane's browse button, clicked, hands on the file chosen in its dialog.
+                main.BeginInvoke((Action)(() =>
+                {
+                    FileCompareUnit left = (FileCompareUnit)Comparison().UnitsContainer[UnitIndex.First];
+                    left.HostPanel.TopPanel.Controls[0].Controls.OfType<Button>().Single().Focus();
+                    using (Form dialog = new Form())
+                    {
+                        dialog.Controls.Add(new TextBox());
+                        dialog.Show(main);
+                        dialog.Controls[0].Focus();
+                    }
+                    Comparison().ActionService.GetAction<BrowseAction>().Execute(left, c3, false);
+                }));
+                WaitForCaption(main, "c3.txt - c2.txt");
+                Assert.Single((Form[])main.Invoke(new Func<Form[]>(() => Application.OpenForms.Cast<Form>().ToArray())));
+            });
+        }
+
+        [Fact]
+        public void EditCutOnAFocusedPaneRemovesTheSelectedLine()
+        {
+            string c1 = NewFile("c1.txt", "one\ntwo\n"), c2 = NewFile("c2.txt", "one\n2\n");
+            RunProgram(main =>
+            {
+                Drop(main, "c1.txt - c2.txt", c1, c2);
+                ITextEditorEx right = (ITextEditorEx)main.Invoke(new Func<ITextEditorEx>(() => Comparison().UnitsContainer[UnitIndex.Second].Editor));
+                Assert.True((bool)main.Invoke(new Func<bool>(() =>
+                {
+                    Comparison().UnitsContainer[UnitIndex.Second].Activate();
+                    right.Selection = Rectangle.FromLTRB(0, 1, 0, 2);
+                    return RunCommand(MenuManager.Identifiers.EditCut);
+                })));
+                WaitForCaption(main, "c1.txt - c2.txt *");
+                Assert.Equal(2, (int)main.Invoke(new Func<int>(() => right.LinesCount)));
+            });
+        }
+
+        [Fact]
+        public void ClosingAModifiedComparisonWithNoAsksOnceAndLeavesTheFile()
+        {
+            string c1 = NewFile("c1.txt", "one\n"), c2 = NewFile("c2.txt", "2\n");
+            RunProgram(main =>
+            {
+                Drop(main, "c1.txt - c2.txt", c1, c2);
+                main.Invoke((Action)(() => Comparison().UnitsContainer[UnitIndex.Second].Editor.ReplaceText(Point.Empty, Point.Empty, "x")));
+                WaitForCaption(main, "c1.txt - c2.txt *");
+                main.BeginInvoke((Action)(() => RunCommand(MenuManager.Identifiers.FileClose)));
+                var questions = new System.Collections.Generic.List<Form>();
+                for (int i = 0; i < 50; i++, Thread.Sleep(100))
+                {
+                    Form box = (Form)main.Invoke(new Func<Form>(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != main && !questions.Contains(f))));
+                    if (box != null)
+                    {
+                        questions.Add(box);
+                        box.BeginInvoke((Action)(() => box.Controls.OfType<Button>().First(b => b.Text == GlossaryRes.NoButton).PerformClick()));
+                    }
+                }
+                Assert.Single(questions);
+                Assert.DoesNotContain("c2.txt", (string)main.Invoke(new Func<string>(() => main.Text)));
+                Assert.Equal("2\n", File.ReadAllText(c2));
+            });
+        }
+
+        [Fact]
+        public void AFileSavedFromAPaneKeepsItsFirstBytes()
+        {
+            string c1 = NewFile("c1.txt", "one\n"), c2 = NewFile("c2.txt", "2\n");
+            RunProgram(main =>
+            {
+                Drop(main, "c1.txt - c2.txt", c1, c2);
+                Assert.True((bool)main.Invoke(new Func<bool>(() =>
+                {
+                    CompareUnit right = Comparison().UnitsContainer[UnitIndex.Second];
+                    right.Activate();
+                    right.Editor.ReplaceText(Point.Empty, Point.Empty, "x");
+                    return RunCommand(MenuManager.Identifiers.FileSave);
+                })));
+                Assert.Equal(new byte[] { (byte)'x', (byte)'2', (byte)'\n' }, File.ReadAllBytes(c2));
             });
         }
 
