@@ -212,6 +212,27 @@ namespace Devart.Tests.Gui
             return (FileCompareControl)find(ServiceManager.Windows.ActiveDocumentWindow);
         }
 
+        [DllImport("libX11")]
+        private static extern IntPtr XOpenDisplay(string name);
+
+        [DllImport("libX11")]
+        private static extern int XSync(IntPtr display, bool discard);
+
+        [DllImport("libX11")]
+        private static extern int XCloseDisplay(IntPtr display);
+
+        [DllImport("libX11")]
+        private static extern byte XKeysymToKeycode(IntPtr display, IntPtr keysym);
+
+        [DllImport("libXtst.so.6")]
+        private static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, IntPtr delay);
+
+        [DllImport("libXtst.so.6")]
+        private static extern int XTestFakeButtonEvent(IntPtr display, int button, bool isPress, IntPtr delay);
+
+        [DllImport("libXtst.so.6")]
+        private static extern int XTestFakeKeyEvent(IntPtr display, int keycode, bool isPress, IntPtr delay);
+
         private static bool RunCommand(string name)
         {
             ICommand command = ServiceManager.Commands.FindCommand(MenuManager.Identifiers.StandardCommandGroup, name);
@@ -285,6 +306,38 @@ namespace Devart.Tests.Gui
                 })));
                 WaitForCaption(main, "c1.txt - c2.txt *");
                 Assert.Equal(2, (int)main.Invoke(new Func<int>(() => right.LinesCount)));
+            });
+        }
+
+        [Fact]
+        public void TextWithASpaceAndAMenusLetterTypedInAPaneLandsInThePane()
+        {
+            string c1 = NewFile("c1.txt", "ALPHA\nBETA\n"), c2 = NewFile("c2.txt", "ALPHA\nDELTA\n");
+            RunProgram(main =>
+            {
+                Drop(main, "c1.txt - c2.txt", c1, c2);
+                ITextEditorEx right = (ITextEditorEx)main.Invoke(new Func<ITextEditorEx>(() => Comparison().UnitsContainer[UnitIndex.Second].Editor));
+                // Clicked and typed as a user does, through the X server.
+                Point pane = (Point)main.Invoke(new Func<Point>(() => ((Control)right).PointToScreen(new Point(100, 100))));
+                IntPtr display = XOpenDisplay(null);
+                XTestFakeMotionEvent(display, -1, pane.X, pane.Y, IntPtr.Zero);
+                XTestFakeButtonEvent(display, 1, true, IntPtr.Zero);
+                XTestFakeButtonEvent(display, 1, false, IntPtr.Zero);
+                XSync(display, false);
+                Thread.Sleep(500);
+                main.Invoke((Action)(() => right.CaretPosition = new Point(5, 1)));
+                foreach (char c in " edit value")
+                {
+                    byte key = XKeysymToKeycode(display, (IntPtr)c);
+                    XTestFakeKeyEvent(display, key, true, IntPtr.Zero);
+                    XTestFakeKeyEvent(display, key, false, IntPtr.Zero);
+                }
+                XCloseDisplay(display);
+                Func<string> line = () => (string)main.Invoke(new Func<string>(() => right.GetLine(1)));
+                for (int i = 0; i < 50 && line() != "DELTA edit value"; i++)
+                    Thread.Sleep(100);
+                Assert.Equal("DELTA edit value", line());
+                Assert.False((bool)main.Invoke(new Func<bool>(() => main.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Any(m => m.DropDown.Visible))));
             });
         }
 

@@ -1017,6 +1017,11 @@ namespace Devart.Shell.TextCompare
       return base.IsInputKey(keyData);
     }
 
+    protected override bool IsInputChar(char charCode)
+    {
+      return true;
+    }
+
     protected override void OnGotFocus(EventArgs e)
     {
       base.OnGotFocus(e);
