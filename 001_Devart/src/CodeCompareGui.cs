@@ -798,11 +798,14 @@ internal sealed class FileCompareDocument : CompareDocument {
 
   /// <summary>
   /// The failure recorded by Save is read once here and cleared at once. This handler is subscribed
-  /// to the shell-wide DocumentClosing event and does not check which document is closing, so the
-  /// first closing event after a failed save receives the cancel and later ones proceed.
+  /// to the shell-wide DocumentClosing event and acts only when this document is closing; it never
+  /// clears a cancel requested by another handler.
   /// </summary>
   void Documents_DocumentClosing(IDocument document, ref bool cancel) {
-    cancel = modalDocumentClosing;
+    if (document != this)
+      return;
+    if (modalDocumentClosing)
+      cancel = true;
     modalDocumentClosing = false;
   }  
   #endregion //Document Events
