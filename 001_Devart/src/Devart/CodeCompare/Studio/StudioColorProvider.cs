@@ -70,7 +70,7 @@ namespace Devart.CodeCompare.Studio
 			}
 
 			colors.Add(ColorIndex.LineNumberMarginBackground, GetDocumentBackgroundColor());
-			colors.Add(ColorIndex.LineNumberMarginForeground, SystemColors.Window);
+			colors.Add(ColorIndex.LineNumberMarginForeground, SystemColors.GrayText);
 			colors.Add(ColorIndex.GuideSideLeftBackground, GetDocumentBackgroundColor());
 			colors.Add(ColorIndex.CurrentPositionMarkerBackground, Color.FromArgb(51, 153, 255));
 			colors.Add(ColorIndex.ChangeMarkerBackground, GetColor(ColorIndex.StatusBarBackground));
