@@ -99,12 +99,13 @@ internal sealed class DocumentSearchView : DocumentViewControlBase, ISearchable,
     /// <summary>
     /// A regex supplied by the caller is used as is; otherwise one is built from the text, anchored
     /// for whole-name matching and case-insensitive unless MatchCase is set. For example, "a.cs"
-    /// with Whole becomes "^a.cs$", where the dot stays a wildcard.
+    /// with Whole becomes "^a\.cs$", where the dot matches only a literal dot.
     /// </summary>
     private void SetSearchPattern(string searchViewText, TextSearchOptions searchOptions, Regex searchRegex)
     {
         if (searchRegex == null)
         {
+            searchViewText = Regex.Escape(searchViewText);
             if ((TextSearchOptions.Whole == (searchOptions & TextSearchOptions.Whole)))
                 searchViewText = string.Format(@"^{0}$", searchViewText);
             RegexOptions regexOptions = RegexOptions.Singleline;
