@@ -355,7 +355,7 @@ internal abstract class CompareDocument : Devart.Shell.Utils.Document, ICommandT
         get
         {
             IDocument activeDocument = ServiceManager.Documents.ActiveDocument;
-            if (activeDocument != this && activeDocument.Window is ICommandTarget)
+            if (activeDocument != null && activeDocument != this && activeDocument.Window is ICommandTarget)
                 return ((ICommandTarget)activeDocument.Window.ActiveView.Control).ShortcutContext;
             return string.Empty;
         }
@@ -391,7 +391,7 @@ internal abstract class CompareDocument : Devart.Shell.Utils.Document, ICommandT
         // Invoke runs the opposite order to update: the active other document gets first chance,
         // then this document's own handlers.
         IDocument activeDocument = ServiceManager.Documents.ActiveDocument;
-        if (activeDocument != this && activeDocument.Window is ICommandTarget)
+        if (activeDocument != null && activeDocument != this && activeDocument.Window is ICommandTarget)
             if (((ICommandTarget)activeDocument.Window).InvokeCommand(command, arguments) == CommandStatus.Handled)
                 return CommandStatus.Handled;
 
