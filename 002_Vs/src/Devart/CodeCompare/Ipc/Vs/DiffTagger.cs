@@ -84,7 +84,7 @@ namespace Devart.CodeCompare.Ipc.Vs
                     {
                         // Clamped to the last character, so a column past the end cannot produce a
                         // start beyond the buffer.
-                        int nStart = Math.Min(tLine.Start.Position + pRange.Start.X, iSnapshotLength);
+                        int nStart = Math.Max(0, Math.Min(tLine.Start.Position + pRange.Start.X, iSnapshotLength));
                         iLine = pRange.End.Y;
                         if (iLine != iPreviousLine)
                         {
