@@ -60,6 +60,8 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
 
         // Skips past the marker so overlapping "^^" inside it are not found again.
         ind += changeMaxLength;
+        if (ind > line.Length)
+          break;
       }
 
       for (int charIndex = 0; charIndex < line.Length; charIndex++)
@@ -84,6 +86,11 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
           {
             inComment = false;
           }
+
+          if (c != '^')
+            lineBuilder.Append(c);
+          prevChar = c;
+          continue;
         }
         else if (IsQuote(c))
         {
