@@ -217,9 +217,9 @@ namespace Devart.FileCompare {
 		/// </summary>
 		/// <returns>A hash code for the current instance</returns>
 		public override int GetHashCode() {
-			// Uses the raw field, not LanguageExt, and assumes none of the three strings is null;
+			// Uses LanguageExt, not the raw field, and assumes none of the three strings is null;
 			// a null value throws.
-			return file.GetHashCode() ^ title.GetHashCode() ^ langExt.GetHashCode();
+			return file.GetHashCode() ^ title.GetHashCode() ^ LanguageExt.GetHashCode();
 		}
 
 		/// <summary>
@@ -233,7 +233,7 @@ namespace Devart.FileCompare {
 			return other != null &&
 				file == other.file &&
 				title == other.title &&
-				langExt == other.langExt &&
+				LanguageExt == other.LanguageExt &&
 				isTempFile == other.isTempFile;
 		}
 	}
