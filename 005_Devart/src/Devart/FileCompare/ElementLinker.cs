@@ -139,8 +139,8 @@ namespace Devart.FileCompare
 			{
 				var startSourceIndex = 0;
 				var startTargetIndex = 0;
-				currentStartSourceIndex = 0;
-				currentStartTargetIndex = 0;
+				currentStartSourceIndex = -1;
+				currentStartTargetIndex = -1;
 				do
 				{
 					bestLinks = new Dictionary<CodeElement, CodeElement>();
@@ -478,7 +478,7 @@ namespace Devart.FileCompare
 
 		private static int GetRangeStartIndex(List<CodeElement> elements, int startIndex, int currentIndex, int range)
 		{
-			if (currentIndex == startIndex && startIndex == 0)
+			if (currentIndex < 0 && startIndex == 0)
 				return 0;
 			int result = 0;
 
@@ -491,7 +491,7 @@ namespace Devart.FileCompare
 					break;
 				}
 			}
-			var allowNextIndex = Math.Max(result, (int)((startIndex + range) * .95f));
+			var allowNextIndex = Math.Max(result, Math.Max(startIndex + 1, (int)((startIndex + range) * .95f)));
 
 			if (allowNextIndex > elements.Count)
 				return result;
