@@ -272,8 +272,10 @@ internal sealed class StructureDiffBuilder
 
 			// The index can land on a slot the source pass already claimed; that claimed element
 			// then becomes the anchor.
-			if (skipToIndex != null && skipToIndex.TryGetValue(element_index, out otherElement))
+			CodeElement skippedElement;
+			if (skipToIndex != null && skipToIndex.TryGetValue(element_index, out skippedElement))
 			{
+				otherElement = skippedElement;
 				break;
 			}
 
@@ -351,7 +353,14 @@ internal sealed class StructureDiffBuilder
 		{
 			elementIndex--;
 			// Scans toward the start of the list; index -1 stops the scan with nothing found.
-			if ((skipToIndex != null && skipToIndex.TryGetValue(elementIndex, out movedElement)) || elementIndex < 0) //in src branch
+			CodeElement skippedElement;
+			if (skipToIndex != null && skipToIndex.TryGetValue(elementIndex, out skippedElement)) //in src branch
+			{
+				movedElement = skippedElement;
+				break;
+			}
+
+			if (elementIndex < 0)
 			{
 				break;
 			}
