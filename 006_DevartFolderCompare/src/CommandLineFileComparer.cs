@@ -68,11 +68,11 @@ namespace Devart.FolderCompare
                 p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 p.StartInfo.CreateNoWindow = true;
                 p.Start();
+                p.BeginOutputReadLine();
+                // stderr is read while the process runs, so its pipe is drained before it exits.
+                string stdErr = p.StandardError.ReadToEnd();
                 p.WaitForExit();
                 int exitCode = p.ExitCode;
-                // stderr is read only after the process exits; a large error output could fill the
-                // pipe before then.
-                string stdErr = p.StandardError.ReadToEnd();
                 if (!String.IsNullOrEmpty(stdErr))
                 {
                   Tracer.WriteLine("FileComparer Error: " + stdErr);
@@ -85,6 +85,10 @@ namespace Devart.FolderCompare
             catch (ThreadAbortException)
             {
               return;
+            }
+            catch (Exception ex)
+            {
+              Tracer.WriteLine("FileComparer Error: " + ex.Message);
             }
           }
           finally
