@@ -86,9 +86,8 @@ namespace Devart.FolderCompare
 
     public override int GetHashCode()
     {
-      // Hashes the raw name, so names equal under PathHelper but differing in text can hash
-      // differently.
-      return this.Name.GetHashCode() ^ this.GetType().GetHashCode();
+      // Hashes the name without regard to letter case and the node kind, matching Equals.
+      return StringComparer.OrdinalIgnoreCase.GetHashCode(this.Name) ^ ((this is IFolderNode) ? 1 : 0);
     }
 
     public override string ToString()
