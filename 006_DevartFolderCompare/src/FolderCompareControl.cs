@@ -984,11 +984,14 @@ namespace Devart.FolderCompare
         }
 
         /// <summary>
-        /// After dispose this branch reads the target box.
+        /// After dispose nothing is reported as changed, because the boxes are gone.
         /// </summary>
         internal bool IsBrowseChanged(bool source)
         {
-            if (FDisposed || !source)
+            if (FDisposed)
+                return false;
+
+            if (!source)
                 return FTargetHistoryControl.IsChanged;
             else
                 return FSourceHistoryControl.IsChanged;
@@ -1007,9 +1010,8 @@ namespace Devart.FolderCompare
 
         internal void RefreshBrowseTitle(bool source)
         {
-            // This returns when the control is not disposed, so the title is refreshed only after
-            // dispose.
-            if (!FDisposed)
+            // This returns when the control is disposed, because the boxes are gone.
+            if (FDisposed)
                 return;
 
             BrowseControl control = source ? FSourceHistoryControl : FTargetHistoryControl;
@@ -1505,7 +1507,7 @@ namespace Devart.FolderCompare
             /// <summary>
             /// Copies the selected nodes into another tree. In Relative mode the paths are kept
             /// from the topmost selected folder down; in Base mode they are kept from the root.
-            /// Mixing sides throws. This method returns false on every path.
+            /// Mixing sides throws. This method returns false when the user cancels.
             /// </summary>
             internal bool CopyToTree(List<CompareItem> nodesToCopy, IFileSystemAccess target, StructureCopyMode copyMode)
             {
@@ -1595,7 +1597,7 @@ namespace Devart.FolderCompare
                             return false;
                     }
                 }
-                return false;
+                return true;
             }
 
             internal bool DeleteItems(List<CompareItem> nodesToDelete, bool permanent)
