@@ -608,7 +608,8 @@ namespace CodeCompareCmd
 
             if (!String.IsNullOrEmpty(compareProcessId) && !String.IsNullOrEmpty(updateExePath))
             {
-                Version updateVersion = new Version(updateExePath);
+                FileVersionInfo updateInfo = FileVersionInfo.GetVersionInfo(updateExePath);
+                Version updateVersion = new Version(updateInfo.ProductMajorPart, updateInfo.ProductMinorPart, updateInfo.ProductBuildPart, updateInfo.ProductPrivatePart);
                 Version appVersion = new Version(Application.ProductVersion);
                 
                 return ((updateVersion.Major != appVersion.Major)
