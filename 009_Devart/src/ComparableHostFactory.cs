@@ -176,8 +176,8 @@ internal sealed class ComparableHostFactory : IComparableHostFactory
 
         if (windowFrame != null)
         {
-          // Extensions flagged by ShouldSetXMLLanguage are passed on as the C# extension.
-          this.ApplyFileExtension(windowFrame, hasXmlExtension ? VsConstants.CSharpExtension : fileExtension, fileName, false);
+          // Extensions flagged by ShouldSetXMLLanguage are passed on as the XML extension.
+          this.ApplyFileExtension(windowFrame, hasXmlExtension ? ".xml" : fileExtension, fileName, false);
           return true;
         }
       }
@@ -192,7 +192,7 @@ internal sealed class ComparableHostFactory : IComparableHostFactory
     {
       if (!hasForcedXmlExtension && VsLanguageServiceUtils.IsTextEditor(windowFrame))
       {
-        ApplyFileExtension(windowFrame, hasXmlExtension ? VsConstants.CSharpExtension : fileExtension, fileName, true);
+        ApplyFileExtension(windowFrame, hasXmlExtension ? ".xml" : fileExtension, fileName, true);
       }
       else
       {
