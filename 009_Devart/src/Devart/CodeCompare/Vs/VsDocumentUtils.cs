@@ -509,8 +509,15 @@ namespace Devart.CodeCompare.Vs
                                     // A new unsaved item is written with Save As through its
                                     // hierarchy item. The buffer is passed as an IUnknown pointer,
                                     // and a non-S_OK result aborts the whole validation.
-                                    if (persistHierarchyItem.SaveItem(VSSAVEFLAGS.VSSAVE_SaveAs, string.Empty, (uint)itemID, ptr, out cancelled) != VSConstants.S_OK)
-                                        return false;
+                                    try
+                                    {
+                                        if (persistHierarchyItem.SaveItem(VSSAVEFLAGS.VSSAVE_SaveAs, string.Empty, (uint)itemID, ptr, out cancelled) != VSConstants.S_OK)
+                                            return false;
+                                    }
+                                    finally
+                                    {
+                                        Marshal.Release(ptr);
+                                    }
 
                                     // ComparedFile is a reference type, so this updates the
                                     // caller's object to the saved path, and the title is cleared
@@ -1045,7 +1052,17 @@ namespace Devart.CodeCompare.Vs
             try
             {
                 if (ErrorHandler.Succeeded(docFrame.QueryViewInterface(ref interfaceGuid, out interfacePtr)))
-                    return Marshal.GetObjectForIUnknown(interfacePtr) as IType;
+                {
+                    try
+                    {
+                        return Marshal.GetObjectForIUnknown(interfacePtr) as IType;
+                    }
+                    finally
+                    {
+                        if (interfacePtr != IntPtr.Zero)
+                            Marshal.Release(interfacePtr);
+                    }
+                }
             }
             catch
             {
