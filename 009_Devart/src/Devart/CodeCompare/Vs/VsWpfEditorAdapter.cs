@@ -117,7 +117,8 @@ namespace Devart.CodeCompare.Vs
                     alternativeScrollBar = scrollBarGrid.Children[i];
                     break;
                   }
-                alternativeScrollBar = scrollBarGrid.Children.Count > 0 ? scrollBarGrid.Children[0] : null;
+                if (alternativeScrollBar == null)
+                  alternativeScrollBar = scrollBarGrid.Children.Count > 0 ? scrollBarGrid.Children[0] : null;
 
                 var rowDefinition = new RowDefinition {Height = new GridLength(0, GridUnitType.Auto)};
                 // The index is read before Add, so it equals the new row's index; with 2 existing
