@@ -232,7 +232,7 @@ internal sealed partial class ErrorReportWriter: ErrorHandlerBase
     foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies()) {
       AssemblyName assemblyName = assembly.GetName();
       sb.AppendFormat("Name: {0}, Version {1}, Path: {2}{3}",
-                      assemblyName.FullName, assemblyName.Version, assemblyName.CodeBase.Replace("file:///", string.Empty), Environment.NewLine);
+                      assemblyName.FullName, assemblyName.Version, (assemblyName.CodeBase ?? string.Empty).Replace("file:///", string.Empty), Environment.NewLine);
     }
   }
 
