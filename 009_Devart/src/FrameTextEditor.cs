@@ -216,12 +216,16 @@ internal sealed class FrameTextEditor : StubTextEditorBase, ICloseNotify, ISavab
     IntPtr docData = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(GetDocumentData());
     int pfCanceled;
     // force selects Save As. Only an S_OK result counts as committed and raises Saved.
-    commited = persistHierarchyItem.SaveItem(
-      (force ? VSSAVEFLAGS.VSSAVE_SaveAs : VSSAVEFLAGS.VSSAVE_Save),
-      String.Empty,
-      (uint)documentItemId,
-      docData,
-      out pfCanceled) == VSConstants.S_OK;
+    try {
+      commited = persistHierarchyItem.SaveItem(
+        (force ? VSSAVEFLAGS.VSSAVE_SaveAs : VSSAVEFLAGS.VSSAVE_Save),
+        String.Empty,
+        (uint)documentItemId,
+        docData,
+        out pfCanceled) == VSConstants.S_OK;
+    } finally {
+      System.Runtime.InteropServices.Marshal.Release(docData);
+    }
     if (commited) {
       if (saved != null) {
         saved(this, EventArgs.Empty);
