@@ -50,6 +50,9 @@ internal sealed class WpfDiffRenderer : IDiffEditorRenderer
 					bitmap.BeginInit();
 					bitmap.StreamSource = s;
 					bitmap.SourceRect = new System.Windows.Int32Rect(i * 14, 0, 14, 11);
+					bitmap.CacheOption = BitmapCacheOption.OnLoad;
+					if (s.CanSeek)
+						s.Position = 0;
 					bitmap.EndInit();
 					mergeBitmaps[i] = bitmap;
 				}
