@@ -134,6 +134,7 @@ namespace Devart.Common.Ipc {
       private bool result;
       private object evtSync = new object();
       private EventWaitHandle waitEvent;
+      private bool readComplete;
 
       private TimeoutReader() {
       }
@@ -160,9 +161,16 @@ namespace Devart.Common.Ipc {
       }
 
       private void OnPipeRead(IAsyncResult result) {
+        int bytesRead = 0;
+        try {
+          bytesRead = pipeClient.EndRead(result);
+        }
+        catch {
+        }
         // The lock keeps the callback from setting an event the worker thread has already closed
         // after timing out.
         lock (evtSync) {
+          readComplete = bytesRead == count;
           if (waitEvent != null) {
             waitEvent.Set();
           }
@@ -174,8 +182,9 @@ namespace Devart.Common.Ipc {
         waitEvent = new EventWaitHandle(false, EventResetMode.ManualReset);
         try {
           pipeClient.BeginRead(buffer, offset, count, OnPipeRead, null);
-          // False when the wait times out or BeginRead throws; the pending read is left running.
-          result = waitEvent.WaitOne(timeout, false);
+          // False when the wait times out, BeginRead throws or fewer than count bytes arrive; the
+          // pending read is left running.
+          result = waitEvent.WaitOne(timeout, false) && readComplete;
         }
         catch {
         }
