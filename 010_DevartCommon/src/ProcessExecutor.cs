@@ -100,8 +100,9 @@ namespace Devart.Common
             var process = new Process();
             process.StartInfo = GetProcessStartInfo(path, commandStr, useUtf8, workingDirectory, pathVariable);
             process.Start();
+            var errorReading = process.StandardError.ReadToEndAsync();
             byte[] data = ReadBytes(process.StandardOutput.BaseStream);
-            errorData = process.StandardError.ReadToEnd();
+            errorData = errorReading.Result;
             return data;
         }
 
