@@ -96,6 +96,23 @@ namespace Sample
         }
 
         [Fact]
+        public void TwoLargeVersionsOfAClassWithNoMemberInCommonAreLinkedWithoutHanging()
+        {
+            using (var host = new FileCompareHost())
+            {
+                // More members on each side than the threshold, and none of them can pair.
+                string fields = "class Big\n{\n" + string.Concat(Enumerable.Range(0, 160).Select(i => "    int f" + i + ";\n")) + "}\n";
+                string methods = "class Big\n{\n" + string.Concat(Enumerable.Range(0, 160).Select(i => "    void m" + i + "() { }\n")) + "}\n";
+                var control = host.Open(host.Write("a.cs", fields), host.Write("b.cs", methods));
+                CodeElement source = new CSharpStructureParser(fields, control, host.Unit(UnitIndex.First)).GetCodeTree();
+                CodeElement target = new CSharpStructureParser(methods, control, host.Unit(UnitIndex.Second)).GetCodeTree();
+
+                var link = System.Threading.Tasks.Task.Run(() => ElementLinker.Link(source, target, 150));
+                Assert.True(link.Wait(System.TimeSpan.FromSeconds(30)));
+            }
+        }
+
+        [Fact]
         public void VisualBasicJavaAndJavaScriptFilesGiveTheirMembers()
         {
             using (var host = new FileCompareHost())
