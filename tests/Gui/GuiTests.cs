@@ -368,6 +368,37 @@ namespace Devart.Tests.Gui
         }
 
         [Fact]
+        public void AComparisonWhoseSaveFailsOnClosingStaysOpenBesideAnother()
+        {
+            string c1 = NewFile("c1.txt", "one\n"), c2 = NewFile("c2.txt", "2\n"), c3 = NewFile("c3.txt", "3\n");
+            RunProgram(main =>
+            {
+                Drop(main, "c1.txt - [Empty", c1);
+                IDocument first = (IDocument)main.Invoke(new Func<IDocument>(() =>
+                {
+                    Comparison().UnitsContainer[UnitIndex.Second].Editor.ReplaceText(Point.Empty, Point.Empty, "x");
+                    return ServiceManager.Windows.ActiveDocumentWindow.Document;
+                }));
+                Drop(main, "c2.txt - c3.txt", c2, c3);
+                // Yes to saving; the empty pane then asks for a file name, and none is given.
+                main.BeginInvoke((Action)(() => ServiceManager.Documents.CloseDocument(first, SaveOptions.NotDefined)));
+                var boxes = new System.Collections.Generic.List<Form>();
+                for (int i = 0; i < 50; i++, Thread.Sleep(100))
+                {
+                    Form box = (Form)main.Invoke(new Func<Form>(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != main && !boxes.Contains(f))));
+                    if (box != null)
+                    {
+                        boxes.Add(box);
+                        Button yes = (Button)box.Invoke(new Func<Button>(() => box.Controls.OfType<Button>().FirstOrDefault(b => b.Text == GlossaryRes.YesButton)));
+                        box.BeginInvoke(yes != null ? (Action)yes.PerformClick : box.Close);
+                    }
+                }
+                Assert.Equal(2, boxes.Count);
+                Assert.Contains((object)first, (object[])main.Invoke(new Func<object[]>(() => ServiceManager.Documents.Cast<object>().ToArray())));
+            });
+        }
+
+        [Fact]
         public void AFileSavedFromAPaneKeepsItsFirstBytes()
         {
             string c1 = NewFile("c1.txt", "one\n"), c2 = NewFile("c2.txt", "2\n");
