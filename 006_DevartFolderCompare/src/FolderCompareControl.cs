@@ -1728,7 +1728,7 @@ namespace Devart.FolderCompare
                 });
             }
 
-            internal void SelectUnlinkedFiles()
+            internal void InvertSelection()
             {
                 List<CompareNode> list = new List<CompareNode>();
                 foreach (CompareItem root in mCompare.GetSelectedItems())

@@ -55,7 +55,7 @@ namespace Devart.FolderCompare
 		{
 			// The selection change is done entirely by the actions object; this always reports
 			// success.
-			_compareControl.GetActions().SelectUnlinkedFiles();
+			_compareControl.GetActions().InvertSelection();
 			return true;
 		}
 		#endregion
