@@ -282,8 +282,7 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 	}
 	/// <summary>
 	/// The snapshot gets defaults first, so on failure it holds "now" as the write time and false
-	/// flags. Each attribute bit is stored in a differently named field, and TrySetFileState reads
-	/// them back with the same pairing.
+	/// flags.
 	/// </summary>
 	public bool TryGetFileState(NodePath path, ref FileStateSnapshot fileInfoData)
 	{
@@ -292,31 +291,31 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 			throw new ArgumentException("Path is empty!");
 		}
 		string fullPath = this.CreateFullPath(path);
-		fileInfoData.IsDirectory = false;
 		fileInfoData.IsReadOnly = false;
+		fileInfoData.IsHidden = false;
 		fileInfoData.LastWriteTime = DateTime.Now;
 		try
 		{
 			FileInfo fileInfo = new FileInfo(fullPath);
 			if ((fileInfo.Attributes & FileAttributes.ReadOnly) != 0)
 			{
-				fileInfoData.IsDirectory = true;
+				fileInfoData.IsReadOnly = true;
 			}
 			if ((fileInfo.Attributes & FileAttributes.Hidden) != 0)
 			{
-				fileInfoData.IsReadOnly = true;
+				fileInfoData.IsHidden = true;
 			}
 			if ((fileInfo.Attributes & FileAttributes.System) != 0)
 			{
-				fileInfoData.IsHidden = true;
+				fileInfoData.IsSystem = true;
 			}
 			if ((fileInfo.Attributes & FileAttributes.Archive) != 0)
 			{
-				fileInfoData.IsSymbolicLink = true;
+				fileInfoData.IsArchive = true;
 			}
 			if ((fileInfo.Attributes & FileAttributes.Temporary) != 0)
 			{
-				fileInfoData.IsAccessible = true;
+				fileInfoData.IsTemporary = true;
 			}
 			fileInfoData.LastWriteTime = fileInfo.LastWriteTime;
 			return true;
@@ -341,23 +340,23 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 			// back one at a time.
 			fileInfo.Attributes = FileAttributes.Normal;
 			fileInfo.LastWriteTime = fileInfoData.LastWriteTime;
-			if (fileInfoData.IsHidden)
+			if (fileInfoData.IsSystem)
 			{
 				fileInfo.Attributes |= FileAttributes.System;
 			}
-			if (fileInfoData.IsReadOnly)
+			if (fileInfoData.IsHidden)
 			{
 				fileInfo.Attributes |= FileAttributes.Hidden;
 			}
-			if (fileInfoData.IsDirectory)
+			if (fileInfoData.IsReadOnly)
 			{
 				fileInfo.Attributes |= FileAttributes.ReadOnly;
 			}
-			if (fileInfoData.IsSymbolicLink)
+			if (fileInfoData.IsArchive)
 			{
 				fileInfo.Attributes |= FileAttributes.Archive;
 			}
-			if (fileInfoData.IsAccessible)
+			if (fileInfoData.IsTemporary)
 			{
 				fileInfo.Attributes |= FileAttributes.Temporary;
 			}

@@ -33,13 +33,13 @@ internal struct FileStateSnapshot {
     
     public DateTime LastWriteTime;
     
-    public bool IsDirectory;
-    
     public bool IsReadOnly;
     
     public bool IsHidden;
     
-    public bool IsSymbolicLink;
+    public bool IsSystem;
     
-    public bool IsAccessible;
+    public bool IsArchive;
+    
+    public bool IsTemporary;
 }
