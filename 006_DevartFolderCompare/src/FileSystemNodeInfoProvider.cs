@@ -99,11 +99,9 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 			return false;
 		}
 		NodePath path = NodePath.FromNode(node);
-		// Despite its name, TrySetReadOnly only checks that the node exists on disk as a folder or
-		// a file.
-		return this.TrySetReadOnly(path, node is IFolderNode);
+		return this.NodeExists(path, node is IFolderNode);
 	}
-	public bool TrySetReadOnly(NodePath path, bool isFolder)
+	public bool NodeExists(NodePath path, bool isFolder)
 	{
 		string fullPath = this.CreateFullPath(path);
 		if (isFolder)
@@ -113,10 +111,10 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 		return File.Exists(fullPath);
 	}
 	/// <summary>
-	/// Despite its name, this creates the folder, or an empty file after creating its parent
-	/// folder. An existing file is truncated by FileInfo.Create.
+	/// Creates the folder, or an empty file after creating its parent folder. An existing file is
+	/// truncated by FileInfo.Create.
 	/// </summary>
-	public bool TryDeleteNode(NodePath path, bool isFolder)
+	public bool TryCreateNode(NodePath path, bool isFolder)
 	{
 		if (path.IsEmpty)
 		{
@@ -199,12 +197,11 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 		return null;
 	}
 	/// <summary>
-	/// Despite its name, this deletes the node. A node that does not exist counts as already
-	/// deleted and returns true.
+	/// Deletes the node. A node that does not exist counts as already deleted and returns true.
 	/// </summary>
-	public bool TryCreateDirectory(NodePath path, bool isFolder, bool useSh)
+	public bool TryDeleteNode(NodePath path, bool isFolder, bool useSh)
 	{
-		if (!this.TrySetReadOnly(path, isFolder))
+		if (!this.NodeExists(path, isFolder))
 		{
 			return true;
 		}

@@ -1376,10 +1376,9 @@ namespace Devart.FolderCompare
                     {
                         NodePath path = NodePath.FromNode(node);
 
-                        // TrySetReadOnly is used as an existence probe here: true means the file
-                        // exists on the target and will be overwritten. The counters only feed the
-                        // prompt text.
-                        if (targetTree.TrySetReadOnly(path, false))
+                        // True means the file exists on the target and will be overwritten. The
+                        // counters only feed the prompt text.
+                        if (targetTree.NodeExists(path, false))
                             overwrittenFiles++;
                         else
                             newFiles++;
@@ -1401,7 +1400,7 @@ namespace Devart.FolderCompare
                 {
                     NodePath path = NodePath.FromNode(node);
 
-                    if (!targetTree.TrySetReadOnly(path, true))
+                    if (!targetTree.NodeExists(path, true))
                         createdFolders++;
                 }
 
@@ -1766,7 +1765,7 @@ namespace Devart.FolderCompare
             {
                 if (isFolder)
                 {
-                    if (treeProviderTo.TrySetReadOnly(destRelative, true) || treeProviderTo.TryDeleteNode(destRelative, true))
+                    if (treeProviderTo.NodeExists(destRelative, true) || treeProviderTo.TryCreateNode(destRelative, true))
                         return OperationStatus.OK;
                     else
                         return OperationStatus.No;
@@ -1774,9 +1773,9 @@ namespace Devart.FolderCompare
 
                 NodePath parentPath = NodePath.GetParentPath(destRelative);
                 bool parentExisted = true;
-                if (!parentPath.IsEmpty && !treeProviderTo.TrySetReadOnly(parentPath, true))
+                if (!parentPath.IsEmpty && !treeProviderTo.NodeExists(parentPath, true))
                 {
-                    if (!treeProviderTo.TryDeleteNode(parentPath, true))
+                    if (!treeProviderTo.TryCreateNode(parentPath, true))
                         return OperationStatus.No;
                     parentExisted = false;
                 }
@@ -1784,7 +1783,7 @@ namespace Devart.FolderCompare
                 bool exists = false;
                 if (parentExisted)
                 {
-                    exists = treeProviderTo.TrySetReadOnly(destRelative, false);
+                    exists = treeProviderTo.NodeExists(destRelative, false);
 
                     if (exists)
                     {
@@ -1799,7 +1798,7 @@ namespace Devart.FolderCompare
                 // Clears the destination file when it does not exist. The parameter false here
                 // means a file, not a folder.
                 if (!exists)
-                    treeProviderTo.TryDeleteNode(destRelative, false);
+                    treeProviderTo.TryCreateNode(destRelative, false);
 
                 return CopyFileCore(sourceRelative, destRelative, treeProviderFrom, treeProviderTo, false);
             }
@@ -1828,10 +1827,10 @@ namespace Devart.FolderCompare
                     correspondingNode = null;
                     NodePath relativePath = NodePath.Combine(NodePath.FromNode(parentNode), node.Name);
 
-                    // If the item is not found on the destination, TryDeleteNode is used to create
-                    // it; its failure marks the node as No.
-                    if (!treeProvider.TrySetReadOnly(relativePath, isFolder))
-                        results = treeProvider.TryDeleteNode(relativePath, isFolder) ? OperationStatus.OK : OperationStatus.No;
+                    // An item not found on the destination is created; its failure marks the node
+                    // as No.
+                    if (!treeProvider.NodeExists(relativePath, isFolder))
+                        results = treeProvider.TryCreateNode(relativePath, isFolder) ? OperationStatus.OK : OperationStatus.No;
 
                     correspondingNode = GetExistingCompareNode(relativePath, !sourceIsActive);
 
@@ -1875,10 +1874,10 @@ namespace Devart.FolderCompare
                     if (sourceSelected)
                     {
                         if (LeftTree.IsNodeAvailable(node))
-                            result = LeftTree.TryCreateDirectory(relativePath, node is IFolderNode, !permanent);
+                            result = LeftTree.TryDeleteNode(relativePath, node is IFolderNode, !permanent);
                     }
                     else if (RightTree.IsNodeAvailable(node))
-                        result = RightTree.TryCreateDirectory(relativePath, node is IFolderNode, !permanent);
+                        result = RightTree.TryDeleteNode(relativePath, node is IFolderNode, !permanent);
 
                     if (result)
                     {
@@ -1966,7 +1965,7 @@ namespace Devart.FolderCompare
                 // The default name is made unique under the parent, so repeated creates do not
                 // collide.
                 string folderName = tree.GetUniqueName(parentPath, StringResolver.LookupString(755386472));
-                bool created = tree.TryDeleteNode(NodePath.Combine(parentPath, folderName), true);
+                bool created = tree.TryCreateNode(NodePath.Combine(parentPath, folderName), true);
 
                 if (created)
                 {
@@ -2116,7 +2115,7 @@ namespace Devart.FolderCompare
                     }
 
                     NodePath subPath = path.Subpath(0, i + 1);
-                    if (!treeProvider.TryDeleteNode(subPath, true))
+                    if (!treeProvider.TryCreateNode(subPath, true))
                         return null;
 
                     currentNode = CompareNode.Create(true, part, currentNode, treeProvider as INodeInfoProvider);

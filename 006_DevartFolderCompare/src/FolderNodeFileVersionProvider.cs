@@ -5,15 +5,15 @@ using Devart.FolderCompare;
 internal interface IFileSystemAccess
 {
 	bool IsNodeAvailable(CompareNode node);
-	bool TrySetReadOnly(NodePath path, bool readOnly);
-	bool TryDeleteNode(NodePath path, bool recursive);
+	bool NodeExists(NodePath path, bool isFolder);
+	bool TryCreateNode(NodePath path, bool isFolder);
 	Stream OpenRead(NodePath path);
 	/// <summary>
 	/// Reports through changed whether opening altered anything; the prompter receives a message
 	/// and returns how to proceed.
 	/// </summary>
 	Stream OpenStream(NodePath path, FileAccess fileAccess, Func<string, OperationStatus> asTextPrompter, out bool changed);
-	bool TryCreateDirectory(NodePath path, bool asUtcTime, bool force);
+	bool TryDeleteNode(NodePath path, bool isFolder, bool useSh);
 	bool TryRenameNode(NodePath sourcePath, NodePath targetPath, bool changeSpecificFileAttributes);
 	string GetUniqueName(NodePath path, string defaultValue);
 	/// <summary>
