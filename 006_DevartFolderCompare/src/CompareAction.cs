@@ -100,12 +100,12 @@ namespace Devart.FolderCompare
         bool leftTemp = false;
         if (sourceNode != null)
         {
-          sourceFilePath = compareControl.GetLeftTree().ResolveLinkTarget(NodePath.FromNode(sourceNode), out leftTemp);
+          sourceFilePath = compareControl.GetLeftTree().GetFilePath(NodePath.FromNode(sourceNode), out leftTemp);
         }
         bool rightTemp = false;
         if (targetNode != null)
         {
-          targetFilePath = compareControl.GetRightTree().ResolveLinkTarget(NodePath.FromNode(targetNode), out rightTemp);
+          targetFilePath = compareControl.GetRightTree().GetFilePath(NodePath.FromNode(targetNode), out rightTemp);
         }
         try
         {

@@ -365,7 +365,7 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 		}
 		return false;
 	}
-	public string ResolveLinkTarget(NodePath path, out bool isTempFile)
+	public string GetFilePath(NodePath path, out bool isTempFile)
 	{
 		isTempFile = false;
 		return this.CreateFullPath(path);

@@ -9,19 +9,19 @@ internal interface IFileSystemAccess
 	bool TryCreateNode(NodePath path, bool isFolder);
 	Stream OpenRead(NodePath path);
 	/// <summary>
-	/// Reports through changed whether opening altered anything; the prompter receives a message
-	/// and returns how to proceed.
+	/// Reports through cancelled whether the user cancelled; prepareFileFunc receives a message and
+	/// returns how to proceed.
 	/// </summary>
-	Stream OpenStream(NodePath path, FileAccess fileAccess, Func<string, OperationStatus> asTextPrompter, out bool changed);
+	Stream OpenStream(NodePath path, FileAccess fileAccess, Func<string, OperationStatus> prepareFileFunc, out bool cancelled);
 	bool TryDeleteNode(NodePath path, bool isFolder, bool useSh);
-	bool TryRenameNode(NodePath sourcePath, NodePath targetPath, bool changeSpecificFileAttributes);
+	bool TryRenameNode(NodePath sourcePath, NodePath targetPath, bool isFolder);
 	string GetUniqueName(NodePath path, string defaultValue);
 	/// <summary>
 	/// Fills state by reference and reports success; the state is left to the caller on failure.
 	/// </summary>
 	bool TryGetFileState(NodePath path, ref FileStateSnapshot state);
 	bool TrySetFileState(NodePath path, FileStateSnapshot state);
-	string ResolveLinkTarget(NodePath path, out bool modified);
+	string GetFilePath(NodePath path, out bool isTempFile);
 	string GetDisplayName(NodePath path);
 	string GetRootPath();
 }
