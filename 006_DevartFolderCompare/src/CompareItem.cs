@@ -80,12 +80,12 @@ namespace Devart.FolderCompare
 			return result.GetNode(isSource) ?? result.GetNode(!isSource);
 		}
 
-		internal CompareNode bm()
+		internal CompareNode GetSourceNode()
 		{
 			return result != null ? result.SourceNode : null;
 		}
 
-		internal CompareNode bn()
+		internal CompareNode GetTargetNode()
 		{
 			return result != null ? result.TargetNode : null;
 		}

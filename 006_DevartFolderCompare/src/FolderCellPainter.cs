@@ -25,22 +25,22 @@ internal sealed class FolderCellPainter : CellPainter
         ComparisonState state = ComparisonState.Unknown;
         FolderComparePalette.DateTimeState dateTimeState = FolderComparePalette.DateTimeState.Normal;
         CompareItem tag = node == null ? null : node.Tag as CompareItem;
-        if (tag != null && tag.bl() != (FolderComparerResult)null)
+        if (tag != null && tag.GetResult() != null)
         {
-            bool isFolder = tag.bl().IsFolder;
-            state = tag.bl().State;
+            bool isFolder = tag.GetResult().IsFolder;
+            state = tag.GetResult().State;
             // A modified folder that is expanded is drawn as Identical when the option is set, so
             // the highlight stays on collapsed folders only.
             if (isFolder && state == ComparisonState.Modified && node.Expanded &&
                 this.folderControl.Options.HighlightModifiedWhenCollapsed)
                 state = ComparisonState.Identical;
             if (!isFolder && c != null && c.Fieldname == StringResolver.LookupString(755386043) &&
-                tag.bm() != (CompareNode)null && tag.bn() != (CompareNode)null)
+                tag.GetSourceNode() != null && tag.GetTargetNode() != null)
             {
-                if (tag.bl().State == ComparisonState.Modified ||
-                    tag.bl().State == ComparisonState.Identical)
+                if (tag.GetResult().State == ComparisonState.Modified ||
+                    tag.GetResult().State == ComparisonState.Identical)
                 {
-                    if (tag.bm().ModifiedDate > tag.bn().ModifiedDate)
+                    if (tag.GetSourceNode().ModifiedDate > tag.GetTargetNode().ModifiedDate)
                         dateTimeState = FolderComparePalette.DateTimeState.Changed;
                 }
             }
@@ -70,18 +70,18 @@ internal sealed class FolderCellPainter : CellPainter
 
     /// <summary>
     /// An expander is hidden for items with no result. It is also hidden for items that exist only
-    /// on the side bp() does not select, since that side has no children to show.
+    /// on the side IsSource() does not select, since that side has no children to show.
     /// </summary>
     public override bool IsExpandButtonVisible(Node recordNode)
     {
         CompareItem item = (recordNode == null) ? null : (recordNode.Tag as CompareItem);
-        if (item == null || item.bl() == null)
+        if (item == null || item.GetResult() == null)
             return false;
 
-        if (item.bp())
-            return item.bl().State != ComparisonState.OnlyInTarget;
+        if (item.IsSource())
+            return item.GetResult().State != ComparisonState.OnlyInTarget;
         else
-            return item.bl().State != ComparisonState.OnlyInSource;
+            return item.GetResult().State != ComparisonState.OnlyInSource;
     }
     #endregion
 }
