@@ -335,7 +335,7 @@ namespace Devart.FolderCompare
             return list;
         }
 
-        internal override bool IsSourceToTarget()
+        internal override bool KeepExtraItems()
         {
             return true;
         }
@@ -386,7 +386,7 @@ namespace Devart.FolderCompare
             return list;
         }
 
-        internal override bool IsSourceToTarget()
+        internal override bool KeepExtraItems()
         {
             return true;
         }

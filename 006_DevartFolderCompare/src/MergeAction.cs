@@ -96,13 +96,13 @@ namespace Devart.FolderCompare
 		/// <param name="args">Action arguments.</param>
 		public bool Execute(params object[] args)
 		{
-			// Rows and direction both come from the subclass; the result of TransferItems is
-			// returned unchanged.
-			return _compareControl.GetActions().TransferItems(GetComparisonRows(), IsSourceToTarget());
+			// Rows and whether extra items are kept come from the subclass; the result of
+			// TransferItems is returned unchanged.
+			return _compareControl.GetActions().TransferItems(GetComparisonRows(), KeepExtraItems());
 		}
 		#endregion
 
 		internal abstract List<CompareItem> GetComparisonRows();
-		internal abstract bool IsSourceToTarget();
+		internal abstract bool KeepExtraItems();
 	}
 }

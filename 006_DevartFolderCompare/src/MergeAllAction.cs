@@ -13,7 +13,7 @@ namespace Devart.FolderCompare
 		/// Every merge-all action returns false here, so the subclasses differ only through the
 		/// flag they pass to CompareItem.
 		/// </summary>
-		internal override bool IsSourceToTarget()
+		internal override bool KeepExtraItems()
 		{
 			return false;
 		}
