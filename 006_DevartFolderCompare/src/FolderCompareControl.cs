@@ -595,36 +595,33 @@ namespace Devart.FolderCompare
         /// </summary>
         private void UpdateNodeSelection(Node node, FCTreeListView treeView)
         {
-            bool invert = false;
-            bool selected = false;
-            bool firstNode = treeView.NodesSelection.Count == 1;
-            // The argument order swaps the meanings: firstNode is passed as the invert flag,
-            // invert receives whether the focused node is inside, and selected receives whether
-            // anything inside was selected.
-            UpdateNodeSelectionRec(node, treeView, firstNode, ref invert, ref selected);
+            bool anySelectedInside = false;
+            bool focusInside = false;
+            bool singleSelection = treeView.NodesSelection.Count == 1;
+            UpdateNodeSelectionRec(node, treeView, singleSelection, ref anySelectedInside, ref focusInside);
 
-            if (selected)
+            if (focusInside)
                 treeView.FocusedNode = node;
-            if (invert)
-                if (firstNode)
+            if (anySelectedInside)
+                if (singleSelection)
                     treeView.NodesSelection.Add(node);
         }
 
-        private void UpdateNodeSelectionRec(Node node, FCTreeListView treeView, bool invert, ref bool selected, ref bool first)
+        private void UpdateNodeSelectionRec(Node node, FCTreeListView treeView, bool deselect, ref bool anySelected, ref bool focusInside)
         {
             if (treeView.NodesSelection.Contains(node))
             {
-                selected = true;
+                anySelected = true;
 
-                if (invert)
+                if (deselect)
                     treeView.NodesSelection.Remove(node);
             }
 
             if (node == treeView.FocusedNode)
-                first = true;
+                focusInside = true;
 
             foreach (Node childNode in node.Nodes)
-                UpdateNodeSelectionRec(childNode, treeView, invert, ref selected, ref first);
+                UpdateNodeSelectionRec(childNode, treeView, deselect, ref anySelected, ref focusInside);
         }
 
         /// <summary>
