@@ -286,7 +286,7 @@ namespace CodeCompareCmd
       if (sendResult == IpcResult.Timeout)
       {
         this.ShowTimeoutError(false);
-        return 2;
+        return ExitCodeError;
       }
       switch (sendResult)
       {
@@ -295,14 +295,14 @@ namespace CodeCompareCmd
           {
             Application.Run();
           }
-          return 0;
+          return ExitCodeNormal;
         case IpcResult.FailedWithException:
           break;
         default:
           this.ShowIpcError();
           break;
       }
-      return 2;
+      return ExitCodeError;
     }
     
     /// <summary>

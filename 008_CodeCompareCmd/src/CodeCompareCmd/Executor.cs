@@ -51,7 +51,7 @@ namespace CodeCompareCmd
         private ISafeInvoker safeInvoker;
         private PipeIdentifier compareHandler;
         private bool updateDetected = false;
-        private int exitCode = 0;
+        private int exitCode = ExitCodeNormal;
 
         //server mutex
         private static readonly Mutex mutex = new Mutex(false, @"DCVSComparePID");
@@ -118,7 +118,7 @@ namespace CodeCompareCmd
 
             int exitCode = ExitCodeNormal;
 
-            this.exitCode = 0;
+            this.exitCode = ExitCodeNormal;
 
             CreateSafeInvoker();
 
@@ -1119,7 +1119,7 @@ namespace CodeCompareCmd
         /// <returns>0 on success, 2 on failure</returns>
         protected virtual int OnFinishWait(string fileName)
         {
-            return 0;
+            return ExitCodeNormal;
         }
 
         private void OnTimerTick(object sender, EventArgs e)
