@@ -102,13 +102,13 @@ namespace Devart.Common.Ipc {
 
           // The reply is always exactly four bytes holding one Int32 result code.
           Byte[] inBuffer = new Byte[4];
-          bool timeout = TimeoutReader.Read(pipeClient, inBuffer, 0, 4, timeOut);
+          bool receivedInTime = TimeoutReader.Read(pipeClient, inBuffer, 0, 4, timeOut);
           TResult result = ipcAdapter.IntToResult(BitConverter.ToInt32(inBuffer, 0));
           TraceHelper.WriteLine("Client - result received: " + result);
 
           // Result is decoded before the timeout check only for tracing; a late reply still
           // returns the timeout result.
-          if (timeout) { // Message received in time
+          if (receivedInTime) { // Message received in time
             return result;
           } else { // Message received but out of time
             return ipcAdapter.GetTimeoutResult();
