@@ -24,10 +24,10 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
     var openedScopes = new List<int>();
     var prevQuotes = new List<char>();
     var inComment = false;
-    var withPwhwithParams = new List<int>();
+    var markerPositions = new List<int>();
     char c;
     char prevChar;
-    int lastOpenParenPos;
+    int lastCloseParenPos;
 
     for (int i = 0; i < sourceLines.Length; ++i)
     {
@@ -36,9 +36,9 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
       prevQuotes.Clear();
       lineBuilder.Length = 0;
       prevChar = '\0';
-      lastOpenParenPos = -1;
+      lastCloseParenPos = -1;
       string line = sourceLines[i];
-      withPwhwithParams.Clear();
+      markerPositions.Clear();
 
       // Finds marker positions on this line before scanning. Later passes drop positions that fall
       // inside strings or comments.
@@ -52,9 +52,9 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
 
         if (ind == 0 || (ind > 0 && char.IsWhiteSpace(line[ind - 1])))
         {
-          if (line.Length > ind + changeMaxLength && char.IsWhiteSpace(line[ind + 8]))
+          if (line.Length > ind + changeMaxLength && char.IsWhiteSpace(line[ind + changeMaxLength]))
           {
-            withPwhwithParams.Add(ind);
+            markerPositions.Add(ind);
           }
         }
 
@@ -70,7 +70,7 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
         if (prevQuotes.Count > 0)
         {
           // A marker inside a string literal is not a statement marker.
-          RemoveWithPwhwithParamsIndex(withPwhwithParams, charIndex);
+          RemoveMarkerAt(markerPositions, charIndex);
 
           // A matching quote closes the literal unless the previous character is a backslash.
           if (prevQuotes[prevQuotes.Count - 1] == c && prevChar != '\\')
@@ -80,7 +80,7 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
         }
         else if (inComment)
         {
-          RemoveWithPwhwithParamsIndex(withPwhwithParams, charIndex);
+          RemoveMarkerAt(markerPositions, charIndex);
 
           if (c == '/' && prevChar == '*')
           {
@@ -95,7 +95,7 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
         else if (IsQuote(c))
         {
           // A quote after ')' means the parenthesised part is not followed by a bare ';'.
-          lastOpenParenPos = -1;
+          lastCloseParenPos = -1;
           prevQuotes.Add(c);
         }
         else
@@ -112,24 +112,24 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
             // Everything from "//" to the end of the line is dropped.
             break;
           }
-          else if (lastOpenParenPos >= 0)
+          else if (lastCloseParenPos >= 0)
           {
             if (c == ';')
             {
               // A ';' after ')' (allowing only whitespace, '=', '0' or '/') cuts the output back
               // to just after the ')' and appends a fixed text. That line is recorded as a
               // one-line scope.
-              lineBuilder.Length = lastOpenParenPos + 1;
+              lineBuilder.Length = lastCloseParenPos + 1;
               lineBuilder.Append(StringResolver.ResolveString(-2083858211));
               AddOpenedScopes(blockScopes, i, i);
               
-              lastOpenParenPos = -1;
+              lastCloseParenPos = -1;
               prevChar = '\0';
               continue;
             }
             else if (!char.IsWhiteSpace(c) && c != '=' && c != '0' && c != '/')
             {
-              lastOpenParenPos = -1;
+              lastCloseParenPos = -1;
             }
           }
         }
@@ -142,7 +142,7 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
         {
           if (c == ')')
           {
-            lastOpenParenPos = lineBuilder.Length;
+            lastCloseParenPos = lineBuilder.Length;
           }
           else if (c == '{')
           {
@@ -158,11 +158,11 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
           // '^' characters are never written out, so markers disappear from the output.
           if (c != '^')
           {
-            if (withPwhwithParams.Count > 0)
+            if (markerPositions.Count > 0)
             {
               if (c == ';')
               {
-                withPwhwithParams.Clear();
+                markerPositions.Clear();
                 forEachItemIndexes.Add(i);
               }
               else if (c == '{')
@@ -171,7 +171,7 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
                 // its own statement.
                 lineBuilder.Append(';');
                 forEachItemIndexes.Add(i);
-                withPwhwithParams.Clear();
+                markerPositions.Clear();
               }
             }
 
@@ -183,7 +183,7 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
       }
 
       // A marker still open at the end of the line is closed with ';'.
-      if (withPwhwithParams.Count > 0)
+      if (markerPositions.Count > 0)
       {
         lineBuilder.Append(';');
         forEachItemIndexes.Add(i);
@@ -215,11 +215,11 @@ internal sealed class CSharpStatementSplitter : TempFileCompareBase
   /// <summary>
   /// Positions are ascending, so only the first entry can match the current character.
   /// </summary>
-  private void RemoveWithPwhwithParamsIndex(List<int> withPwhwithParams, int charIndex)
+  private void RemoveMarkerAt(List<int> markerPositions, int charIndex)
   {
-    if (withPwhwithParams.Count > 0 && withPwhwithParams[0] == charIndex)
+    if (markerPositions.Count > 0 && markerPositions[0] == charIndex)
     {
-      withPwhwithParams.RemoveAt(0);
+      markerPositions.RemoveAt(0);
     }
   }
 }
