@@ -194,24 +194,24 @@ namespace Devart.FileCompare
 				var nonPossibleLinks = new List<LinkCandidate>();
 
 				int i = 0;
-				int startSourceIndex1 = 0;
+				int targetScanStart = 0;
 				while (i < sortedSourceElements.Count && sortedTargetElements.Count > 0)
 				{
 					ThreadCanceler.CheckCancel();
 
 					var linked = false;
 					var sourceElement = sortedSourceElements[i];
-					int sourceHourstics = sourceElement.Description.GetRelevance(sourceElement.Description);
+					int selfRelevance = sourceElement.Description.GetRelevance(sourceElement.Description);
 
 					// The target scan is circular and starts where the previous match was removed,
 					// so runs of matching names in order cost about one probe each.
-					int j = startSourceIndex1;
+					int j = targetScanStart;
 					do
 					{
 						var relevanceInfo = new LinkCandidate(sourceElement, sortedTargetElements[j]);
 						// Relevance with itself is the score of a perfect match; reaching it
 						// counts as an exact match.
-						if (relevanceInfo.Relevance >= sourceHourstics)
+						if (relevanceInfo.Relevance >= selfRelevance)
 						{
 							linked = true;
 							startSourceIndex = startSourceIndex < relevanceInfo.Source.Index ? relevanceInfo.Source.Index : startSourceIndex;
@@ -221,11 +221,11 @@ namespace Devart.FileCompare
 							sortedTargetElements.RemoveAt(j);
 							if (j >= sortedTargetElements.Count)
 							{
-								startSourceIndex1 = 0;
+								targetScanStart = 0;
 								break;
 							}
 
-							startSourceIndex1 = j;
+							targetScanStart = j;
 							break;
 						}
 
@@ -238,7 +238,7 @@ namespace Devart.FileCompare
 						if (j >= sortedTargetElements.Count)
 							j = 0;
 					}
-					while (j != startSourceIndex1);
+					while (j != targetScanStart);
 
 					if (linked)
 					{
