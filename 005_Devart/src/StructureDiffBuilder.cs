@@ -1004,15 +1004,13 @@ internal sealed class StructureDiffBuilder
 		/// <summary>
 		/// Constructs instance of the class
 		/// </summary>
-		public ElementLines(CodeElement element, int start, int end, int endStart, int endEnd)
+		public ElementLines(CodeElement element, int scopeStart, int blockStart, int blockEnd, int scopeEnd)
 		{
-			// The parameters map to scope start, block start, block end and scope end; the names
-			// do not match.
 			this.element = element;
-			scopeStart = start;
-			blockStart = end;
-			blockEnd = endStart;
-			scopeEnd = endEnd;
+			this.scopeStart = scopeStart;
+			this.blockStart = blockStart;
+			this.blockEnd = blockEnd;
+			this.scopeEnd = scopeEnd;
 		}
 
 		/// <summary>
