@@ -18,27 +18,27 @@ sealed class ElementMover
   private readonly CodeElement root;
   private readonly CodeElementMap map;
 
-  private ElementMover(CodeElement e, CodeElementMap x)
+  private ElementMover(CodeElement root, CodeElementMap map)
   {
-    root = e;
-    map = x;
+    this.root = root;
+    this.map = map;
   }
 
-  public static void Process(CodeElement e, CodeElementMap x)
+  public static void Process(CodeElement root, CodeElementMap map)
   {
-    ElementMover a=new ElementMover(e, x);
-    a.MarkMovedElements(e);
+    ElementMover mover=new ElementMover(root, map);
+    mover.MarkMovedElements(root);
   }
 
-  public static void CompareBlocks(CodeElement e, CodeElementMap x, out IComparedBlocks y, out IComparedBlocks z)
+  public static void CompareBlocks(CodeElement root, CodeElementMap map, out IComparedBlocks sourceBlocks, out IComparedBlocks targetBlocks)
   {
-    ElementMover a=new ElementMover(e, x);
-    y=new ComparedBlocks();
-    z=new ComparedBlocks();
-    a.CollectMovedBlocks(e, y, z);
-    y.Sort();
-    z.Sort();
-    ComparedBlocks.CombineResults(ref y, ref z);
+    ElementMover mover=new ElementMover(root, map);
+    sourceBlocks=new ComparedBlocks();
+    targetBlocks=new ComparedBlocks();
+    mover.CollectMovedBlocks(root, sourceBlocks, targetBlocks);
+    sourceBlocks.Sort();
+    targetBlocks.Sort();
+    ComparedBlocks.CombineResults(ref sourceBlocks, ref targetBlocks);
   }
 
   #region Private Members
@@ -47,10 +47,10 @@ sealed class ElementMover
   /// Children are handled depth first, so nested moves are marked before this level is judged; an
   /// element with no mapped children returns early.
   /// </summary>
-  private void MarkMovedElements(CodeElement e)
+  private void MarkMovedElements(CodeElement parent)
   {
     List<CodeElement> elements, mappedElements;
-    GetMappedChildren(e, out elements, out mappedElements);
+    GetMappedChildren(parent, out elements, out mappedElements);
     if (elements.Count==0) return;
     foreach (CodeElement element in elements) MarkMovedElements(element);
     MoveCandidate[] candidates=new MoveCandidate[elements.Count];
@@ -92,11 +92,11 @@ sealed class ElementMover
   /// Children are collected before their parent is checked, so a moved parent and moved children
   /// each add their own block.
   /// </summary>
-  private void CollectMovedBlocks(CodeElement e, IComparedBlocks x, IComparedBlocks y)
+  private void CollectMovedBlocks(CodeElement parent, IComparedBlocks sourceBlocks, IComparedBlocks targetBlocks)
   {
-    foreach (var element in e.Children)
+    foreach (var element in parent.Children)
     {
-      CollectMovedBlocks(element, x, y);
+      CollectMovedBlocks(element, sourceBlocks, targetBlocks);
       if (element.IsMoved)
       {
         List<StructureResult> results=element.GetStructureResults();
@@ -117,20 +117,20 @@ sealed class ElementMover
           }
           // Both sides share one result object so the source and target blocks stay paired.
           IComparedBlockResult cur=new ComparedBlockResult(ComparisonState.Moved);
-          x.Add(new ComparedBlock(new BlockScope(sourceStart, sourceEnd), cur));
-          y.Add(new ComparedBlock(new BlockScope(targetStart, targetEnd), cur));
+          sourceBlocks.Add(new ComparedBlock(new BlockScope(sourceStart, sourceEnd), cur));
+          targetBlocks.Add(new ComparedBlock(new BlockScope(targetStart, targetEnd), cur));
         }
       }
     }
   }
 
-  private void GetMappedChildren(CodeElement e, out List<CodeElement> elements, out List<CodeElement> mappedElements)
+  private void GetMappedChildren(CodeElement parent, out List<CodeElement> elements, out List<CodeElement> mappedElements)
   {
     elements=new List<CodeElement>();
     mappedElements=new List<CodeElement>();
     // An unmapped parent yields empty lists, so its children are never judged as moved.
-    if (map.GetMappedElement(e, true)==null) return;
-    foreach (var element in e.Children)
+    if (map.GetMappedElement(parent, true)==null) return;
+    foreach (var element in parent.Children)
     {
       var linked=map.GetMappedElement(element, true);
       if (linked!=null)
@@ -141,9 +141,9 @@ sealed class ElementMover
     }
   }
 
-  private int CompareScopes(CodeElement e, CodeElement x)
+  private int CompareScopes(CodeElement first, CodeElement second)
   {
-    return e.Scope.CompareTo(x.Scope);
+    return first.Scope.CompareTo(second.Scope);
   }
 
   #endregion
@@ -157,20 +157,20 @@ sealed class ElementMover
     private readonly CodeElement element;
     private readonly CodeElement mappedElement;
 
-    public MoveCandidate(CodeElement e, CodeElement x, MoveCandidate y)
+    public MoveCandidate(CodeElement element, CodeElement mappedElement, MoveCandidate previous)
     {
-      element=e;
-      mappedElement=x;
-      previous=y;
+      this.element=element;
+      this.mappedElement=mappedElement;
+      this.previous=previous;
       // Delegates, fields and imports get no base bonus of 20, so small members weigh less than
       // types or methods when chains are compared.
-      if (e.Description.Type!=ElementType.Delegate && e.Description.Type!=ElementType.Field &&
-          e.Description.Type!=ElementType.Import)
+      if (element.Description.Type!=ElementType.Delegate && element.Description.Type!=ElementType.Field &&
+          element.Description.Type!=ElementType.Import)
         weight=20;
       // Example: a 10 line element mapped to a 12 line one, not a field, weighs 20+10+12 = 42 plus
       // its predecessor's weight.
-      weight+=(e.Scope.EndLine-e.Scope.StartLine)+(x.Scope.EndLine-x.Scope.StartLine);
-      if (y!=null) weight+=y.weight;
+      weight+=(element.Scope.EndLine-element.Scope.StartLine)+(mappedElement.Scope.EndLine-mappedElement.Scope.StartLine);
+      if (previous!=null) weight+=previous.weight;
     }
 
     public CodeElement GetElement()
