@@ -35,8 +35,8 @@ internal sealed class CSharpStructureParser : CodeStructureParser
 
 	#region Construction/Destruction
 
-	public CSharpStructureParser(string structComparerPath, FileCompareControl fileCompareControl, FileCompareUnit owner)
-		: base(structComparerPath, fileCompareControl, owner)
+	public CSharpStructureParser(string actualCode, FileCompareControl fileCompareControl, FileCompareUnit owner)
+		: base(actualCode, fileCompareControl, owner)
 	{
 		// Any parser type other than C# gets the VB.NET factory.
 		m_factory = (GetParserType() == CodeParserEnum.CSharp ? s_csFactory : s_vbFactory);

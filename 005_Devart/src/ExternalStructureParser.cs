@@ -23,7 +23,7 @@ internal sealed class ExternalStructureParser : CodeStructureParser
 
 	#region Construction/Destruction
 
-	public ExternalStructureParser(string structComparerPath, FileCompareControl fileCompareControl, FileCompareUnit owner) : base(structComparerPath, fileCompareControl, owner)
+	public ExternalStructureParser(string actualCode, FileCompareControl fileCompareControl, FileCompareUnit owner) : base(actualCode, fileCompareControl, owner)
 	{
 		m_factory = new ElementDescriptionFactory();
 	}

@@ -12,8 +12,8 @@ internal sealed class SyntaxTreeStructureParser : CodeStructureParser
   /// <summary>
   /// The parser provider is taken from the compare control and shared with it.
   /// </summary>
-  public SyntaxTreeStructureParser(string fileName, FileCompareControl compareControl, FileCompareUnit unit)
-    : base(fileName, compareControl, unit)
+  public SyntaxTreeStructureParser(string actualCode, FileCompareControl compareControl, FileCompareUnit unit)
+    : base(actualCode, compareControl, unit)
   {
     _parserProvider = compareControl.QWParserProvider;
   }

@@ -9,11 +9,11 @@ using Devart.Shell.TextCompare;
 internal sealed class XmlStructureParser : CodeStructureParser
 {
   /// <summary>
-  /// Passes the file name, compare control and unit straight to the base parser; this type adds
+  /// Passes the source text, compare control and unit straight to the base parser; this type adds
   /// only the XML tree walk.
   /// </summary>
-  public XmlStructureParser(string fileName, FileCompareControl compareControl, FileCompareUnit unit)
-    : base(fileName, compareControl, unit)
+  public XmlStructureParser(string actualCode, FileCompareControl compareControl, FileCompareUnit unit)
+    : base(actualCode, compareControl, unit)
   {
   }
 
