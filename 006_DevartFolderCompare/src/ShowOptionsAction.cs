@@ -58,7 +58,7 @@ namespace Devart.FolderCompare
 			{
 				  // The service is looked up at call time and may be absent; in that case nothing
 				  // is shown but the action still reports success.
-				  IFolderCompareService service = ((IocContainer)GlobalServices.ServiceProvider).TryResolve<IFolderCompareService>();
+				  IFolderCompareService service = GlobalServices.ServiceProvider.TryResolve<IFolderCompareService>();
 					 service?.ShowOptionDialog(Resources.FormOptionTitle) ;
 					return true;
 				}

@@ -135,9 +135,9 @@ namespace Devart.FileCompare
 
       // Memory tracking is optional and runs only when the service is registered. It is closed in
       // the finally block.
-      if (((IocContainer)ServiceProvider).CanResolve(typeof(MemoryTrackService)))
+      if (ServiceProvider.CanResolve(typeof(MemoryTrackService)))
       {
-        ((IocContainer)ServiceProvider).Resolve<MemoryTrackService>().BeginTrackMemory();
+        ServiceProvider.Resolve<MemoryTrackService>().BeginTrackMemory();
       }
 
       try
@@ -240,9 +240,9 @@ namespace Devart.FileCompare
           if (withoutBaseUnit || pathForUnitWasFound)
           {
             bool isNewFile = false;
-            if (((IocContainer)_serviceProvider).CanResolve(typeof(IStudioFilesHelper)))
+            if (_serviceProvider.CanResolve(typeof(IStudioFilesHelper)))
             {
-              isNewFile = ((IocContainer)_serviceProvider).Resolve<IStudioFilesHelper>().IsFileNew(activeUnit);
+              isNewFile = _serviceProvider.Resolve<IStudioFilesHelper>().IsFileNew(activeUnit);
             }
 
             // In the empty-path case, a new unsaved file with no chosen path is skipped.
@@ -297,9 +297,9 @@ namespace Devart.FileCompare
       }
       finally
       {
-        if (((IocContainer)ServiceProvider).CanResolve(typeof(MemoryTrackService)))
+        if (ServiceProvider.CanResolve(typeof(MemoryTrackService)))
         {
-          ((IocContainer)ServiceProvider).Resolve<MemoryTrackService>().EndTrackMemory();
+          ServiceProvider.Resolve<MemoryTrackService>().EndTrackMemory();
         }
 
         // Runs even on an early return, so the layout follows whatever units were changed.

@@ -417,7 +417,7 @@ namespace Devart.CodeCompare
       
       private Color GetBackgroundColor()
       {
-        var provider = ((IocContainer) GlobalServices.ServiceProvider).TryResolve<ColorProvider>();
+        var provider = GlobalServices.ServiceProvider.TryResolve<ColorProvider>();
         // Falls back to the system button face colour when no ColorProvider is registered.
         if (provider == null)
           return SystemColors.ButtonFace;

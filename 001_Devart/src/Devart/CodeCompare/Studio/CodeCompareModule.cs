@@ -60,7 +60,7 @@ namespace Devart.CodeCompare.Studio
 				// one.
 				folderCompareService = new FolderCompareService(GetServiceProvider());
 
-				((IocContainer)GlobalServices.ServiceProvider).Add(typeof(Devart.Shell.Compare.IFolderCompareService), folderCompareService);
+				GlobalServices.ServiceProvider.Add(typeof(Devart.Shell.Compare.IFolderCompareService), folderCompareService);
 			}
 
 			return folderCompareService;
@@ -118,8 +118,8 @@ namespace Devart.CodeCompare.Studio
 			// Must run after SetupColorProvider and SetupScope: the observer is registered in the
 			// container by SetupColorProvider and ColorProvider is mapped to StudioColorProvider
 			// in SetupScope, so resolving either earlier would find nothing.
-			var observer = ((IocContainer)serviceProvider).Resolve<ColorsObserver>();
-			var colorProvider = ((IocContainer)serviceProvider).Resolve<ColorProvider>();
+			var observer = serviceProvider.Resolve<ColorsObserver>();
+			var colorProvider = serviceProvider.Resolve<ColorProvider>();
 			observer.RegisterColorProvider(colorProvider);
 
 			IToolWindow toolWindow = ServiceManager.Windows.FindToolWindow(ApplicationIdentity.ApplicationId);
@@ -244,7 +244,7 @@ namespace Devart.CodeCompare.Studio
 			observer.RegisterDiffPalette(Devart.Shell.TextCompare.MapDiffPalette.Instance);
 			observer.RegisterDiffPalette(Devart.FileCompare.StructureNavigationPalette.Instance);
 
-			((IocContainer)GetServiceProvider()).Add(typeof(ColorsObserver), observer);
+			GetServiceProvider().Add(typeof(ColorsObserver), observer);
 		}
 
 		/// <summary>
@@ -252,17 +252,17 @@ namespace Devart.CodeCompare.Studio
 		/// </summary>
 		private void SetupScope()
 		{
-			((IocContainer)GetServiceProvider()).Add(typeof(IActionService), typeof(ActionService));
+			GetServiceProvider().Add(typeof(IActionService), typeof(ActionService));
 			// Registers this module instance itself as the command target, unlike the other
 			// entries, which register types for the container to construct.
 			GetServiceProvider().AddService(typeof(ICommandTarget), this);
 
-			((IocContainer)GetServiceProvider()).Add(typeof(ActionRegistry), typeof(ActionRegistry));
-			((IocContainer)GetServiceProvider()).Add(typeof(ColorProvider), typeof(StudioColorProvider));
-			((IocContainer)GetServiceProvider()).Add(typeof(IMessageService), typeof(StudioMessageService));
-			((IocContainer)GetServiceProvider()).Add(typeof(IContextMenuService), typeof(ContextMenuService));
-		  ((IocContainer)GetServiceProvider()).Add(typeof(IOperationFailedProvider), typeof(OperationErrorPresenter));
-			((IocContainer)GetServiceProvider()).Add(typeof(MemoryTrackService), typeof(StudioMemoryTrackService));
+			GetServiceProvider().Add(typeof(ActionRegistry), typeof(ActionRegistry));
+			GetServiceProvider().Add(typeof(ColorProvider), typeof(StudioColorProvider));
+			GetServiceProvider().Add(typeof(IMessageService), typeof(StudioMessageService));
+			GetServiceProvider().Add(typeof(IContextMenuService), typeof(ContextMenuService));
+		  GetServiceProvider().Add(typeof(IOperationFailedProvider), typeof(OperationErrorPresenter));
+			GetServiceProvider().Add(typeof(MemoryTrackService), typeof(StudioMemoryTrackService));
 			((IocContainer)GetServiceProvider()).Add(typeof(ITrialChecker), CodeCompareUtils.GetTrialCheckerType());
 		}
 
@@ -271,7 +271,7 @@ namespace Devart.CodeCompare.Studio
 		/// </summary>
 		private void SetupActions()
 		{
-			IActionService service = ((IocContainer)GetServiceProvider()).Resolve<IActionService>();
+			IActionService service = GetServiceProvider().Resolve<IActionService>();
 			service.RegisterAction<StudioCreateFileCompareAction>();
 			service.RegisterAction<StudioCreateFolderCompareAction>();
 			service.RegisterAction<StudioCreateFromExistingAction>();
@@ -288,7 +288,7 @@ namespace Devart.CodeCompare.Studio
 
 		private void SetupMenus()
 		{
-			ActionRegistry commandService = ((IocContainer)GetServiceProvider()).Resolve<ActionRegistry>();
+			ActionRegistry commandService = GetServiceProvider().Resolve<ActionRegistry>();
 			commandService.AddMenusCommands(typeof(StudioCreateFileCompareAction), ResourceStrings.LoadString(1148281089), ShellStrings.GetResourceStringA());
 			commandService.AddMenusCommands(typeof(StudioCreateFolderCompareAction), ResourceStrings.LoadString(1148281140), ShellStrings.GetResourceStringA());
 			commandService.AddMenusCommands(typeof(StudioCreateFromExistingAction), ResourceStrings.LoadString(1148281133), ShellStrings.GetResourceStringA());
