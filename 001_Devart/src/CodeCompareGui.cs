@@ -738,7 +738,7 @@ internal sealed class FileCompareDocument : CompareDocument {
       status = CommandStatus.NotSupported;
       return;
     }
-    action.Execute((string)command.Text);
+    action.Execute(command.Text);
     status = CommandStatus.Enabled;
   }
 

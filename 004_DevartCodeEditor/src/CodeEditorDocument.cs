@@ -398,7 +398,7 @@ namespace Devart.CodeEditor
 					}
 				}
 			}
-			StreamWriter writer = (StreamWriter)(new StreamWriter(fileName, false, Encoding));
+			StreamWriter writer = new StreamWriter(fileName, false, Encoding);
 
 			try
 			{

@@ -337,7 +337,7 @@ namespace Devart.CodeCompare.Studio
          false,
          delegate
          {
-           return ServiceManager.Documents.CloseDocuments((System.Collections.ICollection)(System.Collections.ICollection)null, SaveOptions.NotDefined);
+           return ServiceManager.Documents.CloseDocuments((System.Collections.ICollection)null, SaveOptions.NotDefined);
          }))
       {
         if (mainForm != null && mainForm.WindowState == FormWindowState.Minimized)
