@@ -68,9 +68,9 @@ namespace Devart.CodeCompare.Studio
 			StringCollection files = GetFilenames(e.Data);
 			FileCompareControl compareControl = serviceProvider.Resolve<FileCompareControl>();
 
-			// IsValidCount must come first: it rejects null, which IsFileAlreadyOpened would fail
+			// IsValidCount must come first: it rejects null, which CanLoadDroppedFiles would fail
 			// on.
-			if (IsValidCount(files) && IsFileAlreadyOpened(files))
+			if (IsValidCount(files) && CanLoadDroppedFiles(files))
 			{
 				// More files than visible panes switches to the three-pane view first.
 				if (files.Count > compareControl.UnitsContainer.VisibleCount)
@@ -80,26 +80,26 @@ namespace Devart.CodeCompare.Studio
 				// Starts at the pane that was dropped on and fills the following panes in order;
 				// with no unit there it falls back to the first visible one, and stops when none
 				// is left.
-				CompareUnit draggedtUnit = compareControl.UnitsContainer[targets[((Control)sender)]];
-				for (int currentFileName = 0; currentFileName < files.Count; currentFileName++)
+				CompareUnit targetUnit = compareControl.UnitsContainer[targets[((Control)sender)]];
+				for (int fileIndex = 0; fileIndex < files.Count; fileIndex++)
 				{
-					if (draggedtUnit == null)
+					if (targetUnit == null)
 					{
-						draggedtUnit = compareControl.UnitsContainer[compareControl.UnitsMapping.FirstVisibleUnitIndex];
-						if (draggedtUnit == null)
+						targetUnit = compareControl.UnitsContainer[compareControl.UnitsMapping.FirstVisibleUnitIndex];
+						if (targetUnit == null)
 						{
 							return;
 						}
 					}
 
 					// Units that are not file units still use up one of the files.
-					FileCompareUnit fileCompareUnit = draggedtUnit as FileCompareUnit;
+					FileCompareUnit fileCompareUnit = targetUnit as FileCompareUnit;
 					if (fileCompareUnit != null)
 					{
-						fileCompareUnit.SetFile(files[currentFileName], true);
+						fileCompareUnit.SetFile(files[fileIndex], true);
 					}
 
-					draggedtUnit = compareControl.UnitsMapping.GetNextUnit(draggedtUnit);
+					targetUnit = compareControl.UnitsMapping.GetNextUnit(targetUnit);
 				}
 			}
 		}
@@ -131,7 +131,7 @@ namespace Devart.CodeCompare.Studio
 		/// True only when no file is already open and every file passes ValidateFile; the message
 		/// appears once, for the first open file.
 		/// </summary>
-		private bool IsFileAlreadyOpened(StringCollection names)
+		private bool CanLoadDroppedFiles(StringCollection names)
 		{
 			bool opened = false;
 			foreach (string name in names)
