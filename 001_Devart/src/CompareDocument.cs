@@ -361,9 +361,9 @@ internal abstract class CompareDocument : Devart.Shell.Utils.Document, ICommandT
         }
     }
 
-    public void RegisterCommandHandlers(string group, string commandList, CommandHandler updateHandler, CommandHandler processHandler)
+    public void RegisterCommandHandlers(string group, string commandList, CommandHandler invokeHandler, CommandHandler updateHandler)
     {
-        commandTaget.RegisterCommandHandlers(group, commandList, updateHandler, processHandler);
+        commandTaget.RegisterCommandHandlers(group, commandList, invokeHandler, updateHandler);
     }
 
     public CommandStatus UpdateCommand(ICommand command, object arguments)

@@ -102,12 +102,12 @@ internal abstract class DocumentViewControlBase : FixedUserControl, ICommandTarg
 
     void ICommandTarget.RegisterCommandHandlers(
         string commandGroup, string commandList,
-        CommandHandler updateHandler, CommandHandler invokeHandler)
+        CommandHandler invokeHandler, CommandHandler updateHandler)
     {
-        ICommandTarget commandTaget = ((IDocumentViewControl)this).Document as ICommandTarget;
-        if (commandTaget == null)
+        ICommandTarget commandTarget = ((IDocumentViewControl)this).Document as ICommandTarget;
+        if (commandTarget == null)
             return;
-        commandTaget.RegisterCommandHandlers(commandGroup, commandList, updateHandler, invokeHandler);
+        commandTarget.RegisterCommandHandlers(commandGroup, commandList, invokeHandler, updateHandler);
     }
 
     /// <summary>
