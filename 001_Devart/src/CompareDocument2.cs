@@ -89,9 +89,9 @@ internal sealed class CompareDocument2 : CompareDocument
         // handled, so they stay unavailable in this document. They are registered under IAction
         // itself, so GetNameAndGroup(typeof(IAction)) returns whichever entry the dictionary
         // yields first.
-        container.Register(typeof(IAction), ResourceStrings.LoadString(1148275724), ResourceStrings.LoadString(1148281068), new CommandHandler(OnExecuteCommand));
-        container.Register(typeof(IAction), ResourceStrings.LoadString(1148275269), ResourceStrings.LoadString(1148281068), new CommandHandler(OnExecuteCommand));
-        container.Register(typeof(IAction), ResourceStrings.LoadString(1148275312), ResourceStrings.LoadString(1148281068), new CommandHandler(OnExecuteCommand));
+        container.Register(typeof(IAction), ResourceStrings.LoadString(1148275724), ResourceStrings.LoadString(1148281068), new CommandHandler(DisableCommand));
+        container.Register(typeof(IAction), ResourceStrings.LoadString(1148275269), ResourceStrings.LoadString(1148281068), new CommandHandler(DisableCommand));
+        container.Register(typeof(IAction), ResourceStrings.LoadString(1148275312), ResourceStrings.LoadString(1148281068), new CommandHandler(DisableCommand));
         container.Register(typeof(OpenFirstFolderAction), ResourceStrings.LoadString(1148276033), ShellStrings.GetResourceStringC());
         container.Register(typeof(OpenSecondFolderAction), ResourceStrings.LoadString(1148276087), ShellStrings.GetResourceStringC());
     }
@@ -106,7 +106,7 @@ internal sealed class CompareDocument2 : CompareDocument
         defaultIndex = 0;
 	}
 
-    private void OnExecuteCommand(ICommand command, ref CommandStatus status, object arg)
+    private void DisableCommand(ICommand command, ref CommandStatus status, object arg)
     {
         command.Enabled = false;
         status = CommandStatus.Executed;

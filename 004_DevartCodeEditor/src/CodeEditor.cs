@@ -58,8 +58,8 @@ namespace Devart.CodeEditor
 			RegisterCommandHandlers(ContextMenuManager.Identifiers.ToggleOutlining, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_ToggleOutlining), new CommandHandler(Update_Outlining));
 			RegisterCommandHandlers(ContextMenuManager.Identifiers.ToggleAllOutlining, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_ToggleAllOutlining), new CommandHandler(Update_Outlining));
 			RegisterCommandHandlers(ContextMenuManager.Identifiers.StopOutlining, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_StopOutlining), new CommandHandler(Update_Outlining));
-			RegisterCommandHandlers(ContextMenuManager.Identifiers.CommentSelection, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_CommentSelection), new CommandHandler(Update_Clipboard));
-			RegisterCommandHandlers(ContextMenuManager.Identifiers.UncommentSelection, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_UncommentSelection), new CommandHandler(Update_Clipboard));
+			RegisterCommandHandlers(ContextMenuManager.Identifiers.CommentSelection, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_CommentSelection), new CommandHandler(Update_CommentSelection));
+			RegisterCommandHandlers(ContextMenuManager.Identifiers.UncommentSelection, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_UncommentSelection), new CommandHandler(Update_CommentSelection));
 			RegisterCommandHandlers(ContextMenuManager.Identifiers.GoToDefinition, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_GoToDefinition), new CommandHandler(Update_GoToDefinition));
 		}
 
@@ -191,10 +191,9 @@ namespace Devart.CodeEditor
 		}
 
 		/// <summary>
-		/// Used for commenting commands too: they modify text, so they need a writable, focused
-		/// editor.
+		/// The commenting commands modify text, so they need a writable, focused editor.
 		/// </summary>
-		private void Update_Clipboard(ICommand command, ref CommandStatus status, object arg)
+		private void Update_CommentSelection(ICommand command, ref CommandStatus status, object arg)
 		{
 			if (syntaxEditor != null)
 				command.Enabled = !syntaxEditor.ReadOnly && ((Control)syntaxEditor).Focused;
