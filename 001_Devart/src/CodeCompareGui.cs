@@ -338,7 +338,7 @@ internal sealed class WarningTextEditor : StubTextEditorBase, IWarningProvider {
 }
 
 internal sealed class FileCompareDocument : CompareDocument {
-  bool modalDocumentClosing = false;
+  bool saveFailed = false;
   
   /// <summary>
   /// Subscribes to shell-wide document events. Dispose removes these subscriptions, so the document
@@ -700,15 +700,15 @@ internal sealed class FileCompareDocument : CompareDocument {
 
   /// <summary>
   /// Saves each modified unit editor that supports saving and stops at the first editor whose Save
-  /// returns false. That failure is kept in modalDocumentClosing so the closing handler can cancel
-  /// the close. The flag is cleared first so an earlier failure cannot carry over into this save.
+  /// returns false. That failure is kept in saveFailed so the closing handler can cancel the close.
+  /// The flag is cleared first so an earlier failure cannot carry over into this save.
   /// </summary>
   public override void Save() {
-    modalDocumentClosing = false;
+    saveFailed = false;
     foreach (CompareUnit unit in UnitsContainer) {
       if (unit.Editor is ISavableEditor && unit.Editor.Modified)
         if (!((ISavableEditor)unit.Editor).Save(false)) {
-          modalDocumentClosing = true;
+          saveFailed = true;
           break;
         }
     }
@@ -804,9 +804,9 @@ internal sealed class FileCompareDocument : CompareDocument {
   void Documents_DocumentClosing(IDocument document, ref bool cancel) {
     if (document != this)
       return;
-    if (modalDocumentClosing)
+    if (saveFailed)
       cancel = true;
-    modalDocumentClosing = false;
+    saveFailed = false;
   }  
   #endregion //Document Events
 }
