@@ -72,13 +72,13 @@ namespace Devart.CodeCompare
         // Holding Ctrl bypasses the configured behaviour and lets the application close at once.
         if (closingBehavior != ClosingBehavior.Close && System.Windows.Forms.Control.ModifierKeys != Keys.Control)
         {
-          bool saveBehavior = true;
-          bool doClose = true;
+          bool hideInsteadOfClose = true;
+          bool documentsClosed = true;
 
           if (closingBehavior == ClosingBehavior.Hide)
           {
             // Hide closes the documents and keeps the application running, minimized.
-            doClose = closeDocumentsInvoker();
+            documentsClosed = closeDocumentsInvoker();
           }
           else
           {
@@ -97,15 +97,15 @@ namespace Devart.CodeCompare
             {
               cancelClosing = true;
 
-              saveBehavior = false;
+              hideInsteadOfClose = false;
             }
             else
             {
               if (dr == DialogResult.Yes)
               {
-                doClose = closeDocumentsInvoker();
+                documentsClosed = closeDocumentsInvoker();
 
-                saveBehavior = true;
+                hideInsteadOfClose = true;
 
                 if (rememberDialogResult)
                 {
@@ -121,7 +121,7 @@ namespace Devart.CodeCompare
                   options.SetClosingBehavior(isVS, ClosingBehavior.Close);
                 }
 
-                saveBehavior = false;
+                hideInsteadOfClose = false;
               }
 
               // An unchecked remember box resets the setting so the prompt appears again next
@@ -135,11 +135,11 @@ namespace Devart.CodeCompare
 
           // Hiding cancels the real close; the main window is minimized only if the documents did
           // close.
-          if (saveBehavior)
+          if (hideInsteadOfClose)
           {
             cancelClosing = true;
 
-            if (doClose)
+            if (documentsClosed)
             {
               IntPtr hWnd = AppCloseListener.MainWindowHandle;
               UnsafeNativeMethods.ShowWindow(hWnd, (int)ShowStateEnum.ShowMinimized);
