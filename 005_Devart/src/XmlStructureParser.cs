@@ -42,7 +42,7 @@ internal sealed class XmlStructureParser : CodeStructureParser
         }
         finally
         {
-          ((IDisposable)xmlReader).Dispose();
+          xmlReader.Dispose();
         }
       }
       finally
