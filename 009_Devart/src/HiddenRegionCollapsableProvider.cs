@@ -44,11 +44,11 @@ internal sealed class HiddenRegionCollapsableProvider : TextLinesTracker
             uint count;
             enumerator.GetCount(out count);
 
-            // The list is rebuilt when GetDirty() returns false or the region count changed;
+            // The list is rebuilt when IsCacheValid() returns false or the region count changed;
             // otherwise the cached list is returned.
-            if (!GetDirty() || count != cachedCount)
+            if (!IsCacheValid() || count != cachedCount)
             {
-                MarkDirty();
+                MarkCacheValid();
                 IVsHiddenRegion[] buffer = new IVsHiddenRegion[1];
                 List<ICollapsableRegion> collected = new List<ICollapsableRegion>((int)count);
                 uint fetched;

@@ -14,8 +14,8 @@ using Devart.Shell;
 #endregion
 
 /// <summary>
-/// Caches the outline regions of one buffer. When GetDirty() returns true, the cached list is
-/// returned as it is. ClearDirty forces the next call to rebuild the list.
+/// Caches the outline regions of one buffer. When IsCacheValid() returns true, the cached list is
+/// returned as it is. InvalidateCache forces the next call to rebuild the list.
 /// </summary>
 internal sealed class OutlineRegionProvider: TextLinesTracker
 {
@@ -36,17 +36,17 @@ internal sealed class OutlineRegionProvider: TextLinesTracker
     outliningManager.RegionsCollapsed += RegionsCollapsed;
     // Any region change, collapse or expand forces a rebuild. Only RegionsChanged also raises the
     // change notification.
-    outliningManager.RegionsExpanded += (x, y) => ClearDirty();              
+    outliningManager.RegionsExpanded += (x, y) => InvalidateCache();              
   }
 
   #endregion
 
   void RegionsCollapsed(object sender, RegionsCollapsedEventArgs e) {
-    ClearDirty();
+    InvalidateCache();
   }
 
   private void RegionsChanged(object sender, RegionsChangedEventArgs e) {
-    ClearDirty();
+    InvalidateCache();
     RaiseChanged();
   }
 
@@ -59,17 +59,17 @@ internal sealed class OutlineRegionProvider: TextLinesTracker
   }
 
   public override IList<ICollapsableRegion> GetCollapsableRegions() {
-    if (GetDirty())
+    if (IsCacheValid())
       return regionCollection;
 
     ITextSnapshot snapshot = textBuffer.CurrentSnapshot;
 
     List<ICollapsible> collapsibleList = new List<ICollapsible>();
     try {
-      // Covers the whole current snapshot. If GetAllRegions throws, MarkDirty is skipped and an
+      // Covers the whole current snapshot. If GetAllRegions throws, MarkCacheValid is skipped and an
       // empty list is cached, so the next call tries again.
       collapsibleList.AddRange(outliningManager.GetAllRegions(new SnapshotSpan(snapshot, 0, snapshot.Length)));
-      MarkDirty();
+      MarkCacheValid();
     }
     catch (InvalidOperationException) {
     }

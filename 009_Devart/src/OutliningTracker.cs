@@ -293,7 +293,7 @@ internal sealed class OutliningTracker
 	{
 		if (bufferInfo != null)
 		{
-			bufferInfo.ClearDirty();
+			bufferInfo.InvalidateCache();
 		}
 		DocViewLayoutChangeStart(sender);
 	}
@@ -316,7 +316,7 @@ internal sealed class OutliningTracker
 			{
 				if (bufferInfo != null)
 				{
-					bufferInfo.ClearDirty();
+					bufferInfo.InvalidateCache();
 				}
 				ResetSignTimers();
 				ResetTransformations();

@@ -7,7 +7,7 @@ using Microsoft.VisualStudio;
 abstract class TextLinesTracker
 {
 	private readonly IVsTextLines Buffer;
-	private bool m_isDirty;
+	private bool m_isCacheValid;
 	private EventHandler RegionsChanged;
 
 	public TextLinesTracker(IVsTextLines buffer)
@@ -49,9 +49,9 @@ abstract class TextLinesTracker
 
 	public abstract IList<ICollapsableRegion> GetCollapsableRegions();
 
-	public void ClearDirty()
+	public void InvalidateCache()
 	{
-		this.m_isDirty = false;
+		this.m_isCacheValid = false;
 	}
 
 	internal IVsTextLines GetTextLines()
@@ -59,18 +59,18 @@ abstract class TextLinesTracker
 		return this.Buffer;
 	}
 
-	protected bool GetDirty()
+	protected bool IsCacheValid()
 	{
-		return this.m_isDirty;
+		return this.m_isCacheValid;
 	}
 
-	protected void MarkDirty()
+	protected void MarkCacheValid()
 	{
-		this.m_isDirty = true;
+		this.m_isCacheValid = true;
 	}
 
 	/// <summary>
-	/// Does not reset the dirty flag; callers clear it with ClearDirty.
+	/// Does not reset the cache flag; callers clear it with InvalidateCache.
 	/// </summary>
 	protected void RaiseChanged()
 	{
