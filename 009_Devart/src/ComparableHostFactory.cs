@@ -38,17 +38,17 @@ internal sealed class ComparableHostFactory : IComparableHostFactory
       
       IVsWindowFrame previousWindowFrame = openedWindowFrame;
       
-      var dte2 = serviceProvider.GetService(typeof(SVsUIShellOpenDocument)) as IVsUIShellOpenDocument;
+      var openDocument = serviceProvider.GetService(typeof(SVsUIShellOpenDocument)) as IVsUIShellOpenDocument;
 
       // When the open document cannot be shown in the wanted view, a new window is opened instead.
-      if (openedWindowFrame != null && !CloneExistEditorIfAny(serviceProvider, dte2, fileName, ref openedWindowFrame))
+      if (openedWindowFrame != null && !CloneExistEditorIfAny(serviceProvider, openDocument, fileName, ref openedWindowFrame))
       {
         openedWindowFrame = null;
       }
 
       if (openedWindowFrame == null)
       {
-        CreateSneakPeakWindow(dte2, fileName, language, out uiHierarcy, out itemId, out openedWindowFrame);
+        CreateSneakPeakWindow(openDocument, fileName, language, out uiHierarcy, out itemId, out openedWindowFrame);
       }
 
       // A document not on disk gets its hierarchy name, and its caption if one is given. Temporary

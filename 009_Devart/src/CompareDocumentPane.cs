@@ -353,9 +353,9 @@ internal abstract class CompareDocumentPane : UserControl,
   {
     if (propid == (int)__VSSPROPID.VSSPROPID_Zombie) {
       // For this property the shell passes a boxed bool.
-      bool isInEditMode = (bool)var;
-      // Status text and animation are refreshed only when the shell leaves edit mode.
-      if (isInEditMode == false) {
+      bool isZombie = (bool)var;
+      // Status text and animation are refreshed only when the shell leaves the zombie state.
+      if (isZombie == false) {
         SetInfo();
 
         this.OnStatusChanged();

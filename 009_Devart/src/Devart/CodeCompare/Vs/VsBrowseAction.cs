@@ -89,12 +89,12 @@ namespace Devart.CodeCompare.Vs
         private void GetLanguageServiceGuid(ComparedFile file, out string source, out Guid languageServiceGuid)
         {
             source = !string.IsNullOrEmpty(file.LanguageExt) ? file.LanguageExt : System.IO.Path.GetExtension(file.File);
-            bool languageServiceGuidIsEmpty;
-            languageServiceGuid = VsLanguageServiceUtils.GetLanguageServiceGuidByExtension(source, file.File, out languageServiceGuidIsEmpty);
+            bool isRegistered;
+            languageServiceGuid = VsLanguageServiceUtils.GetLanguageServiceGuidByExtension(source, file.File, out isRegistered);
 
             // If the base file resolves to the XML service, for example "a.config", the extension
             // becomes ".xml". This only applies when the XML and text service GUIDs differ.
-            if ((!languageServiceGuidIsEmpty) &&
+            if ((!isRegistered) &&
                 (VsLanguageServiceUtils.XmlLanguageServiceGuid != VsLanguageServiceUtils.TextLanguageServiceGuid) &&
                 (languageServiceGuid == VsLanguageServiceUtils.XmlLanguageServiceGuid))
             {
