@@ -12,7 +12,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.Text;
 using Microsoft.VisualStudio.Text.Outlining;
 using Microsoft.VisualStudio.TextManager.Interop;
-using IWTextView = Microsoft.VisualStudio.Text.Editor.IWpfTextView;
+using IWpfTextView = Microsoft.VisualStudio.Text.Editor.IWpfTextView;
 
 /// <summary>
 /// Attaches to one or multiple views of a source code editor.
@@ -156,7 +156,7 @@ internal sealed class OutliningTracker
 
 		IVsTextView docView;
 		editorAdapter.DocView.GetPrimaryView(out docView);
-		IWTextView textView = editorAdapterFactory.GetWpfTextView(docView);
+		IWpfTextView textView = editorAdapterFactory.GetWpfTextView(docView);
 		if (textView != null)
 		{
 			IOutliningManagerService outliningManagerService = componentModel.GetService<IOutliningManagerService>();

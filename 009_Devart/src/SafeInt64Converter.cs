@@ -20,7 +20,7 @@ internal sealed class SafeInt64Converter : System.ComponentModel.Int64Converter
     }
     catch
     {
-      return Int64.Parse("0");
+      return 0L;
     }
   }
 }

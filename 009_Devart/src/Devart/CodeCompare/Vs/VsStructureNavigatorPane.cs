@@ -251,27 +251,27 @@ namespace Devart.CodeCompare.Vs
     {
       // This removes the frame handler added in OnToolWindowCreated.
       frameChangeListener.RemoveFrameChangedHandler(OnFrameChanged);
-      return (int)NativeMethods.S_OK;
+      return NativeMethods.S_OK;
     }
 
     public int OnDockableChange(int fDockable, int x, int y, int w, int h)
     {
-      return (int)NativeMethods.S_OK;
+      return NativeMethods.S_OK;
     }
 
     public int OnMove(int x, int y, int w, int h)
     {
-      return (int)NativeMethods.S_OK;
+      return NativeMethods.S_OK;
     }
 
     public int OnShow(int fShow)
     {
-      return (int)NativeMethods.S_OK;
+      return NativeMethods.S_OK;
     }
 
     public int OnSize(int x, int y, int w, int h)
     {
-      return (int)NativeMethods.S_OK;
+      return NativeMethods.S_OK;
     }
 
     private void OnFrameChanged(object sender, FrameChangedEventArgs args)
@@ -316,7 +316,7 @@ namespace Devart.CodeCompare.Vs
     public int OnSelectionChanged(IVsHierarchy pHierOld, uint itemidOld, IVsMultiItemSelect pMISOld,
       ISelectionContainer pSCOld, IVsHierarchy pHierNew, uint itemidNew, IVsMultiItemSelect pMISNew, ISelectionContainer pSCNew)
     {
-      return (int)NativeMethods.S_OK;
+      return NativeMethods.S_OK;
     }
 
     #endregion

@@ -3,6 +3,7 @@ using System.Windows.Media;
 
 using Microsoft.VisualStudio.Text.Classification;
 using Microsoft.VisualStudio.Utilities;
+using Devart.CodeCompare.Vs;
 
 namespace Devart.CodeCompare.Ipc.Vs
 {
@@ -11,7 +12,7 @@ namespace Devart.CodeCompare.Ipc.Vs
     /// </summary>
     [Export(typeof(EditorFormatDefinition))]
     [UserVisible(true)]
-    [Name("MarkerFormatDefinition/CodeCompareDiff")]
+    [Name(DiffTagManager.TagName)]
     public class DiffTagFormatDefinition : MarkerFormatDefinition
     {
         /// <summary>
