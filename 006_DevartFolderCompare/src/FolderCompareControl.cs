@@ -447,18 +447,18 @@ namespace Devart.FolderCompare
             ResumeLayout(false);
         }
 
-        private void UpdateInterface(bool topHistory)
+        private void UpdateInterface(bool isSource)
         {
-            InitAdapter(topHistory);
+            InitAdapter(isSource);
             FAsyncOperations.StartComparison();
 
-            ApplyComparedFolders(topHistory);
-            AddToHistory(topHistory);
+            ApplyComparedFolders(isSource);
+            AddToHistory(isSource);
         }
 
-        private void InitAdapter(bool topHistory)
+        private void InitAdapter(bool isSource)
         {
-            if (topHistory)
+            if (isSource)
                 FSourceAdapter = ProviderFactory.CreateProvider(SourceFolder);
             else
                 FTargetAdapter = ProviderFactory.CreateProvider(TargetFolder);
@@ -526,7 +526,7 @@ namespace Devart.FolderCompare
             // Only non-temporary paths are looked up. Temporary files are not part of either tree.
             if (list.Count > 0)
             {
-                FindCompareNode(GetCurrentResult(), files, list);
+                FindResultsByPath(GetCurrentResult(), files, list);
 
                 foreach (FolderComparerResult file in files.Values)
                 {
@@ -541,7 +541,7 @@ namespace Devart.FolderCompare
         /// The search stops as soon as every path is found, and returns whether all were found. An
         /// empty side path never matches.
         /// </summary>
-        bool FindCompareNode(FolderComparerResult result, Dictionary<string, FolderComparerResult> failedFiles, List<string> path)
+        bool FindResultsByPath(FolderComparerResult result, Dictionary<string, FolderComparerResult> found, List<string> paths)
         {
             string pathA = string.Empty;
             if (result.SourceNode != null)
@@ -551,19 +551,19 @@ namespace Devart.FolderCompare
             if (result.TargetNode != null)
                 pathB = GetRightTree().GetDisplayName(NodePath.FromNode(result.TargetNode));
 
-            foreach (string path1 in path)
-                if (!failedFiles.ContainsKey(path1) && ((path1 == pathA && !string.IsNullOrEmpty(pathA))
-                    || (path1 == pathB && !string.IsNullOrEmpty(pathB))))
-                    failedFiles.Add(path1, result);
+            foreach (string path in paths)
+                if (!found.ContainsKey(path) && ((path == pathA && !string.IsNullOrEmpty(pathA))
+                    || (path == pathB && !string.IsNullOrEmpty(pathB))))
+                    found.Add(path, result);
 
             // The search descends only while some paths are still unmatched, so the recursion ends
             // early once all are found.
-            if (failedFiles.Count != path.Count)
+            if (found.Count != paths.Count)
                 foreach (FolderComparerResult temp in result)
-                    if (FindCompareNode(temp, failedFiles, path))
+                    if (FindResultsByPath(temp, found, paths))
                         break;
 
-            return failedFiles.Count == path.Count;
+            return found.Count == paths.Count;
         }
 
         /// <summary>
@@ -781,15 +781,15 @@ namespace Devart.FolderCompare
             e.Handled = true;
         }
 
-        private void ApplyComparedFolders(bool topHistory)
+        private void ApplyComparedFolders(bool isSource)
         {
             if (FDisposed)
                 return;
 
             // The source box is used for the top panel, the target box otherwise. Nothing is done
             // after dispose, because the boxes are gone.
-            BrowseControl pathControl = topHistory ? FSourceHistoryControl : FTargetHistoryControl;
-            ComparedFolder folder = topHistory ? FComparedArgs.SourceComparedFolder : FComparedArgs.TargetComparedFolder;
+            BrowseControl pathControl = isSource ? FSourceHistoryControl : FTargetHistoryControl;
+            ComparedFolder folder = isSource ? FComparedArgs.SourceComparedFolder : FComparedArgs.TargetComparedFolder;
 
             pathControl.InitialPath = folder.Path;
             pathControl.Title = folder.Title;
@@ -799,11 +799,11 @@ namespace Devart.FolderCompare
         /// Recording the path in history may fail; the error is reported through OnOperationFailed
         /// instead of stopping setup.
         /// </summary>
-        private void AddToHistory(bool topHistory)
+        private void AddToHistory(bool isSource)
         {
             try
             {
-                if (topHistory)
+                if (isSource)
                     PathHistoryStore.GetFolders(FSourceHistoryControl.UnitIndex).AddHistory(SourceFolder);
                 else
                     PathHistoryStore.GetFolders(FTargetHistoryControl.UnitIndex).AddHistory(TargetFolder);
@@ -1989,14 +1989,14 @@ namespace Devart.FolderCompare
             private List<CompareItem> ProcessNodeList(List<CompareItem> nodes)
             {
                 List<CompareItem> results = new List<CompareItem>();
-                CallWorkWithResultNodes(nodes, results, mCompare.GetCurrentResult(), EqualsFolderNodeComparerResult);
+                MoveMatchesInTreeOrder(nodes, results, mCompare.GetCurrentResult(), EqualsFolderNodeComparerResult);
                 return results;
             }
 
             private List<FolderComparerResult> ProcessNodeList(List<FolderComparerResult> nodes)
             {
                 List<FolderComparerResult> results = new List<FolderComparerResult>();
-                CallWorkWithResultNodes(nodes, results, mCompare.GetCurrentResult(), EqualsFolderComparerResultComparerResult);
+                MoveMatchesInTreeOrder(nodes, results, mCompare.GetCurrentResult(), EqualsFolderComparerResultComparerResult);
                 return results;
             }
 
@@ -2006,7 +2006,7 @@ namespace Devart.FolderCompare
             /// are removed from the source list, so the caller's list is changed. The output keeps
             /// tree order, not selection order.
             /// </summary>
-            private void CallWorkWithResultNodes<T>(List<T> source, List<T> result, FolderComparerResult rightparam, NodeMatcher handler)
+            private void MoveMatchesInTreeOrder<T>(List<T> source, List<T> result, FolderComparerResult rightparam, NodeMatcher handler)
             {
                 if (handler == null)
                 {
@@ -2026,7 +2026,7 @@ namespace Devart.FolderCompare
                 }
 
                 foreach (FolderComparerResult t in rightparam)
-                    CallWorkWithResultNodes(source, result, t, handler);
+                    MoveMatchesInTreeOrder(source, result, t, handler);
             }
 
             /// <summary>
@@ -2359,8 +2359,8 @@ namespace Devart.FolderCompare
         private sealed class ComparisonSession : IDisposable
         {
             private readonly FolderCompareControl FFolderCompareControl;
-            private Thread FStatsThread;
-            private Thread FRestoreThread;
+            private Thread FComparisonThread;
+            private Thread FApplyResultsThread;
 
             private FolderComparerResult FRegisteredResult;
             private DateTime FUpdateTime = DateTime.Now;
@@ -2384,11 +2384,11 @@ namespace Devart.FolderCompare
 
             public bool IsRunning()
             {
-                return FStatsThread != null || FRestoreThread != null;
+                return FComparisonThread != null || FApplyResultsThread != null;
             }
 
-            private FCTreeListView UpdatableTreeView { get { return FFolderCompareControl.FFirstTreeListView;} }
-            private FCTreeListView ReflectiveTreeView { get { return FFolderCompareControl.FSecondTreeListView; } }
+            private FCTreeListView FirstTreeView { get { return FFolderCompareControl.FFirstTreeListView;} }
+            private FCTreeListView SecondTreeView { get { return FFolderCompareControl.FSecondTreeListView; } }
 
             /// <summary>
             /// Drops cached size and date information for both sides and re-reads them, then
@@ -2429,15 +2429,15 @@ namespace Devart.FolderCompare
                 ComparisonThreadContext c = new ComparisonThreadContext();
                 c.session = this;
 
-                if (FStatsThread != null)
+                if (FComparisonThread != null)
                 {
-                    FStatsThread.Abort();
-                    FStatsThread = null;
+                    FComparisonThread.Abort();
+                    FComparisonThread = null;
                 }
-                if (FRestoreThread != null)
+                if (FApplyResultsThread != null)
                 {
-                    FRestoreThread.Abort();
-                    FRestoreThread = null;
+                    FApplyResultsThread.Abort();
+                    FApplyResultsThread = null;
                 }
 
                 // Shows a placeholder tree straight away: a root named after each folder with one
@@ -2445,16 +2445,16 @@ namespace Devart.FolderCompare
                 // "C:\A\B\" the root is titled "B\".
                 resultB = CreateWaitingResult(FFolderCompareControl.SourceFolder, FFolderCompareControl.TargetFolder);
 
-                UpdatableTreeView.UpdateNodes(resultB, true);
-                ReflectiveTreeView.UpdateNodes(resultB, false);
+                FirstTreeView.UpdateNodes(resultB, true);
+                SecondTreeView.UpdateNodes(resultB, false);
 
                 c.comparison = CreateEngine(FFolderCompareControl.SourceFolder, FFolderCompareControl.TargetFolder);
                 c.comparison.AddRefreshTreeCompletedHandler(delegate(object o, FCRefreshTreeCompletedEventArgs e)
                 {
                     Update(delegate
                     {
-                        UpdatableTreeView.UpdateNodes(e.TreeRoot, true);
-                        ReflectiveTreeView.UpdateNodes(e.TreeRoot, false);
+                        FirstTreeView.UpdateNodes(e.TreeRoot, true);
+                        SecondTreeView.UpdateNodes(e.TreeRoot, false);
                     });
                     // The result is registered after the views are rebuilt from it. Until then
                     // GetCurrentResult returns the previous tree, or null before the first
@@ -2464,8 +2464,8 @@ namespace Devart.FolderCompare
 
                 c.comparison.AddNodeCompletedHandler(delegate(object o, FCCompareNodeCompletedEventArgs e)
                 {
-                    UpdatableTreeView.UpdateNode(e.CompletedResult, true);
-                    ReflectiveTreeView.UpdateNode(e.CompletedResult, false);
+                    FirstTreeView.UpdateNode(e.CompletedResult, true);
+                    SecondTreeView.UpdateNode(e.CompletedResult, false);
                     // Repaints at most about once a second while nodes complete, so that a large
                     // comparison does not flood the UI thread with refreshes.
                     if ((DateTime.Now.Subtract(FUpdateTime)).TotalMilliseconds > 1000)
@@ -2481,17 +2481,17 @@ namespace Devart.FolderCompare
 
                 FFolderCompareControl.Status = SR.Compare_ComparingInfoText;
                 FFolderCompareControl.InProgress = true;
-                FStatsThread = new Thread(new ThreadStart(c.RunComparison));
+                FComparisonThread = new Thread(new ThreadStart(c.RunComparison));
                 // The comparison thread runs in STA, like the UI thread. Tree updates from it
                 // still go through Update, which marshals them to the control's thread.
-                FStatsThread.SetApartmentState(ApartmentState.STA);
-                FStatsThread.Start();
+                FComparisonThread.SetApartmentState(ApartmentState.STA);
+                FComparisonThread.Start();
             }
 
             private void HandleRestoreProcess(object sender, FCCompareNodeCompletedEventArgs e)
             {
-                UpdatableTreeView.UpdateNode(e.CompletedResult, true);
-                ReflectiveTreeView.UpdateNode(e.CompletedResult, false);
+                FirstTreeView.UpdateNode(e.CompletedResult, true);
+                SecondTreeView.UpdateNode(e.CompletedResult, false);
                 UpdateParentState(e.CompletedResult);
             }
             
@@ -2499,13 +2499,13 @@ namespace Devart.FolderCompare
             {
                 // Only one synchronization may run at a time. A second call while the first is
                 // running throws rather than queueing.
-                if (FRestoreThread != null)
+                if (FApplyResultsThread != null)
                     throw new InvalidOperationException(StringResolver.LookupString(755386677));
 
                 FFolderCompareControl.Status = "Synchronizing...";
                 FFolderCompareControl.InProgress = true;
 
-                FRestoreThread = new Thread(new ThreadStart( delegate() 
+                FApplyResultsThread = new Thread(new ThreadStart( delegate() 
                 {
                     ProcessContext(results);
                     Update(delegate
@@ -2515,10 +2515,10 @@ namespace Devart.FolderCompare
                     });
                     // The restore thread clears its own field when done. ApplyResultsAsync refuses
                     // to start while it is still set.
-                    FRestoreThread = null; 
+                    FApplyResultsThread = null; 
                 }));
-                FRestoreThread.SetApartmentState(ApartmentState.STA);
-                FRestoreThread.Start();
+                FApplyResultsThread.SetApartmentState(ApartmentState.STA);
+                FApplyResultsThread.Start();
             }
 
             /// <summary>
@@ -2578,11 +2578,11 @@ namespace Devart.FolderCompare
 
                 Update(delegate
                 {
-                    UpdatableTreeView.SaveContext(GetCurrentResult());
-                    ReflectiveTreeView.SaveContext(GetCurrentResult());
+                    FirstTreeView.SaveContext(GetCurrentResult());
+                    SecondTreeView.SaveContext(GetCurrentResult());
 
-                    UpdatableTreeView.NodesSelection.Clear();
-                    ReflectiveTreeView.NodesSelection.Clear();
+                    FirstTreeView.NodesSelection.Clear();
+                    SecondTreeView.NodesSelection.Clear();
                 });
 
                 foreach (FolderComparerResult result in results)
@@ -2600,11 +2600,11 @@ namespace Devart.FolderCompare
 
                 Update(delegate
                 {
-                    UpdatableTreeView.UpdateNodes(GetCurrentResult(), true);
-                    ReflectiveTreeView.UpdateNodes(GetCurrentResult(), false);
+                    FirstTreeView.UpdateNodes(GetCurrentResult(), true);
+                    SecondTreeView.UpdateNodes(GetCurrentResult(), false);
 
-                    UpdatableTreeView.RestoreContext(GetCurrentResult(), GetCurrentResult());
-                    ReflectiveTreeView.RestoreContext(GetCurrentResult(), GetCurrentResult());
+                    FirstTreeView.RestoreContext(GetCurrentResult(), GetCurrentResult());
+                    SecondTreeView.RestoreContext(GetCurrentResult(), GetCurrentResult());
                 });
                 
                 // A structural change found above needs a whole-tree comparison, because parent
@@ -2692,8 +2692,8 @@ namespace Devart.FolderCompare
 
             private void HandleFolderNodeCompared(object sender, FCCompareNodeCompletedEventArgs e)
             {
-                UpdatableTreeView.UpdateNode(e.CompletedResult, true);
-                ReflectiveTreeView.UpdateNode(e.CompletedResult, false);
+                FirstTreeView.UpdateNode(e.CompletedResult, true);
+                SecondTreeView.UpdateNode(e.CompletedResult, false);
                 if ((DateTime.Now.Subtract(FNodeUpdateTime)).TotalMilliseconds > 1000)
                 {
                     TimeUpdate();
@@ -2711,13 +2711,13 @@ namespace Devart.FolderCompare
             /// state the caller already supplied. The new comparison can then reuse states instead
             /// of losing them, for example Identical for files just copied.
             /// </summary>
-            private void ChangeAccordingToAt(Dictionary<NodePath, ComparisonState> completedNodes, FolderComparerResult result)
+            private void RecordFileStates(Dictionary<NodePath, ComparisonState> completedNodes, FolderComparerResult result)
             {
                 if (result.IsFolder)
                 {
                     foreach (FolderComparerResult child in result)
                     {
-                        ChangeAccordingToAt(completedNodes, child);
+                        RecordFileStates(completedNodes, child);
                     }
                 }
                 else if (result.State != ComparisonState.OnlyInSource && result.State != ComparisonState.OnlyInTarget)
@@ -2738,13 +2738,13 @@ namespace Devart.FolderCompare
             /// Applies the recorded states to matching files in the new result. Files only on one
             /// side keep the engine's state.
             /// </summary>
-            private void ChangeTheseAt(Dictionary<NodePath, ComparisonState> completedNodes, FolderComparerResult result)
+            private void ApplyRecordedStates(Dictionary<NodePath, ComparisonState> completedNodes, FolderComparerResult result)
             {
                 if (result.IsFolder)
                 {
                     foreach (FolderComparerResult o in result)
                     {
-                        ChangeTheseAt(completedNodes, o);
+                        ApplyRecordedStates(completedNodes, o);
                     }
                 }
                 else if (result.State != ComparisonState.OnlyInSource && result.State != ComparisonState.OnlyInTarget)
@@ -2770,28 +2770,28 @@ namespace Devart.FolderCompare
             /// <summary>
             /// Rebuilds the comparison from the existing node trees without rescanning the disk.
             /// States are carried over from the old result, and states passed in take priority,
-            /// because ChangeAccordingToAt never overwrites an existing key. The view context is
+            /// because RecordFileStates never overwrites an existing key. The view context is
             /// saved against the old result and restored onto the new one.
             /// </summary>
             public FolderComparerResult RefreshComparisonWithStates(Dictionary<NodePath, ComparisonState> completedNodes)
             {
-                UpdatableTreeView.SaveContext(GetCurrentResult());
-                ReflectiveTreeView.SaveContext(GetCurrentResult());
+                FirstTreeView.SaveContext(GetCurrentResult());
+                SecondTreeView.SaveContext(GetCurrentResult());
 
                 FolderCompareEngine engine = new FolderCompareEngine(FFolderCompareControl, FFolderCompareControl.GetLeftTree(), FFolderCompareControl.GetRightTree());
                 FolderComparerResult result = engine.CompareRoots(GetCurrentResult().SourceNode, GetCurrentResult().TargetNode);
-                ChangeAccordingToAt(completedNodes, GetCurrentResult());
-                ChangeTheseAt(completedNodes, result);
+                RecordFileStates(completedNodes, GetCurrentResult());
+                ApplyRecordedStates(completedNodes, result);
 
                 engine.CompleteComparison(result, false);
 
                 Update(delegate
                 {
-                    UpdatableTreeView.UpdateNodes(result, true);
-                    ReflectiveTreeView.UpdateNodes(result, false);
+                    FirstTreeView.UpdateNodes(result, true);
+                    SecondTreeView.UpdateNodes(result, false);
 
-                    UpdatableTreeView.RestoreContext(GetCurrentResult(), result);
-                    ReflectiveTreeView.RestoreContext(GetCurrentResult(), result);
+                    FirstTreeView.RestoreContext(GetCurrentResult(), result);
+                    SecondTreeView.RestoreContext(GetCurrentResult(), result);
                 });
 
                 SetRegisteredResult(result);
@@ -2878,20 +2878,20 @@ namespace Devart.FolderCompare
                     {
                         if (invoker != null)
                         {
-                            UpdatableTreeView.BeginUpdate();
-                            ReflectiveTreeView.BeginUpdate();
+                            FirstTreeView.BeginUpdate();
+                            SecondTreeView.BeginUpdate();
 
                             invoker();
 
                             // EndUpdate is not in a finally block here, so an exception thrown
                             // inside the invoker leaves both views in update mode.
-                            UpdatableTreeView.EndUpdate();
-                            ReflectiveTreeView.EndUpdate();
+                            FirstTreeView.EndUpdate();
+                            SecondTreeView.EndUpdate();
                         }
                         else
                         {
-                            UpdatableTreeView.Refresh();
-                            ReflectiveTreeView.Refresh();
+                            FirstTreeView.Refresh();
+                            SecondTreeView.Refresh();
                         }
                     })
                 );
@@ -2944,16 +2944,16 @@ namespace Devart.FolderCompare
             /// </summary>
             public void Dispose()
             {
-                if (FStatsThread != null)
+                if (FComparisonThread != null)
                 {
-                    FStatsThread.Abort();
-                    FStatsThread = null;
+                    FComparisonThread.Abort();
+                    FComparisonThread = null;
                 }
 
-                if (FRestoreThread != null)
+                if (FApplyResultsThread != null)
                 {
-                    FRestoreThread.Abort();
-                    FRestoreThread = null;
+                    FApplyResultsThread.Abort();
+                    FApplyResultsThread = null;
                 }
             }
 
@@ -2961,13 +2961,13 @@ namespace Devart.FolderCompare
 
             private void HandleRefreshTreeProcessed()
             {
-                UpdatableTreeView.UpdateNodes(GetCurrentResult(), true);
-                ReflectiveTreeView.UpdateNodes(GetCurrentResult(), false);
+                FirstTreeView.UpdateNodes(GetCurrentResult(), true);
+                SecondTreeView.UpdateNodes(GetCurrentResult(), false);
 
                 if (FFolderCompareControl.Options.ExpandModifiedAutomatically)
                 {
-                    UpdatableTreeView.ExpandNonIdenticalNodes(FFolderCompareControl.Options.ExpandModifiedToLevel);
-                    ReflectiveTreeView.ExpandNonIdenticalNodes(FFolderCompareControl.Options.ExpandModifiedToLevel);
+                    FirstTreeView.ExpandNonIdenticalNodes(FFolderCompareControl.Options.ExpandModifiedToLevel);
+                    SecondTreeView.ExpandNonIdenticalNodes(FFolderCompareControl.Options.ExpandModifiedToLevel);
                 }
 
                 FFolderCompareControl.Status = SR.Compare_Normal;
@@ -2984,7 +2984,7 @@ namespace Devart.FolderCompare
                     comparison.RunComparison();
                     // Clearing the thread field marks the session idle for IsRunning. It is set
                     // here, on the worker thread, and read from the UI thread.
-                    session.FStatsThread = null;
+                    session.FComparisonThread = null;
                 }
             }
         }
