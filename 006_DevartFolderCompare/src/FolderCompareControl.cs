@@ -1573,7 +1573,7 @@ namespace Devart.FolderCompare
                     {
                         if (copyMode == StructureCopyMode.Relative)
                         {
-                            fromNode = TreeUtils.FindDistantentParent(node, nodeSet, CompareNodeTreeAdapter.Instance);
+                            fromNode = TreeUtils.FindFarthestParent(node, nodeSet, CompareNodeTreeAdapter.Instance);
 
                             // The base is the parent of the topmost selected ancestor, so that
                             // ancestor's name stays part of the target path. A node with no

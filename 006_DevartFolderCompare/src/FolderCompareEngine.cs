@@ -159,59 +159,59 @@ internal sealed class FolderCompareEngine
 		bool modifiedOnly;
 		foreach (CompareNode child in sourceNodes)
 		{
-			FindEqualNodes(node, child, true, out modifiedOnly);
+			AddOneSidedSubtree(node, child, true, out modifiedOnly);
 			modified = modified || modifiedOnly;
 		}
 		foreach (CompareNode child in targetNodes)
 		{
-			FindEqualNodes(node, child, false, out modifiedOnly);
+			AddOneSidedSubtree(node, child, false, out modifiedOnly);
 			modified = modified || modifiedOnly;
 		}
 	}
 
 	/// <summary>
-	/// Adds healthyNode and its whole subtree under root as only-in-source when binNode is true,
-	/// otherwise as only-in-target. modified is true when the subtree holds at least one file.
+	/// Adds node and its whole subtree under parent as only-in-source when isSource is true,
+	/// otherwise as only-in-target. hasFiles is true when the subtree holds at least one file.
 	/// </summary>
-	private void FindEqualNodes(FolderComparerResult root, CompareNode healthyNode, bool binNode, out bool modified)
+	private void AddOneSidedSubtree(FolderComparerResult parent, CompareNode node, bool isSource, out bool hasFiles)
 	{
-		modified = false;
+		hasFiles = false;
 
-		if (healthyNode is IFolderNode)
+		if (node is IFolderNode)
 		{
 			FolderComparerResult folder = null;
-			if (binNode)
+			if (isSource)
 			{
-				folder = new FolderComparerResult(healthyNode, null, ComparisonState.OnlyInSource);
+				folder = new FolderComparerResult(node, null, ComparisonState.OnlyInSource);
 			}
 			else
 			{
-				folder = new FolderComparerResult(null, healthyNode, ComparisonState.OnlyInTarget);
+				folder = new FolderComparerResult(null, node, ComparisonState.OnlyInTarget);
 			}
 
-			bool modifiedChild;
-			foreach (CompareNode child in ((IFolderNode)healthyNode).Children)
+			bool childHasFiles;
+			foreach (CompareNode child in ((IFolderNode)node).Children)
 			{
-				FindEqualNodes(folder, child, binNode, out modifiedChild);
-				modified = modified || modifiedChild;
+				AddOneSidedSubtree(folder, child, isSource, out childHasFiles);
+				hasFiles = hasFiles || childHasFiles;
 			}
 
 			// A one-sided folder that holds no files is dropped when empty folders are hidden.
-			if (!GetOptions().IsHideEmptyFolders || modified)
+			if (!GetOptions().IsHideEmptyFolders || hasFiles)
 			{
-				root.Add(folder);
+				parent.Add(folder);
 			}
 		}
-		else if (healthyNode is IFileNode)
+		else if (node is IFileNode)
 		{
-			modified = true;
-			if (binNode)
+			hasFiles = true;
+			if (isSource)
 			{
-				root.Add(new FolderComparerResult(healthyNode, null, ComparisonState.OnlyInSource));
+				parent.Add(new FolderComparerResult(node, null, ComparisonState.OnlyInSource));
 			}
 			else
 			{
-				root.Add(new FolderComparerResult(null, healthyNode, ComparisonState.OnlyInTarget));
+				parent.Add(new FolderComparerResult(null, node, ComparisonState.OnlyInTarget));
 			}
 		}
 	}
@@ -325,13 +325,13 @@ internal sealed class FolderCompareEngine
 			return ComparisonState.Unknown;
 		}
 
-		ComparisonState byData = CompareByData(nodeSource, nodeTarget);
-		if (byData == ComparisonState.Unknown)
+		ComparisonState byDate = CompareByDate(nodeSource, nodeTarget);
+		if (byDate == ComparisonState.Unknown)
 		{
 			return ComparisonState.Unknown;
 		}
 
-		bool equal = (byLength == ComparisonState.Identical && byData == ComparisonState.Identical);
+		bool equal = (byLength == ComparisonState.Identical && byDate == ComparisonState.Identical);
 		// Content is read only when size or date differs, or when the option forces it for
 		// matches. Content then decides the result, so equal content with different dates gives
 		// Identical.
@@ -372,7 +372,7 @@ internal sealed class FolderCompareEngine
 		return ComparisonState.Identical;
 	}
 
-	private ComparisonState CompareByData(CompareNode nodeSource, CompareNode nodeTarget)
+	private ComparisonState CompareByDate(CompareNode nodeSource, CompareNode nodeTarget)
 	{
 		if (!((INodeInfoProvider)_nodeInfoProviderSource).CheckNodeModifiedDate(nodeSource))
 		{

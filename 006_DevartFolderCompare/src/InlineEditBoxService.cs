@@ -30,7 +30,7 @@ namespace Devart.FolderCompare
 		/// Re-entrancy guard, true only while ApplyEdit runs. LostFocus, KeyDown or CancelEdit
 		/// raised from inside the apply handler or the removal then cannot apply a second time.
 		/// </summary>
-		private bool _isInEditMode;
+		private bool _isApplying;
 		private string _startText;
 		private EditBoxApplyDelegate _applyHandler;
 		#endregion
@@ -81,7 +81,7 @@ namespace Devart.FolderCompare
 
 			// Set fields
 			_startText = text;
-			_isInEditMode = false;
+			_isApplying = false;
 			_applyHandler = editBoxApplyHandler;
 
 			// Create box
@@ -125,7 +125,7 @@ namespace Devart.FolderCompare
 		{
 			if (EditBox == null) throw new ArgumentException("Edit box is not created");
 			// Ignored while an apply is already running, because the box is being removed.
-			if (_isInEditMode)
+			if (_isApplying)
 				return;
 
 			ApplyEdit(false);
@@ -134,7 +134,7 @@ namespace Devart.FolderCompare
 		#region Private methods
 		private void TextBox_KeyDown(object sender, KeyEventArgs e)
 		{
-			if (_isInEditMode)
+			if (_isApplying)
 				return;
 
 			// Enter applies and Escape cancels; other keys go to the TextBox.
@@ -146,7 +146,7 @@ namespace Devart.FolderCompare
 
 		private void TextBox_LostFocus(object sender, EventArgs e)
 		{
-			if (_isInEditMode)
+			if (_isApplying)
 				return;
 
 			// Leaving the box commits the edit, the same as Enter.
@@ -155,7 +155,7 @@ namespace Devart.FolderCompare
 
 		private void ApplyEdit(bool isApply)
 		{
-			_isInEditMode = true;
+			_isApplying = true;
 
 			// The handler runs while the box is still parented, so it can read EditorControl.Text.
 			// IsTextChanged is an ordinal comparison with the starting text.
@@ -163,7 +163,7 @@ namespace Devart.FolderCompare
 				_applyHandler(this, new EditBoxApplyEventArgs(EditBox, isApply, _startText != EditBox.Text));
 			RemoveEditBox();
 
-			_isInEditMode = false;
+			_isApplying = false;
 		}
 
 		private void RemoveEditBox()

@@ -192,7 +192,7 @@ namespace Devart.FolderCompare
 		/// <param name="parentNodes">Set which contains the parent nodes (can contains from 0 to N items).</param>
 		/// <param name="treeAdapter">TreeAdapter.</param>
 		/// <returns>The most distant parent node which is placed in the <paramref name="parentNodes"/> set.</returns>
-		public static T FindDistantentParent<T>( T childNode, HashSet<NodeKey<T>> parentNodes, ITreeAdapter<T> treeAdapter ) where T : class
+		public static T FindFarthestParent<T>( T childNode, HashSet<NodeKey<T>> parentNodes, ITreeAdapter<T> treeAdapter ) where T : class
 		{
 			T result = null ;
 
