@@ -15,18 +15,18 @@ internal static class ProviderFactory
         ProviderFactory.serviceProvider = serviceProvider;
     }
 
-    public static IFileSystemAccess CreateProvider(string diffPack){
-        return new FileSystemNodeInfoProvider(ProviderFactory.serviceProvider, diffPack);
+    public static IFileSystemAccess CreateProvider(string folderPath){
+        return new FileSystemNodeInfoProvider(ProviderFactory.serviceProvider, folderPath);
     }
 
-    public static ITreeProvider CreateTreeProvider(string diffPack)
+    public static ITreeProvider CreateTreeProvider(string folderPath)
     {
-        // The tree provider gets its own node info provider for the same diffPack.
-        return new FolderTreeProvider(diffPack, ProviderFactory.CreateNodeInfoProvider(diffPack));
+        // The tree provider gets its own node info provider for the same folderPath.
+        return new FolderTreeProvider(folderPath, ProviderFactory.CreateNodeInfoProvider(folderPath));
     }
 
-    private static INodeInfoProvider CreateNodeInfoProvider(string diffPack)
+    private static INodeInfoProvider CreateNodeInfoProvider(string folderPath)
     {
-        return new FileSystemNodeInfoProvider(ProviderFactory.serviceProvider, diffPack);
+        return new FileSystemNodeInfoProvider(ProviderFactory.serviceProvider, folderPath);
     }
 }

@@ -16,7 +16,7 @@ namespace Devart.Common.Ipc {
     /// Counts workers waiting for a connection, not all threads; a worker leaves the count while it
     /// serves a request.
     /// </summary>
-    private volatile int activeWorkersCount;
+    private volatile int idleWorkerCount;
     private List<Thread> threads = new List<Thread>();
     private object threadSync = new object();
     private IpcCommandEventHandler<TCommand, TResult> ipcCommandReceived;
@@ -45,7 +45,7 @@ namespace Devart.Common.Ipc {
     /// idle count and calls StartPipeWorker, so a fresh instance is waiting while it works.
     /// </summary>
     public void PipeWorker() {
-      ++activeWorkersCount;
+      ++idleWorkerCount;
       try {
         PipeSecurity pipeSecurity = new PipeSecurity();
         // Local users may connect and create instances; creator-owner and LocalSystem get full
@@ -69,7 +69,7 @@ namespace Devart.Common.Ipc {
               if (shutdown)
                 break;
 
-              --activeWorkersCount;
+              --idleWorkerCount;
               try {
                 StartPipeWorker();
                 TraceHelper.WriteLine("Server - request pipe read");
@@ -92,7 +92,7 @@ namespace Devart.Common.Ipc {
               }
               finally {
                 // Back in the idle count before looping to wait for the next connection.
-                ++activeWorkersCount;
+                ++idleWorkerCount;
               }
             }
           }
@@ -101,7 +101,7 @@ namespace Devart.Common.Ipc {
         }
       }
       finally {
-        --activeWorkersCount;
+        --idleWorkerCount;
       }
     }
 
@@ -132,7 +132,7 @@ namespace Devart.Common.Ipc {
         int activeThreads;
         lock (threadSync) {
           threads.Clear();
-          activeThreads = activeWorkersCount;
+          activeThreads = idleWorkerCount;
           while (activeThreads-- > 0) {
             using (NamedPipeClientStream pipeClient = new NamedPipeClientStream(".", pipeIdentifier.PipeName, PipeDirection.InOut, PipeOptions.None)) {
               try {
@@ -161,7 +161,7 @@ namespace Devart.Common.Ipc {
     /// </summary>
     private void StartPipeWorker() {
       lock (threadSync) {
-        if (activeWorkersCount == 0) {
+        if (idleWorkerCount == 0) {
           Thread pipeThread = new Thread(new ThreadStart(PipeWorker));
           pipeThread.Name = "Pipe thread";
           pipeThread.IsBackground = true;
