@@ -4,38 +4,38 @@
 /// </summary>
 internal sealed class CommandBinding
 {
-    private string _leftPath;
-    private string _rightPath;
+    private string _commandId;
+    private string _commandGroup;
 
-    public CommandBinding(string leftPath, string rightPath)
+    public CommandBinding(string commandId, string commandGroup)
     {
-        if (leftPath == null)
+        if (commandId == null)
             throw new System.ArgumentNullException(ResourceStrings.LoadString(1148276295));
-        if (rightPath == null)
+        if (commandGroup == null)
             throw new System.ArgumentNullException(ResourceStrings.LoadString(1148276345));
 
-        _leftPath = leftPath;
-        _rightPath = rightPath;
+        _commandId = commandId;
+        _commandGroup = commandGroup;
     }
 
     public string GetLeftPath()
     {
-        return _leftPath;
+        return _commandId;
     }
 
     public string GetRightPath()
     {
-        return _rightPath;
+        return _commandGroup;
     }
 
     public string CommandId
     {
-        get { return _leftPath; }
+        get { return _commandId; }
     }
 
     public string CommandGroup
     {
-        get { return _rightPath; }
+        get { return _commandGroup; }
     }
 
     /// <summary>
@@ -44,7 +44,7 @@ internal sealed class CommandBinding
     /// </summary>
     public override int GetHashCode()
     {
-        return _leftPath.GetHashCode() ^ _rightPath.GetHashCode();
+        return _commandId.GetHashCode() ^ _commandGroup.GetHashCode();
     }
 
     public override bool Equals(object obj)
@@ -53,6 +53,6 @@ internal sealed class CommandBinding
         // Comparing hashes first is only a shortcut. Equality needs both strings to match
         // ordinally in the same positions.
         return otherKey != null && otherKey.GetHashCode() == GetHashCode()
-            && otherKey._leftPath == _leftPath && otherKey._rightPath == _rightPath;
+            && otherKey._commandId == _commandId && otherKey._commandGroup == _commandGroup;
     }
 }

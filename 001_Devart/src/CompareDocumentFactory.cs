@@ -17,8 +17,8 @@ internal sealed class CompareDocumentFactory : DocumentFactoryBase
 
     protected override bool IsComparisonMoniker(string fileName) => Devart.FileCompare.ComparedArgsMap.Instance.ContainsKey(fileName);
 
-    protected override IDocument CreateDocumentCore(string templateName, IHierarchy hierarchy, INode node, string platformName)
+    protected override IDocument CreateDocumentCore(string fileName, IHierarchy hierarchy, INode node, string caption)
     {
-        return new FileCompareDocument(templateName, hierarchy, node, platformName);
+        return new FileCompareDocument(fileName, hierarchy, node, caption);
     }
 }

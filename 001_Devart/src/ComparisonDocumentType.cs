@@ -32,9 +32,9 @@ internal sealed class ComparisonDocumentType : DocumentFactoryBase
   /// <summary>
   /// Every document this factory creates is a CompareDocument2 for the given file, owner and node.
   /// </summary>
-  protected override IDocument CreateDocumentCore(string fileName, IHierarchy owner, INode node, string uporgid) 
+  protected override IDocument CreateDocumentCore(string fileName, IHierarchy owner, INode node, string caption) 
   {
-    return new CompareDocument2(fileName, owner, node, uporgid);
+    return new CompareDocument2(fileName, owner, node, caption);
   }
 
   #endregion
