@@ -18,11 +18,11 @@ namespace Devart.CodeCompare.Studio
   internal sealed class IpcStudioModule : IModule
   {
     /// <summary>
-    /// deactivationStarted is true only from Activated until the queued callback runs, and a close
+    /// justActivated is true only from Activated until the queued callback runs, and a close
     /// in that window is let through. sessionEnding lets one close through and is reset by that
     /// close.
     /// </summary>
-    private bool deactivationStarted, standaloneClosed, sessionEnding;
+    private bool justActivated, hiddenToTray, sessionEnding;
     private readonly string optionsKeyName = ProductPaths.RegistryKey + @"\ShellStudio\Options";
     private NotifyIcon notifyIcon;
 
@@ -90,12 +90,12 @@ namespace Devart.CodeCompare.Studio
     }
     
     /// <summary>
-    /// Clears deactivationStarted so that this explicit close is not mistaken for the close that
+    /// Clears justActivated so that this explicit close is not mistaken for the close that
     /// follows activation.
     /// </summary>
     internal void CloseMainForm()
     {
-      deactivationStarted = false;
+      justActivated = false;
       Form mainForm = ServiceManager.TryGetService<IMainForm>() as Form;
       if (mainForm != null)
         mainForm.Close();
@@ -226,7 +226,7 @@ namespace Devart.CodeCompare.Studio
           // The window is raised only when it was hidden to the tray. Otherwise the reply is
           // LoadStarted.
           case IpcCommandType.RaiseCodeCompareWindow:
-            if (standaloneClosed)
+            if (hiddenToTray)
             {
               ShowCodeCompareStudio(true);
               e.Result = IpcResult.CommandProcessStartedOnShell;
@@ -326,7 +326,7 @@ namespace Devart.CodeCompare.Studio
     {
       Form mainForm = ServiceManager.TryGetService<IMainForm>() as Form;
 
-      if (sessionEnding || (mainForm != null && mainForm.WindowState == FormWindowState.Minimized || deactivationStarted))
+      if (sessionEnding || (mainForm != null && mainForm.WindowState == FormWindowState.Minimized || justActivated))
       {
         sessionEnding = false;
         return;
@@ -344,7 +344,7 @@ namespace Devart.CodeCompare.Studio
         {
           ChmHelpProvider.CloseHelp();
           mainForm.Visible = false;
-          standaloneClosed = true;
+          hiddenToTray = true;
           UpdateTrayIconState();
         }
         cancel = true;
@@ -353,7 +353,7 @@ namespace Devart.CodeCompare.Studio
 
     private void UpdateTrayIconState()
     {
-      notifyIcon.Visible = standaloneClosed || GlobalServices.OptionsStorage.GetOptions<CodeCompareOptions>().StandaloneClosingBehavior == ClosingBehavior.Tray;
+      notifyIcon.Visible = hiddenToTray || GlobalServices.OptionsStorage.GetOptions<CodeCompareOptions>().StandaloneClosingBehavior == ClosingBehavior.Tray;
     }
 
     void IpcStudioModule_OptionChanged(object sender, CompareOptionsChangeEventArgs e)
@@ -367,13 +367,13 @@ namespace Devart.CodeCompare.Studio
     /// </summary>
     private void Form_SizeChanged(object sender, EventArgs e)
     {
-      if (standaloneClosed)
+      if (hiddenToTray)
       {
         Form f = sender as Form;
         if (f != null && !f.Visible && f.WindowState != FormWindowState.Minimized)
         {
           f.Visible = true;
-          standaloneClosed = false;
+          hiddenToTray = false;
           UpdateTrayIconState();
         }
       }
@@ -386,12 +386,12 @@ namespace Devart.CodeCompare.Studio
     private void Form_Activated(object sender, EventArgs e)
     {
       Form f = sender as Form;
-      deactivationStarted = true;
+      justActivated = true;
       if (f != null)
         f.BeginInvoke(new MethodInvoker(
         delegate
         {
-          deactivationStarted = false;
+          justActivated = false;
         }
         ));
     }
