@@ -3,16 +3,15 @@ using Devart.Shell;
 using Devart.Shell.TextCompare;
 
 /// <summary>
-/// Chooses a code parser from the language of the unit's editor. The cast to CompareUnit throws if
-/// the unit is another kind.
+/// Chooses a code parser from the language of the unit's editor.
 /// </summary>
 internal sealed class LanguageObtainService : ILanguageObtainService
 {
     public CodeParserEnum GetLanguageParserType(FileCompareUnit unit)
     {
-        if (((CompareUnit)unit).Editor is ISyntaxEditor)
+        if (unit.Editor is ISyntaxEditor)
         {
-            switch (((ISyntaxEditor)((CompareUnit)unit).Editor).LanguageType)
+            switch (((ISyntaxEditor)unit.Editor).LanguageType)
             {
                 // SQL editors are given the Pascal parser.
                 case Devart.Shell.LanguageTypes.Sql:

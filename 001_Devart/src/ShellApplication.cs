@@ -81,8 +81,7 @@ internal sealed class ShellApplication : StudioShell
     // The group name is matched case-insensitively. Other names go to the base shell.
     if (String.Compare(name, ResourceStrings.LoadString(1148282135), StringComparison.InvariantCultureIgnoreCase) == 0) 
     {
-      FileCompareOptionGroup optionGroup = new FileCompareOptionGroup();
-      return optionGroup;
+      return new FileCompareOptionGroup();
     }
     return base.CreateOptionGroup(name);
   }

@@ -96,9 +96,7 @@ namespace Devart.CodeCompare.Studio
 			  args.Handled = true;
 			};
 
-			string temp = ProductPaths.UserAppDataFolder;
-
-			PathHistoryStore.InitalizeStore(temp);
+			PathHistoryStore.InitalizeStore(ProductPaths.UserAppDataFolder);
 
 			// Each factory is keyed by the GUID of its own type, so registering a second factory
 			// of the same type would reuse the same key.
