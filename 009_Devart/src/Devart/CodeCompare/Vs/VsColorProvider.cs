@@ -50,7 +50,7 @@ namespace Devart.CodeCompare.Vs
         private uint _cookieBroadcast;
         private int _major;
         private uint _cookieTextMgrEvent;
-        private bool _fireEvents;
+        private bool _readingBackgroundColor;
 
         /// <summary>
         /// Initializes a new instance of the VsColorProvider class.
@@ -172,7 +172,7 @@ namespace Devart.CodeCompare.Vs
                 // While this flag is set, OnUserPreferencesChanged returns at once for
                 // notifications arriving during the read. The finally block clears it even when
                 // the read throws.
-                _fireEvents = true;
+                _readingBackgroundColor = true;
                 try
                 {
                     Property prop = VsPropertyProvider.GetProperty(StringResolver.DecodeString(-1947986360),
@@ -191,7 +191,7 @@ namespace Devart.CodeCompare.Vs
                 }
                 finally
                 {
-                    _fireEvents = false;
+                    _readingBackgroundColor = false;
                 }
             }
             catch (Exception ex)
@@ -267,7 +267,7 @@ namespace Devart.CodeCompare.Vs
         {
             // Skips notifications that arrive while GetDocumentBackgroundColor is reading the
             // property.
-            if (_fireEvents)
+            if (_readingBackgroundColor)
                 return;
             Color clr = GetDocumentBackgroundColor();
             // ToArgb compares the colour value alone, ignoring the name Color equality also
