@@ -9,17 +9,17 @@ namespace Devart.FileCompare {
 		/// Occurs when the difference explorer options changed
 		/// </summary>
 		public static event EventHandler OptionsChanged;
-		private static bool isIdentMembersHiddened = true;
+		private static bool hideIdenticalMembers = true;
 		private static bool isTypeAndAlphabeticalSort = true;
 
 		/// <summary>
 		/// Indicates whether the identical members hidden
 		/// </summary>
 		public static bool HideIdenticalMembers {
-			get { return isIdentMembersHiddened; }
+			get { return hideIdenticalMembers; }
 			set {
-				if(isIdentMembersHiddened != value) {
-					isIdentMembersHiddened = value;
+				if(hideIdenticalMembers != value) {
+					hideIdenticalMembers = value;
 					// The event is raised only on a real change, so setting the same value again
 					// does not cause a refresh.
 					OnOptionsChanged();

@@ -478,40 +478,40 @@ namespace Devart.FileCompare
         // Structure warnings are shown only when structure comparison is available and enabled,
         // the result mapped fewer than two elements, and both editors hold more than 10
         // characters. A result that is not a StructureCompareResult counts as mapping nothing.
-        bool enableStruture = this.AvailableStructureComparison && this.EnableStructureComparison &&
+        bool structureInapplicable = this.AvailableStructureComparison && this.EnableStructureComparison &&
           (structureResult == null || structureResult.GetElementMap().MappedElementCount < 2) &&
           (sourceUnit.Editor != null && sourceUnit.Editor.TextLength > 10) &&
           (targetUnit.Editor != null && targetUnit.Editor.TextLength > 10);
-        UpdateStructureInapplicabilityOfUnit(sourceUnit, enableStruture);
-        UpdateStructureInapplicabilityOfUnit(targetUnit, enableStruture);
+        UpdateStructureInapplicabilityOfUnit(sourceUnit, structureInapplicable);
+        UpdateStructureInapplicabilityOfUnit(targetUnit, structureInapplicable);
       }
     }
 
-    private void UpdateStructureInapplicabilityOfUnit(CompareUnit unit, bool enableStruture)
+    private void UpdateStructureInapplicabilityOfUnit(CompareUnit unit, bool structureInapplicable)
     {
       IWarningProvider provider = unit.Editor as IWarningProvider;
       if (provider != null)
       {
-        WarningCollection wuarns = provider.GetWarnings();
-        if (wuarns != null)
+        WarningCollection warnings = provider.GetWarnings();
+        if (warnings != null)
         {
-          InapplicableStructureWarning wuarn = new InapplicableStructureWarning();
+          InapplicableStructureWarning inapplicableWarning = new InapplicableStructureWarning();
           // A critical warning overrides the decision above, so the structure warning is removed
           // whenever a critical one is present.
-          if (wuarns.ContainsCritialWarning())
+          if (warnings.ContainsCritialWarning())
           {
-            enableStruture = false;
+            structureInapplicable = false;
           }
-          if (enableStruture)
+          if (structureInapplicable)
           {
-            if (!wuarns.Contains(wuarn))
+            if (!warnings.Contains(inapplicableWarning))
             {
-              wuarns.Add(wuarn);
+              warnings.Add(inapplicableWarning);
             }
           }
           else
           {
-            wuarns.Remove(wuarn);
+            warnings.Remove(inapplicableWarning);
           }
         }
       }

@@ -49,7 +49,7 @@ namespace Devart.FileCompare
           // MB + 54 MB = 384 MB.
           long memoryNeeds = GetOneSymbolMemoryNeeds(compareLength) * compareLength
             + GetComparisonMemoryNeeds(compareLength);
-          if (!TryLoadAlmostHalfContent(memoryNeeds))
+          if (!TryAllocate(memoryNeeds))
           {
             Tracer.WriteLine(string.Format("MemoryError: Memory is not enough to process the file '{0}'.", unit.ComparedFile.File));
             wrongMemoryFileNames.Add(unit.ComparedFile.File);
@@ -94,7 +94,7 @@ namespace Devart.FileCompare
     /// OutOfMemoryException, is read as not enough memory. Sizes under 1 MB allocate nothing and
     /// pass.
     /// </summary>
-    private bool TryLoadAlmostHalfContent(long approximateSize)
+    private bool TryAllocate(long approximateSize)
     {
       try
       {
