@@ -11,18 +11,18 @@ internal abstract class TempFileCompareBase
     /// <summary>
     /// Launches the external compare tool with specified arguments.
     /// </summary>
-    /// <param name="files">Files.</param>
+    /// <param name="sourceLines">Source lines.</param>
     /// <param name="blocks">Blocks.</param>
     /// <param name="lineRefactorOperations">Line refactor operations.</param>
-    /// <param name="caption">Path of the temporary output file.</param>
+    /// <param name="outputPath">Path of the temporary output file.</param>
     public void RunExternalCompare(
-        string[] files,
+        string[] sourceLines,
         List<BlockScope> blocks,
         List<int> lineRefactorOperations,
-        out string caption)
+        out string outputPath)
     {
-        if (files == null)
-            throw new ArgumentNullException("files");
+        if (sourceLines == null)
+            throw new ArgumentNullException("sourceLines");
 
         if (blocks == null)
             throw new ArgumentNullException("blocks");
@@ -34,13 +34,13 @@ internal abstract class TempFileCompareBase
         string resFile = Path.GetTempFileName();
         // This second temp file is only passed to the tool with -f and returned to the caller; it
         // is never deleted here.
-        caption = Path.GetTempFileName();
+        outputPath = Path.GetTempFileName();
         // Writer and stream are closed before the tool starts, so the tool reads the complete
         // file.
         using (FileStream fsRes = new FileStream(resFile, FileMode.Create, FileAccess.Write))
         {
             using (StreamWriter writeRes = new StreamWriter(fsRes))
-                Beautify(writeRes, files, blocks, lineRefactorOperations);
+                Beautify(writeRes, sourceLines, blocks, lineRefactorOperations);
         }
 
         // The tie branch compares the same keys reversed, so it yields zero again; blocks with
@@ -53,16 +53,16 @@ internal abstract class TempFileCompareBase
             return res;
         });
 
-        string classMergeDiff = RegistryHelper.GetHKLM64StringValue(
+        string toolPath = RegistryHelper.GetHKLM64StringValue(
             @"Software\VisualSvn\VisualSVN Server", @"InstallDir");
         
         // If the registry value is absent, the path depends on what GetHKLM64StringValue returns.
-        classMergeDiff = Path.Combine(classMergeDiff, @"bin\svndiff.exe");
+        toolPath = Path.Combine(toolPath, @"bin\svndiff.exe");
 
         //show diff result
         string result;
-        ProcessExecutor.Execute(classMergeDiff,
-            String.Format("-f \"{0}\" -r -mb1 -mb2 \"{1}\" \"{2}\"", caption, BeautifierName, resFile), out result);
+        ProcessExecutor.Execute(toolPath,
+            String.Format("-f \"{0}\" -r -mb1 -mb2 \"{1}\" \"{2}\"", outputPath, BeautifierName, resFile), out result);
 
         // Deletion failures are swallowed so a locked or vanished result file never fails the
         // compare.
@@ -80,12 +80,12 @@ internal abstract class TempFileCompareBase
     /// Writes the specified writer.
     /// </summary>
     /// <param name="writer">The writer.</param>
-    /// <param name="files">Files.</param>
+    /// <param name="sourceLines">Source lines.</param>
     /// <param name="blocks">Blocks.</param>
     /// <param name="lineRefactorOperations">Line refactor operations.</param>
     protected abstract void Beautify(
         TextWriter writer,
-        string[] files,
+        string[] sourceLines,
         List<BlockScope> blocks,
         List<int> lineRefactorOperations);
 }
