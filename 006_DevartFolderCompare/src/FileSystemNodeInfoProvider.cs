@@ -49,7 +49,7 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 	private bool CheckPathForSupport(NodePath path)
 	{
 		char[] invalidChars = Path.GetInvalidFileNameChars();
-		foreach (string part in (IEnumerable<string>)path.Parts)
+		foreach (string part in path.Parts)
 		{
 			if (part.IndexOfAny(invalidChars) != -1)
 			{
@@ -68,7 +68,7 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 		string newName = name;
 		if (checkedCounter > 0)
 		{
-			newName = String.Format("{0} {1}", (object)name, (object)checkedCounter);
+			newName = String.Format("{0} {1}", name, checkedCounter);
 		}
 		string newPath = Path.Combine(basePath, newName);
 		if (Directory.Exists(newPath))
@@ -144,7 +144,7 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 		}
 		catch (Exception exc)
 		{
-			this.HandleException(exc, String.Format("{0} [{1}] creation failed. {2}", (object)(isFolder ? (object)"Folder" : (object)"File"), (object)path, (object)exc.Message));
+			this.HandleException(exc, String.Format("{0} [{1}] creation failed. {2}", (isFolder ? "Folder" : "File"), path, exc.Message));
 		}
 		return res;
 	}
@@ -192,7 +192,7 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 		}
 		catch (Exception exc)
 		{
-			this.HandleException(exc, String.Format("File '{0}' opening failed. {1}", (object)fullPath, (object)exc.Message));
+			this.HandleException(exc, String.Format("File '{0}' opening failed. {1}", fullPath, exc.Message));
 		}
 		return null;
 	}
@@ -229,7 +229,7 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 			}
 			catch (Exception exc)
 			{
-				this.HandleException(exc, String.Format("{0} [{1}] deletion failed. {2}", (object)(isFolder ? (object)"Folder" : (object)"File"), (object)path.Name, (object)exc.Message));
+				this.HandleException(exc, String.Format("{0} [{1}] deletion failed. {2}", (isFolder ? "Folder" : "File"), path.Name, exc.Message));
 			}
 		}
 		return res;
@@ -248,7 +248,7 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 		// An unsupported target is only logged and returns false, without touching the disk.
 		if (!this.CheckPathForSupport(target))
 		{
-			this.LogMessage(String.Format("{0}'{1}' moving failed. Target path is not supported.", (object)(isFolder ? (object)"Folder" : (object)"File"), (object)source.Name));
+			this.LogMessage(String.Format("{0}'{1}' moving failed. Target path is not supported.", (isFolder ? "Folder" : "File"), source.Name));
 		}
 		else
 		{
@@ -268,7 +268,7 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 			}
 			catch (Exception exc)
 			{
-				this.HandleException(exc, String.Format("{0}'{1}' moving failed. {2}", (object)(isFolder ? (object)"Folder" : (object)"File"), (object)source.Name, (object)exc.Message));
+				this.HandleException(exc, String.Format("{0}'{1}' moving failed. {2}", (isFolder ? "Folder" : "File"), source.Name, exc.Message));
 			}
 		}
 		return res;
@@ -319,7 +319,7 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 		}
 		catch (Exception exc)
 		{
-			this.HandleException(exc, String.Format("FileInfo for file '{0}' loading failed. {1}", (object)fullPath, (object)exc.Message));
+			this.HandleException(exc, String.Format("FileInfo for file '{0}' loading failed. {1}", fullPath, exc.Message));
 		}
 		return false;
 	}
@@ -361,7 +361,7 @@ internal sealed class FileSystemNodeInfoProvider : IFileSystemAccess, INodeInfoP
 		}
 		catch (Exception exc)
 		{
-			this.HandleException(exc, String.Format("FileInfo for file '{0}' applying failed. {1}", (object)fullPath, (object)exc.Message));
+			this.HandleException(exc, String.Format("FileInfo for file '{0}' applying failed. {1}", fullPath, exc.Message));
 		}
 		return false;
 	}
