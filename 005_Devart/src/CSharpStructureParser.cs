@@ -88,12 +88,12 @@ internal sealed class CSharpStructureParser : CodeStructureParser
 				}
 				else if (childNode is UsingDeclaration)
 				{
-					foreach (INode igport in ((UsingDeclaration) childNode).Usings)
+					foreach (INode usingNode in ((UsingDeclaration) childNode).Usings)
 					{
-						CodeElement ielement = CreateComposite(element, igport, lines);
-						if (ielement != null)
+						CodeElement usingElement = CreateComposite(element, usingNode, lines);
+						if (usingElement != null)
 						{
-							element.Children.Add(ielement);
+							element.Children.Add(usingElement);
 						}
 					}
 				}

@@ -14,7 +14,7 @@ sealed class ExtendedDescription: ElementDescriptionBase
   Dictionary<string, string> objectProperties;
   List<ExtendedDescription> associatedElements;
   string objectName;
-  string parentName;
+  string category;
   bool isVisible;
 
   public ExtendedDescription(string name): base(name)
@@ -51,12 +51,12 @@ sealed class ExtendedDescription: ElementDescriptionBase
 
   public string GetCategory()
   {
-    return parentName;
+    return category;
   }
 
   public void SetCategory(string value)
   {
-    parentName=value;
+    category=value;
   }
 
   public bool IsVisible()
