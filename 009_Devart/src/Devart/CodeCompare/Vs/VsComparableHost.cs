@@ -143,7 +143,7 @@ namespace Devart.CodeCompare.Vs
                 // Reading Handle creates this control's window if it does not exist yet.
                 _hWnd = UnsafeNativeMethods.GetWindow(Handle, GW_CHILD);
                 if (parentControl != null)
-                    SubclassTextEditor(svcProvider);
+                    RegisterDragDropTarget(svcProvider);
             }
             // Outlining is applied once, on first attach, and only when a child frame is hosted.
             if (!_isAttached)
@@ -278,7 +278,7 @@ namespace Devart.CodeCompare.Vs
         /// <summary>
         /// Gets child windows of the HWND of child window frame and registers the drag and drop target.
         /// </summary>
-        private void SubclassTextEditor(IServiceProvider svcProvider)
+        private void RegisterDragDropTarget(IServiceProvider svcProvider)
         {
             // The default target is the first child of the hosted window. The loop replaces it
             // with the first descendant whose class name contains the given text.

@@ -77,27 +77,27 @@ namespace Devart.CodeCompare.Vs
     /// </summary>
     sealed class FailureKey : IEquatable<FailureKey>
     {
-      readonly string first;
-      readonly string second;
+      readonly string caller;
+      readonly string message;
       readonly Type type;
 
-      public FailureKey(string first, Exception exception)
+      public FailureKey(string caller, Exception exception)
       {
         // A null caller or message becomes empty, so hashing and comparison never meet null. The
         // exception itself must not be null.
-        this.first = first ?? string.Empty;
-        this.second = exception.Message ?? string.Empty;
+        this.caller = caller ?? string.Empty;
+        this.message = exception.Message ?? string.Empty;
         this.type = exception.GetType();
       }
 
       public override int GetHashCode()
       {
-        return this.first.GetHashCode() ^ this.second.GetHashCode() ^ this.type.GetHashCode();
+        return this.caller.GetHashCode() ^ this.message.GetHashCode() ^ this.type.GetHashCode();
       }
 
       public bool Equals(FailureKey other)
       {
-        return this.first == other.first && this.second == other.second && this.type == other.type;
+        return this.caller == other.caller && this.message == other.message && this.type == other.type;
       }
     }
 
