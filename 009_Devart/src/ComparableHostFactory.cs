@@ -177,7 +177,7 @@ internal sealed class ComparableHostFactory : IComparableHostFactory
         if (windowFrame != null)
         {
           // Extensions flagged by ShouldSetXMLLanguage are passed on as the XML extension.
-          this.ApplyFileExtension(windowFrame, hasXmlExtension ? ".xml" : fileExtension, fileName, false);
+          this.ApplyFileExtension(windowFrame, hasXmlExtension ? VsLanguageServiceUtils.XmlLanguageExtensionName : fileExtension, fileName, false);
           return true;
         }
       }
@@ -192,7 +192,7 @@ internal sealed class ComparableHostFactory : IComparableHostFactory
     {
       if (!hasForcedXmlExtension && VsLanguageServiceUtils.IsTextEditor(windowFrame))
       {
-        ApplyFileExtension(windowFrame, hasXmlExtension ? ".xml" : fileExtension, fileName, true);
+        ApplyFileExtension(windowFrame, hasXmlExtension ? VsLanguageServiceUtils.XmlLanguageExtensionName : fileExtension, fileName, true);
       }
       else
       {

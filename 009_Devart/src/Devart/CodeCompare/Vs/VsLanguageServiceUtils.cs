@@ -111,7 +111,7 @@ namespace Devart.CodeCompare.Vs
 
     #region Private members
 
-    private const string XmlLanguageExtensionName = ".xml";
+    internal const string XmlLanguageExtensionName = ".xml";
 
     private static readonly string[] specialXmlExtensions = 
       {
