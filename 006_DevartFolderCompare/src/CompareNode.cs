@@ -86,8 +86,9 @@ namespace Devart.FolderCompare
 
     public override int GetHashCode()
     {
-      // Hashes the name without regard to letter case and the node kind, matching Equals.
-      return StringComparer.OrdinalIgnoreCase.GetHashCode(this.Name) ^ ((this is IFolderNode) ? 1 : 0);
+      // Hashes the lower-cased name, as PathHelper compares it and NodePath hashes it, and the node
+      // kind, matching Equals.
+      return this.Name.ToLowerInvariant().GetHashCode() ^ ((this is IFolderNode) ? 1 : 0);
     }
 
     public override string ToString()
