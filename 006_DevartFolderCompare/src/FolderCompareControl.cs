@@ -1429,8 +1429,8 @@ namespace Devart.FolderCompare
                 bool result = true;
                 Dictionary<NodePath, ComparisonState> completedNodes = new Dictionary<NodePath, ComparisonState>();
 
-                // A Cancel answer stops the remaining copies, but the deletions below still run
-                // and the comparison is still refreshed.
+                // A Cancel answer stops the remaining copies and the deletions below; the
+                // comparison is still refreshed.
                 foreach (CompareNode node in nodesToCopy)
                 {
                     status = CopyNode(node, fromSource);
@@ -1449,7 +1449,7 @@ namespace Devart.FolderCompare
                     }
                 }
 
-                if (!keepExtraItems)
+                if (!keepExtraItems && status != OperationStatus.Cancel)
                     foreach (CompareNode node in nodesToDelete)
                         if (!DeleteNode(node, !fromSource))
                             result = false;

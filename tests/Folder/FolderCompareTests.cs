@@ -186,6 +186,19 @@ namespace Devart.Tests.Folder
             Assert.True(File.Exists(Path.Combine(Right, "dir/inner.txt")));
             Assert.False(File.Exists(Path.Combine(Right, "right.txt")));
             Assert.All(Rows().Values, node => Assert.Equal(ComparisonState.Identical, ((CompareItem)node.Tag).GetResult().State));
+
+            // Cancel on the question to overwrite a read-only file stops the merge: the extra item stays.
+            Write("L/mod.txt", "left again");
+            Write("R/extra.txt", "e");
+            File.SetAttributes(Path.Combine(Right, "mod.txt"), FileAttributes.ReadOnly);
+            Execute<RefreshAction>();
+            using (var cancel = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                cancel.Tick += delegate { Array.ForEach(Application.OpenForms.OfType<CustomMessageBox>().ToArray(), box => box.DialogResult = DialogResult.Cancel); };
+                cancel.Start();
+                Assert.False(Execute<MergeAllToRightAction>());
+            }
+            Assert.True(File.Exists(Path.Combine(Right, "extra.txt")));
         }
 
         [Fact]
