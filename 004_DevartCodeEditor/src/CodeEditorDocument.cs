@@ -415,6 +415,9 @@ namespace Devart.CodeEditor
 			{
 				writer.Close();
 			}
+			// Saving a copy leaves the document's name and state as they were.
+			if (saveCopy)
+				return;
 
 			isNew = false;
 			// Saving under a new name renames the document; the window is told directly only when

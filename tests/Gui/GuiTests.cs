@@ -413,6 +413,16 @@ namespace Devart.Tests.Gui
                     return RunCommand(MenuManager.Identifiers.FileSave);
                 })));
                 Assert.Equal(new byte[] { (byte)'x', (byte)'2', (byte)'\n' }, File.ReadAllBytes(c2));
+                // A copy saved elsewhere leaves the pane's document on its file, modified.
+                string copy = c2 + ".copy";
+                Assert.True((bool)main.Invoke(new Func<bool>(() =>
+                {
+                    IDocument pane = ServiceManager.Documents.Cast<IDocument>().Single(d => d.FileName == c2);
+                    Comparison().UnitsContainer[UnitIndex.Second].Editor.ReplaceText(Point.Empty, Point.Empty, "y");
+                    ((IPersistFileFormat)pane).Save(copy, 0, true);
+                    return pane.FileName == c2 && pane.Modified;
+                })));
+                Assert.Equal("yx2\n", File.ReadAllText(copy));
             });
         }
 
