@@ -169,24 +169,15 @@ internal sealed class OutliningTracker
 		}
 
 		IVsHiddenTextManager textManager = serviceProvider.GetService(typeof(SVsTextManager)) as IVsHiddenTextManager;
+		// The text manager is the service provider's shared wrapper; it is not released here.
 		if (textManager != null)
 		{
-			try
+			IVsTextLines docLines = editorAdapter.DocData;
+			IVsHiddenTextSession hiddenTextSession = null;
+			int result = textManager.GetHiddenTextSession(docLines, out hiddenTextSession);
+			if (result == VSConstants.S_OK && hiddenTextSession != null)
 			{
-				IVsTextLines docLines = editorAdapter.DocData;
-				IVsHiddenTextSession hiddenTextSession = null;
-				int result = textManager.GetHiddenTextSession(docLines, out hiddenTextSession);
-				if (result == VSConstants.S_OK && hiddenTextSession != null)
-				{
-					structDT = new HiddenRegionCollapsableProvider(docLines, hiddenTextSession);
-				}
-			}
-			finally
-			{
-				// The COM reference to the text manager is released even if creating the session
-				// fails.
-				if (System.Runtime.InteropServices.Marshal.IsComObject(textManager))
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(textManager);
+				structDT = new HiddenRegionCollapsableProvider(docLines, hiddenTextSession);
 			}
 		}
 		return structDT;
