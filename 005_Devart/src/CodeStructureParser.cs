@@ -85,10 +85,8 @@ class CodeStructureParser : IStructureParser
             _lines = StringSplitHelper.GetLines(_code);
             _codeElement = new CodeElement(null, 
                 new RootDescription(_comparedFile.File), new BlockScope(0, _lines.Length));
+            OnCodeTreeCreated(_codeElement);
         }
-        // Runs on every call, not only when the tree is first built, so overrides may see the same
-        // tree repeatedly.
-        OnCodeTreeCreated(_codeElement);
         return _codeElement;
     }
 }

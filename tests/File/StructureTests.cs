@@ -71,11 +71,15 @@ namespace Sample
             using (var host = new FileCompareHost())
             {
                 var control = host.Open(host.Write("a.cs", SourceCs), host.Write("b.cs", TargetCs));
-                CodeElement source = new CSharpStructureParser(SourceCs, control, host.Unit(UnitIndex.First)).GetCodeTree();
+                var sourceParser = new CSharpStructureParser(SourceCs, control, host.Unit(UnitIndex.First));
+                CodeElement source = sourceParser.GetCodeTree();
                 CodeElement target = new CSharpStructureParser(TargetCs, control, host.Unit(UnitIndex.Second)).GetCodeTree();
 
                 Assert.Equal("Class:Shape@4-18(Field:width@6-7 Field:height@6-7 Method:Area@8-12 Method:Draw@13-17)",
                     Tree(Find(source, "Shape")));
+                // asked again, the parser gives the same tree
+                string tree = Tree(source);
+                Assert.Equal(tree, Tree(sourceParser.GetCodeTree()));
 
                 CodeElementMap map = ElementLinker.Link(source, target, 150);
                 ElementMover.Process(source, map);
