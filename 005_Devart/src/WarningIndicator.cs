@@ -73,22 +73,21 @@ sealed class WarningIndicator: Devart.Shell.Compare.HintablePictureBox
       critical |= w.IsCritical;
       hint+=w.Text+ Environment.NewLine;
     }
-    if (critical)
-    {
-      Image=errorImage;
-      HintIcon=ToolTipIcon.Error;
-      HintTitle="This file cannot be modified until the issue is resolved";
-    }
-    else
-    {
-      Image=warningImage;
-      HintIcon=ToolTipIcon.Warning;
-      HintTitle="The contents of this file cannot be modified";
-    }
-    // Hint text and visibility change through the parent's invoker; the icon and title are set on
-    // the calling thread.
+    // The icon, title, hint text and visibility change through the parent's invoker.
     Devart.Shell.Compare.SafeInvoker.Invoke(Parent, new MethodInvoker(delegate
     {
+      if (critical)
+      {
+        Image=errorImage;
+        HintIcon=ToolTipIcon.Error;
+        HintTitle="This file cannot be modified until the issue is resolved";
+      }
+      else
+      {
+        Image=warningImage;
+        HintIcon=ToolTipIcon.Warning;
+        HintTitle="The contents of this file cannot be modified";
+      }
       // Removes the newline left after the last warning.
       Hint=hint.TrimEnd(Environment.NewLine.ToCharArray());
       Visible=warnings.Count>0;

@@ -51,6 +51,33 @@ namespace Devart.Tests.Files
         }
 
         [Fact]
+        public void AWarningAddedOnAWorkerThreadShowsThePanesIndicator()
+        {
+            bool check = Control.CheckForIllegalCrossThreadCalls;
+            Control.CheckForIllegalCrossThreadCalls = true;
+            using (var form = new Form())
+            {
+                var indicator = new WarningIndicator();
+                form.Controls.Add(indicator);
+                form.Show();
+                var warnings = new WarningCollection();
+                indicator.SetWarnings(warnings);
+                System.Exception error = null;
+                var worker = new System.Threading.Thread(() =>
+                {
+                    try { warnings.Add(new StructureWarning("w")); }
+                    catch (System.Exception e) { error = e; }
+                });
+                worker.Start();
+                while (worker.IsAlive)
+                    Application.DoEvents();
+                Control.CheckForIllegalCrossThreadCalls = check;
+                Assert.Null(error);
+                Assert.True(indicator.Visible);
+            }
+        }
+
+        [Fact]
         public void BrowseActionLoadsAnotherFileIntoThePane()
         {
             using (var host = new FileCompareHost())
