@@ -13,8 +13,7 @@ internal sealed class LanguageObtainService : ILanguageObtainService
         {
             switch (((ISyntaxEditor)unit.Editor).LanguageType)
             {
-                // SQL editors are given the Pascal parser.
-                case Devart.Shell.LanguageTypes.Sql:
+                case Devart.Shell.LanguageTypes.Pascal:
                     return CodeParserEnum.Pascal;                        
                 case Devart.Shell.LanguageTypes.CPlusPlus:
                     return CodeParserEnum.CPlusPlus;                                                

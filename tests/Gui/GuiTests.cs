@@ -247,6 +247,13 @@ namespace Devart.Tests.Gui
             RunProgram(main =>
             {
                 Drop(main, "c1.txt - c2.txt", c1, c2);
+                // The pane's language picks its parser; SQL has none.
+                Assert.Equal(CodeParserEnum.Plain, (CodeParserEnum)main.Invoke(new Func<CodeParserEnum>(() =>
+                {
+                    FileCompareUnit left = (FileCompareUnit)Comparison().UnitsContainer[UnitIndex.First];
+                    ((ISyntaxEditor)left.Editor).LanguageType = LanguageTypes.Sql;
+                    return Comparison().LanguageObtainService.GetLanguageParserType(left);
+                })));
                 using (Process launcher = Launch(d1, d2))
                     try { WaitForCaption(main, "d1.txt - d2.txt"); }
                     finally { launcher.Kill(); }

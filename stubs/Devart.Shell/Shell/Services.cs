@@ -127,7 +127,8 @@ namespace Devart.Shell
     Lua,
     Fsharp,
     Sql,
-    Tsql
+    Tsql,
+    Pascal
   }
 
   /// <summary>

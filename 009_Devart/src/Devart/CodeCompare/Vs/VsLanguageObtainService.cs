@@ -12,7 +12,7 @@ namespace Devart.CodeCompare.Vs
   {
     private static readonly string[] extensions = { ".cs", ".vb", ".cpp", ".java", ".js", ".xml", ".pas", ".sql", ".py" };
     private static readonly CodeParserEnum[] parsers = { CodeParserEnum.CSharp, CodeParserEnum.VisualBasic, CodeParserEnum.CPlusPlus,
-      CodeParserEnum.Java, CodeParserEnum.JavaScript, CodeParserEnum.Xml, CodeParserEnum.Pascal, CodeParserEnum.Pascal, CodeParserEnum.Python };
+      CodeParserEnum.Java, CodeParserEnum.JavaScript, CodeParserEnum.Xml, CodeParserEnum.Pascal, CodeParserEnum.Plain, CodeParserEnum.Python };
 
     public CodeParserEnum GetLanguageParserType(FileCompareUnit unit)
     {
