@@ -33,7 +33,6 @@ namespace Devart.Shell.Compare
     LineNumberMarginBackground,
     LineNumberMarginForeground,
     GuideSideLeftBackground,
-    EditorLineInsertBackground,
     StatusBarBackground,
     CurrentPositionMarkerBackground,
     ChangeMarkerBackground,
@@ -144,7 +143,6 @@ namespace Devart.Shell.Compare
         case ColorIndex.GrayText:
         case ColorIndex.LinkFrom:
         case ColorIndex.LineNumberMarginForeground:
-        case ColorIndex.EditorLineInsertBackground:
           return SystemColors.GrayText;
         case ColorIndex.HighlightText:
           return SystemColors.HighlightText;

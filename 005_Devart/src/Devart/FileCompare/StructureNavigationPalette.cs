@@ -165,7 +165,7 @@ namespace Devart.FileCompare
         void IDiffPaletteEx.UpdateColors(ColorProvider colorProvider)
         {
             this.textColor = colorProvider.GetColor(ColorIndex.EditorText);
-            this.deletedTextColorInChangedLine = colorProvider.GetColor(ColorIndex.EditorLineInsertBackground);
+            this.deletedTextColorInChangedLine = colorProvider.GetColor(ColorIndex.GrayText);
         }
 
         #endregion
