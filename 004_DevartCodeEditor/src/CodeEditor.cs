@@ -51,7 +51,7 @@ namespace Devart.CodeEditor
 			// The handlers are registered on the wrapped editor, which dispatches them; the second
 			// handler of each pair decides whether the command is enabled.
 			RegisterCommandHandlers(ContextMenuManager.Identifiers.QuickInfo, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_QuickInfo), new CommandHandler(Update_Intellisense));
-			RegisterCommandHandlers(ContextMenuManager.Identifiers.InsertSnippet, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_ListMembers), new CommandHandler(Update_Intellisense));
+			RegisterCommandHandlers(Composition.VSShellConsts.EditListMembersCmd, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_ListMembers), new CommandHandler(Update_Intellisense));
 			RegisterCommandHandlers(ContextMenuManager.Identifiers.CompleteWord, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_CompleteWord), new CommandHandler(Update_Intellisense));
 			RegisterCommandHandlers(ContextMenuManager.Identifiers.ParameterInfo, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_ParameterInfo), new CommandHandler(Update_Intellisense));
 			RegisterCommandHandlers(ContextMenuManager.Identifiers.CollapseToDefinitions, MenuManager.Identifiers.StandardCommandGroup, new CommandHandler(Invoke_CollapseToDefinitions), new CommandHandler(Update_Outlining));

@@ -44,7 +44,6 @@ namespace Devart.Shell.CommonRes
     public static string EditParameterInfo { get { return "&Parameter Info"; } }
     public static string EditQuickInfo { get { return "&Quick Info"; } }
     public static string EditCompleteWord { get { return "Complete &Word"; } }
-    public static string EditInsertSnippet { get { return "Insert S&nippet"; } }
     public static string EditToggleOutlining { get { return "&Toggle Outlining Expansion"; } }
     public static string EditToggleAllOutlining { get { return "Toggle &All Outlining"; } }
     public static string EditStopOutlining { get { return "&Stop Outlining"; } }

@@ -55,7 +55,6 @@ namespace Devart.Shell
     {
       public const string EditorContextMenu = "EditorContextMenu";
       public const string QuickInfo = "QuickInfo";
-      public const string InsertSnippet = "InsertSnippet";
       public const string CompleteWord = "CompleteWord";
       public const string ParameterInfo = "ParameterInfo";
       public const string CollapseToDefinitions = "CollapseToDefinitions";
@@ -78,7 +77,7 @@ namespace Devart.Shell
     /// </summary>
     public static class VSShellConsts
     {
-      public const string EditListMembersCmd = Devart.Shell.ContextMenuManager.Identifiers.InsertSnippet;
+      public const string EditListMembersCmd = "ListMembers";
       public const string EditParameterInfoCmd = Devart.Shell.ContextMenuManager.Identifiers.ParameterInfo;
       public const string EditCompleteWordCmd = Devart.Shell.ContextMenuManager.Identifiers.CompleteWord;
       public const string EditQuickInfoCmd = Devart.Shell.ContextMenuManager.Identifiers.QuickInfo;

@@ -78,7 +78,6 @@ namespace Devart.Shell.Studio
       // The editor commands: editors register their handlers for them; they have no place on the
       // shell's menus, the editor modules put them where they want them.
       AddEditorCommand(Editor.QuickInfo, ShellRes.EditQuickInfo);
-      AddEditorCommand(Editor.InsertSnippet, ShellRes.EditInsertSnippet);
       AddEditorCommand(Editor.CompleteWord, ShellRes.EditCompleteWord);
       AddEditorCommand(Editor.ParameterInfo, ShellRes.EditParameterInfo);
       AddEditorCommand(Composition.VSShellConsts.EditListMembersCmd, ShellRes.EditListMembers);
