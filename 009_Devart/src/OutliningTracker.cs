@@ -302,7 +302,7 @@ internal sealed class OutliningTracker
 			int xOffset;
 			int currHeight;
 			int currOffsetInLogicalPixels;
-			sender.GetScrollInfo(true, out xOffset, out currTopLine, out currHeight, out currOffsetInLogicalPixels);
+			sender.GetScrollInfo(true, out xOffset, out currHeight, out currTopLine, out currOffsetInLogicalPixels);
 			if (iTopLine != currTopLine)
 			{
 				if (bufferInfo != null)
