@@ -67,10 +67,9 @@ class CodeStructureParser : IStructureParser
     protected void ClearWarnings() {
         if (_warningProvider != null) {
             SafeInvoker.Invoke(new MethodInvoker(delegate {
-                // The predicate accepts every item, so all warnings are removed, not only
-                // structure ones.
-                _warningProvider.GetWarnings().RemoveAll(delegate {
-                    return true;
+                // Only the structure warnings that AddWarning adds are removed.
+                _warningProvider.GetWarnings().RemoveAll(delegate(Warning w) {
+                    return w is StructureWarning;
                 });
             }));
         }

@@ -254,6 +254,16 @@ namespace Devart.Tests.Gui
                     ((ISyntaxEditor)left.Editor).LanguageType = LanguageTypes.Sql;
                     return Comparison().LanguageObtainService.GetLanguageParserType(left);
                 })));
+                // A structure parse that succeeds clears its own warnings only.
+                Assert.True((bool)main.Invoke(new Func<bool>(() =>
+                {
+                    FileCompareUnit left = (FileCompareUnit)Comparison().UnitsContainer[UnitIndex.First];
+                    WarningCollection warnings = ((IWarningProvider)left.Editor).GetWarnings();
+                    warnings.Add(new FileNotFoundWarning());
+                    ((ISyntaxEditor)left.Editor).LanguageType = LanguageTypes.CSharp;
+                    new CSharpStructureParser("class A { }", Comparison(), left).GetCodeTree();
+                    return warnings.Contains(new FileNotFoundWarning());
+                })));
                 using (Process launcher = Launch(d1, d2))
                     try { WaitForCaption(main, "d1.txt - d2.txt"); }
                     finally { launcher.Kill(); }
