@@ -194,7 +194,7 @@ namespace Devart.Tests.Folder
             Execute<RefreshAction>();
             using (var cancel = new System.Windows.Forms.Timer { Interval = 100 })
             {
-                cancel.Tick += delegate { Array.ForEach(Application.OpenForms.OfType<CustomMessageBox>().ToArray(), box => box.DialogResult = DialogResult.Cancel); };
+                cancel.Tick += delegate { Array.ForEach(Application.OpenForms.OfType<CustomMessageBox>().Where(box => box.Visible).ToArray(), box => box.DialogResult = DialogResult.Cancel); };
                 cancel.Start();
                 Assert.False(Execute<MergeAllToRightAction>());
             }
