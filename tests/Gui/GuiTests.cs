@@ -318,6 +318,8 @@ namespace Devart.Tests.Gui
                 Assert.True((bool)main.Invoke(new Func<bool>(() =>
                 {
                     Comparison().UnitsContainer[UnitIndex.Second].Activate();
+                    // Ctrl+Z finds nothing to undo in the file's text as loaded.
+                    typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(((Control)right).Controls.OfType<PlainTextEditor>().Single(), new object[] { new KeyEventArgs(Keys.Control | Keys.Z) });
                     right.Selection = Rectangle.FromLTRB(0, 1, 0, 2);
                     return RunCommand(MenuManager.Identifiers.EditCut);
                 })));
@@ -418,7 +420,7 @@ namespace Devart.Tests.Gui
         [Fact]
         public void AFileSavedFromAPaneKeepsItsFirstBytes()
         {
-            string c1 = NewFile("c1.txt", "one\n"), c2 = NewFile("c2.txt", "2\n");
+            string c1 = NewFile("c1.txt", "one\r\n"), c2 = NewFile("c2.txt", "2\n");
             RunProgram(main =>
             {
                 Drop(main, "c1.txt - c2.txt", c1, c2);
@@ -440,6 +442,15 @@ namespace Devart.Tests.Gui
                     return pane.FileName == c2 && pane.Modified;
                 })));
                 Assert.Equal("yx2\n", File.ReadAllText(copy));
+                // A file with CRLF line ends keeps them.
+                Assert.True((bool)main.Invoke(new Func<bool>(() =>
+                {
+                    CompareUnit left = Comparison().UnitsContainer[UnitIndex.First];
+                    left.Activate();
+                    left.Editor.ReplaceText(Point.Empty, Point.Empty, "z");
+                    return RunCommand(MenuManager.Identifiers.FileSave);
+                })));
+                Assert.Equal("zone\r\n", File.ReadAllText(c1));
             });
         }
 

@@ -254,14 +254,18 @@ namespace Devart.Shell.TextCompare
 
     #region Text model
 
+    /// <summary>The editor's text joins its lines with CRLF, as the document saving it expects.</summary>
+    private const string LineBreak = "\r\n";
+
     public override string Text
     {
-      get { return string.Join(Environment.NewLine, lines.ToArray()); }
+      get { return string.Join(LineBreak, lines.ToArray()); }
       // Setting the text is the program's doing, so it is not refused while read-only and, as
-      // with a text box, leaves the editor unmodified.
+      // with a text box, leaves the editor unmodified with nothing to undo.
       set
       {
         ApplyEdit(Point.Empty, EndPosition, value ?? string.Empty);
+        undoManager.Clear();
         modified = false;
         SetCaret(Point.Empty, false);
       }
@@ -279,7 +283,7 @@ namespace Devart.Shell.TextCompare
         int length = 0;
         foreach (string line in lines)
           length += line.Length;
-        return length + (lines.Count - 1) * Environment.NewLine.Length;
+        return length + (lines.Count - 1) * LineBreak.Length;
       }
     }
 
@@ -330,8 +334,8 @@ namespace Devart.Shell.TextCompare
       StringBuilder builder = new StringBuilder();
       builder.Append(lines[start.Y].Substring(start.X));
       for (int i = start.Y + 1; i < end.Y; i++)
-        builder.Append(Environment.NewLine).Append(lines[i]);
-      builder.Append(Environment.NewLine).Append(lines[end.Y].Substring(0, end.X));
+        builder.Append(LineBreak).Append(lines[i]);
+      builder.Append(LineBreak).Append(lines[end.Y].Substring(0, end.X));
       return builder.ToString();
     }
 
@@ -435,7 +439,7 @@ namespace Devart.Shell.TextCompare
       Point p = Clamp(new Point(column, line));
       int offset = 0;
       for (int i = 0; i < p.Y; i++)
-        offset += lines[i].Length + Environment.NewLine.Length;
+        offset += lines[i].Length + LineBreak.Length;
       return offset + p.X;
     }
 
@@ -444,7 +448,7 @@ namespace Devart.Shell.TextCompare
       int line = 0;
       while (line < lines.Count - 1 && offset > lines[line].Length)
       {
-        offset -= lines[line].Length + Environment.NewLine.Length;
+        offset -= lines[line].Length + LineBreak.Length;
         line++;
       }
       return Clamp(new Point(Math.Max(0, offset), line));
