@@ -1847,6 +1847,8 @@ namespace Devart.FolderCompare
                         }
                     }
                 }
+                else
+                    results = OperationStatus.No;
 
                 return results;
             }

@@ -172,6 +172,11 @@ namespace Devart.Tests.Folder
             Assert.Equal("left", File.ReadAllText(Path.Combine(Right, "mod.txt")));
             Assert.Equal(ComparisonState.Identical, State("mod.txt"));
             Assert.Single(messages.Shown);
+
+            // A file whose folder can't be made on the right, where a file has its name, is not copied: no success.
+            Write("R/dir", "a file");
+            Select("dir/inner.txt");
+            Assert.False(Execute<CopyToRightAction>());
         }
 
         [Fact]
