@@ -224,7 +224,7 @@ namespace Devart.FolderCompare
 			// Walks up until it reaches the root (the node with no parent) or baseNode, and
 			// includes neither. For root > src > a.txt this gives ["src", "a.txt"]; the root
 			// itself gives an empty path.
-			while (currentNode.ParentNode != null && currentNode != baseNode)
+			while (currentNode.ParentNode != null && !ReferenceEquals(currentNode, baseNode))
 			{
 				parts.Add(currentNode.Name);
 				currentNode = currentNode.ParentNode;

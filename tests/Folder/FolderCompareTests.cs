@@ -207,6 +207,35 @@ namespace Devart.Tests.Folder
         }
 
         [Fact]
+        public void CopyToFolderKeepsTheFoldersFromTheRoot()
+        {
+            MakeFolders();
+            Write("L/L/f.txt", "f");
+            Open();
+            string target = Path.Combine(root, "T");
+            Directory.CreateDirectory(target);
+
+            // The folder named like the root is kept in the path.
+            Execute<ActivateFirstAction>();
+            Select("L/f.txt");
+            using (var answer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                answer.Tick += delegate
+                {
+                    foreach (FolderCopyDialog dialog in Application.OpenForms.OfType<FolderCopyDialog>().Where(d => d.Visible).ToArray())
+                    {
+                        dialog.TargetFolder = target;
+                        dialog.CopyMode = StructureCopyMode.Base;
+                        dialog.DialogResult = DialogResult.OK;
+                    }
+                };
+                answer.Start();
+                Assert.True(Execute<CopyToFolderAction>());
+            }
+            Assert.True(File.Exists(Path.Combine(target, "L", "f.txt")));
+        }
+
+        [Fact]
         public void DeleteRemovesTheSelectedItemFromDiskAndTree()
         {
             MakeFolders();
