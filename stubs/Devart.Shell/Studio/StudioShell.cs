@@ -503,6 +503,10 @@ namespace Devart.Shell.Studio
         updateTimer.Dispose();
       if (VisualStyleService != null)
         VisualStyleService.Dispose();
+      // A hidden tool window is off the form, so it is disposed here rather than with it.
+      if (WindowService != null)
+        foreach (ToolWindow window in WindowService.ToolWindows)
+          window.Page.Dispose();
       if (mainForm != null && !mainForm.IsDisposed)
         mainForm.Dispose();
       if (ServiceManager.Shell == this)
