@@ -68,9 +68,7 @@ class CodeStructureParser : IStructureParser
         if (_warningProvider != null) {
             SafeInvoker.Invoke(new MethodInvoker(delegate {
                 // Only the structure warnings that AddWarning adds are removed.
-                _warningProvider.GetWarnings().RemoveAll(delegate(Warning w) {
-                    return w is StructureWarning;
-                });
+                _warningProvider.GetWarnings().RemoveAll<StructureWarning>();
             }));
         }
     }
